@@ -1,0 +1,14 @@
+namespace LayoutEditor
+{
+    public enum DropDownItemsType
+    {
+        None = -1,
+        TextWatermark,
+        ImageWatermark,
+        Overlay,
+        Signature,
+        Content,
+        Orientation,
+        Form
+    }
+}

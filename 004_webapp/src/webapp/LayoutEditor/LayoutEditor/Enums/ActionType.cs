@@ -1,0 +1,8 @@
+namespace LayoutEditor
+{
+    public enum ActionType
+    {
+        Undo,
+        Redo
+    }
+}

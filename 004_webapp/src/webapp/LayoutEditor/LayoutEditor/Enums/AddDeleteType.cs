@@ -1,0 +1,8 @@
+namespace LayoutEditor
+{
+    public enum AddDeleteType
+    {
+        Add,
+        Delete
+    }
+}

@@ -1,0 +1,12 @@
+namespace LayoutEditor
+{
+    public enum AnchorType
+    {
+        Left,
+        Right,
+        Top,
+        Bottom,
+        Vertical,
+        Horizontal
+    }
+}

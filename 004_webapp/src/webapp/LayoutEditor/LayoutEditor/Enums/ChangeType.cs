@@ -1,0 +1,9 @@
+namespace LayoutEditor
+{
+    public enum ChangeType
+    {
+        CheckUncheckAnchorUsage,
+        ChangeAnchorValue,
+        CheckUncheckPercentageUsage
+    }
+}

@@ -1,0 +1,9 @@
+namespace LayoutEditor
+{
+    public enum HorizontalAnchorType
+    {
+        None,
+        Left,
+        Right
+    }
+}

@@ -1,0 +1,10 @@
+namespace LayoutEditor
+{
+    public enum ObjectTransformState
+    {
+        None,
+        Translate,
+        Rotate,
+        Scale
+    }
+}

@@ -1,0 +1,9 @@
+namespace LayoutEditor
+{
+    public enum OperationMode
+    {
+        Select,
+        Transform,
+        Pan
+    }
+}

@@ -1,0 +1,9 @@
+namespace LayoutEditor
+{
+    public enum OperationType
+    {
+        None,
+        Save,
+        Cancel
+    }
+}

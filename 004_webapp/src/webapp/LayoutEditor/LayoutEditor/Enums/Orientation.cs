@@ -1,0 +1,8 @@
+namespace LayoutEditor
+{
+    public enum Orientation
+    {
+        Portrait,
+        Landscape
+    }
+}

@@ -1,0 +1,9 @@
+namespace LayoutEditor
+{
+    public enum ResizeProperty
+    {
+        Width,
+        Height,
+        Stretching
+    }
+}

@@ -1,0 +1,10 @@
+namespace LayoutEditor
+{
+    public enum UserControlType
+    {
+        None,
+        Object,
+        Control,
+        Border
+    }
+}

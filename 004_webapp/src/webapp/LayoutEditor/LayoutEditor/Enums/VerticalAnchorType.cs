@@ -1,0 +1,9 @@
+namespace LayoutEditor
+{
+    public enum VerticalAnchorType
+    {
+        None,
+        Top,
+        Bottom
+    }
+}
