@@ -1,0 +1,12 @@
+namespace ActivationClientLibrary
+{
+    /// <summary>
+    /// Operation whose result the result page shows.
+    /// </summary>
+    public enum OperationType
+    {
+        Activation,
+        Deactivation,
+        Trial
+    }
+}
