@@ -42,6 +42,28 @@ namespace ServiceClient
             }
         }
 
+        /// <summary>
+        /// Appends a line to a log file when logging is enabled for the module (see LogRegistryMonitor).
+        /// </summary>
+        /// <param name="logModules">Mask of the modules that log</param>
+        /// <param name="moduleID">The module's bit</param>
+        /// <param name="isEnabled">Logging is on</param>
+        public static void WriteLog(int logModules, int moduleID, bool isEnabled, string logFile, string file, int line, string level, string message)
+        {
+            WriteLog(logModules, moduleID, isEnabled, logFile, file, line, level, message, null);
+        }
+
+        /// <summary>
+        /// Appends a line to a log file when logging is enabled for the module, with details after the message.
+        /// </summary>
+        public static void WriteLog(int logModules, int moduleID, bool isEnabled, string logFile, string file, int line, string level, string message, string details)
+        {
+            if (!isEnabled || (logModules & moduleID) == 0)
+                return;
+
+            WriteLog(logFile, file, line, level, details == null ? message : message + " " + details);
+        }
+
         private static int GetMajorVersion()
         {
             Assembly entry = Assembly.GetEntryAssembly();
