@@ -28,7 +28,7 @@ namespace NovaPDFComponent.BordersComponentNamespace
         }
 
         /// <summary>
-        /// Raised when the user selects another border
+        /// Raised when another border is selected
         /// </summary>
         public event RoutedEventHandler PresetSelectionChanged
         {
@@ -39,7 +39,10 @@ namespace NovaPDFComponent.BordersComponentNamespace
         private void Presets_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             e.Handled = true;
-            RaiseEvent(new RoutedEventArgs(PresetSelectionChangedEvent, this));
+            if (e.AddedItems.Count > 0)
+            {
+                RaiseEvent(new RoutedEventArgs(PresetSelectionChangedEvent, this));
+            }
         }
     }
 }
