@@ -49,7 +49,7 @@ namespace Ops
             if (NewPasswordBox.Password != ReNewPasswordBox.Password)
             {
                
-                MessageBoxWindow messageBoxWindow = new MessageBoxWindow(MessageBoxWindow.MessageType.MSG_ERROR, MessageBoxWindow.BoxType.MB_OK)
+                MessageBoxWindow messageBoxWindow = new MessageBoxWindow(MessageBoxWindow.MessageType.Error, MessageBoxWindow.BoxType.Ok)
                 {
                     MessageCaption = resources["ChangePasswordTitle"].ToString(),
                     MessageText = resources["ErrorMatch"] as string
@@ -69,7 +69,7 @@ namespace Ops
             }
             else
             {
-                MessageBoxWindow messageBoxWindow = new MessageBoxWindow(MessageBoxWindow.MessageType.MSG_ERROR, MessageBoxWindow.BoxType.MB_OK)
+                MessageBoxWindow messageBoxWindow = new MessageBoxWindow(MessageBoxWindow.MessageType.Error, MessageBoxWindow.BoxType.Ok)
                 {
                     MessageCaption = resources["ChangePasswordTitle"].ToString(),
                     MessageText = resources["ErrorOld"] as string

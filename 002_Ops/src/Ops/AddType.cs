@@ -1,0 +1,11 @@
+namespace Ops
+{
+    /// <summary>
+    /// Where the announcements are shown
+    /// </summary>
+    public enum AddType
+    {
+        News,
+        ACTIVATION
+    }
+}
