@@ -26,40 +26,57 @@ namespace Ops
         /// </summary>
         public void DownloadAndInstall(string productName, int major, int minor, int build, ImageSource icon, Window owner)
         {
-            string fileName = Path.GetFileName(new Uri(url).LocalPath);
-            if (string.IsNullOrEmpty(Path.GetExtension(fileName)))
-            {
-                fileName = productName + " " + major + "." + minor + "." + build + ".exe";
-            }
-            string setupFile = Path.Combine(Path.GetTempPath(), fileName);
-
             WebClient client = new WebClient();
+            string setupFile = null;
             client.DownloadFileCompleted += (sender, e) =>
             {
                 client.Dispose();
+                if (e.Error != null)
+                {
+                    ShowError(e.Error, productName, icon, owner);
+                    return;
+                }
+
                 try
                 {
-                    if (e.Error != null)
-                    {
-                        throw e.Error;
-                    }
                     Process.Start(setupFile);
                 }
                 catch (Exception ex)
                 {
-                    Utils.WriteLog(Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "DownloadAndInstall: error downloading or starting " + url + " - " + ex.Message);
-
-                    MessageBoxWindow messageBoxWindow = new MessageBoxWindow(MessageBoxWindow.MessageType.Error, MessageBoxWindow.BoxType.Ok)
-                    {
-                        MessageCaption = productName,
-                        MessageText = ex.Message
-                    };
-                    messageBoxWindow.Icon = icon;
-                    messageBoxWindow.Owner = owner;
-                    messageBoxWindow.ShowDialog();
+                    ShowError(ex, productName, icon, owner);
                 }
             };
-            client.DownloadFileAsync(new Uri(url), setupFile);
+
+            try
+            {
+                string fileName = Path.GetFileName(new Uri(url).LocalPath);
+                if (string.IsNullOrEmpty(Path.GetExtension(fileName)))
+                {
+                    fileName = productName + " " + major + "." + minor + "." + build + ".exe";
+                }
+                setupFile = Path.Combine(Path.GetTempPath(), fileName);
+
+                client.DownloadFileAsync(new Uri(url), setupFile);
+            }
+            catch (Exception ex)
+            {
+                client.Dispose();
+                ShowError(ex, productName, icon, owner);
+            }
+        }
+
+        private void ShowError(Exception ex, string productName, ImageSource icon, Window owner)
+        {
+            Utils.WriteLog(Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "DownloadAndInstall: error downloading or starting " + url + " - " + ex.Message);
+
+            MessageBoxWindow messageBoxWindow = new MessageBoxWindow(MessageBoxWindow.MessageType.Error, MessageBoxWindow.BoxType.Ok)
+            {
+                MessageCaption = productName,
+                MessageText = ex.Message
+            };
+            messageBoxWindow.Icon = icon;
+            messageBoxWindow.Owner = owner;
+            messageBoxWindow.ShowDialog();
         }
     }
 }

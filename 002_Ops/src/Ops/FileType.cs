@@ -5,8 +5,8 @@ namespace Ops
     /// </summary>
     public enum FileType
     {
-        License,
-        ACT,
-        Ctm
+        License,    // <oem>.lic (SLIC#01, signed)
+        ACT,        // <oem>.act (SLIC#01, signed)
+        Ctm         // <oem>.ctm (NCTM#01, encrypted)
     }
 }

@@ -5,7 +5,7 @@ namespace Ops
     /// </summary>
     public enum RegistrationRegInfo
     {
-        RegistrationDate,
+        RegistrationDate,   // the date of the registration, from which the recurrent check counts
         REG_QUANTITY
     }
 }
