@@ -187,7 +187,7 @@ namespace NovaPDFComponent.LayoutComponentNamespace
         }
 
         /// <summary>
-        /// Gets or sets the rotation of the object, in degrees
+        /// Gets or sets the rotation of the object, in degrees from 0 to 360 (the workspace works out the sides by quadrant)
         /// </summary>
         public double RotationView
         {
@@ -200,7 +200,7 @@ namespace NovaPDFComponent.LayoutComponentNamespace
             {
                 this.OnPreModify();
                 this.PreviousAngle = this._rotationView;
-                this._rotationView = value;
+                this._rotationView = value % 360 < 0 ? (value % 360) + 360 : value % 360;
                 this.Notify("RotationView", "RotationView");
             }
         }
