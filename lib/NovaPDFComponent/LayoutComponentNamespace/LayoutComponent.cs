@@ -137,14 +137,21 @@ namespace NovaPDFComponent.LayoutComponentNamespace
             set
             {
                 this.OnPreModify();
-                double oldWidth = this._widthView;
-                this.PreviousWidth = oldWidth;
-                this._widthView = value;
                 if (!this._modifyInWorkspace && this.AllowStretchingView)
                 {
-                    this.Stretch(oldWidth > 0 ? value / oldWidth : 1, 1);
+                    // the size atom gives the stretched width: the object keeps its own width and stretches to it
+                    if (this._widthView > 0 && this.RotationXStretchingView > 0)
+                    {
+                        this.Stretch(value / (this._widthView * this.RotationXStretchingView), this.YStretchingView);
+                    }
+
+                    this.Notify("WidthView", "WidthView");
+                    return;
                 }
-                else if (!this._modifyInWorkspace && this.AspectRatioView && this.OriginalWidthView > 0)
+
+                this.PreviousWidth = this._widthView;
+                this._widthView = value;
+                if (!this._modifyInWorkspace && this.AspectRatioView && this.OriginalWidthView > 0)
                 {
                     this.Cascade(() => this.HeightView = value * this.OriginalHeightView / this.OriginalWidthView);
                 }
@@ -166,17 +173,20 @@ namespace NovaPDFComponent.LayoutComponentNamespace
             set
             {
                 this.OnPreModify();
-                double oldHeight = this._heightView;
-                this.PreviousHeight = oldHeight;
-                this._heightView = value;
                 if (!this._modifyInWorkspace && this.AllowStretchingView)
                 {
-                    // a stretched object is resized by its stretching, recorded as a width change
-                    this.Stretch(1, oldHeight > 0 ? value / oldHeight : 1);
+                    // as the width; the workspace records a stretching as a width change
+                    if (this._heightView > 0 && this.RotationYStretchingView > 0)
+                    {
+                        this.Stretch(this.XStretchingView, value / (this._heightView * this.RotationYStretchingView));
+                    }
+
                     this.Notify("HeightView", "WidthView");
                     return;
                 }
 
+                this.PreviousHeight = this._heightView;
+                this._heightView = value;
                 if (!this._modifyInWorkspace && this.AspectRatioView && this.OriginalHeightView > 0)
                 {
                     this.Cascade(() => this.WidthView = value * this.OriginalWidthView / this.OriginalHeightView);
@@ -251,20 +261,25 @@ namespace NovaPDFComponent.LayoutComponentNamespace
                     this._allowStretchingView = value;
                     this.Cascade(() =>
                     {
-                        if (value)
+                        if (!value)
                         {
-                            // the stretching starts from the object as it is now, and does not keep its proportions
-                            this.AspectRatioView = false;
+                            this.XStretchingView = 1;
+                            this.YStretchingView = 1;
+                            this.RotationXStretchingView = 1;
+                            this.RotationYStretchingView = 1;
+                            return;
+                        }
+
+                        // a stretched object does not keep its proportions; a new stretching starts from the object
+                        // as it is now (an undo that restores a stretching keeps the one it restored)
+                        this.AspectRatioView = false;
+                        if (this.XStretchingView == 1 && this.YStretchingView == 1 && this.RotationXStretchingView == 1 && this.RotationYStretchingView == 1)
+                        {
                             this.InitialBoundingRectangleWidth = this.BoundingRectangleWidthView;
                             this.InitialBoundingRectangleHeight = this.BoundingRectangleHeightView;
                             this.TempInitialBoundingRectangleWidth = this.BoundingRectangleWidthView;
                             this.TempInitialBoundingRectangleHeight = this.BoundingRectangleHeightView;
                         }
-
-                        this.XStretchingView = 1;
-                        this.YStretchingView = 1;
-                        this.RotationXStretchingView = 1;
-                        this.RotationYStretchingView = 1;
                     });
                     this.Notify("AllowStretchingView", "AllowStretchingView");
                 }
@@ -1337,7 +1352,7 @@ namespace NovaPDFComponent.LayoutComponentNamespace
         /// <summary>
         /// Resizes a stretched object by its stretching, keeping the values before for undo
         /// </summary>
-        private void Stretch(double xRatio, double yRatio)
+        private void Stretch(double xStretching, double yStretching)
         {
             this.PreviousResizeXStretching = this.XStretchingView;
             this.PreviousResizeYStretching = this.YStretchingView;
@@ -1345,8 +1360,8 @@ namespace NovaPDFComponent.LayoutComponentNamespace
             this.PreviousRotationYStretching = this.RotationYStretchingView;
             this.Cascade(() =>
             {
-                this.XStretchingView *= xRatio;
-                this.YStretchingView *= yRatio;
+                this.XStretchingView = xStretching;
+                this.YStretchingView = yStretching;
             });
         }
 
