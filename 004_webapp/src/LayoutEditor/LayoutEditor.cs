@@ -74,7 +74,7 @@ namespace LayoutEditor
             }
             catch (Exception)
             {
-                Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "GetInsertIndex: start");
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "GetInsertIndex: start");
             }
             return index;
         }
@@ -83,7 +83,7 @@ namespace LayoutEditor
         {
             try
             {
-                Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GetPresetImage: start");
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GetPresetImage: start");
                 if (preset is ContentPreset)
                 {
                     return "pack://application:,,,/LayoutEditor;component/Images/1-content-16x16.png";
@@ -107,7 +107,7 @@ namespace LayoutEditor
             }
             catch (Exception us)
             {
-                Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "GetPresetImage: exception " + us.Message);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "GetPresetImage: exception " + us.Message);
             }
             return "";
         }
@@ -270,16 +270,16 @@ namespace LayoutEditor
 
         private Dictionary<Guid, Grid> GeneratePreviewsForTextWTMsPresets()
         {
-             Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForTextWTMsPresets: start");
+             ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForTextWTMsPresets: start");
             try
             {
                 foreach (var presetProperty in TextWTMsComponent.Presets)
                 {
-                    Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForTextWTMsPresets: start for preset " + presetProperty.Id.ToString());
+                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForTextWTMsPresets: start for preset " + presetProperty.Id.ToString());
                     TextWTMsComponent.CurrentPreset = presetProperty;
                     NovaPDFUtils.NovaCustomControls.TextFormatter tf = TextWTMsComponent.GetPreview(-1, -1) as NovaPDFUtils.NovaCustomControls.TextFormatter;
 
-                    Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForTextWTMsPresets: after getting preview");
+                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForTextWTMsPresets: after getting preview");
 
                     RenderTargetBitmap rtb;
 
@@ -292,7 +292,7 @@ namespace LayoutEditor
                     double dpiX = 1, dpiY = 1;
                     Matrix m = PresentationSource.FromVisual(Application.Current.MainWindow).CompositionTarget.TransformToDevice;
 
-                    Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForTextWTMsPresets: after getting matrix");
+                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForTextWTMsPresets: after getting matrix");
 
                     dpiX = m.M11;
                     dpiY = m.M22;
@@ -311,22 +311,22 @@ namespace LayoutEditor
                     _previewComboContainer.Height = 85;
                     _previewComboContainer.Width = 330;
 
-                    Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForTextWTMsPresets: after setting preview container size");
+                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForTextWTMsPresets: after setting preview container size");
                     _textWTMsPreviews.Add(presetProperty.Id, _previewComboContainer);
                 }
             }
             catch (Exception exception)
             {
-                Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "GeneratePreviewsForTextWTMsPresets: error generate preview - " + exception.Message);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "GeneratePreviewsForTextWTMsPresets: error generate preview - " + exception.Message);
             }
 
-            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForTextWTMsPresets: end");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForTextWTMsPresets: end");
             return _textWTMsPreviews;
         }
 
         private Grid GetPreviewContainer(Dictionary<Guid, Grid> previews, Guid id)
         {
-            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GetPreviewContainer: start");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GetPreviewContainer: start");
             Grid grid = null;
             foreach (KeyValuePair<Guid, Grid> kvp in previews)
             {
@@ -335,18 +335,18 @@ namespace LayoutEditor
                     grid = kvp.Value;
                 }
             }
-            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GetPreviewContainer: end");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GetPreviewContainer: end");
             return grid;
         }
 
         private Dictionary<Guid, Grid> GeneratePreviewsForImageWTMsPresets()
         {
-            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForImageWTMsPresets: start");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForImageWTMsPresets: start");
             try
             {
                 foreach (var presetProperty in ImageWTMsComponent.Presets)
                 {
-                    Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForImageWTMsPresets: start for " + presetProperty.Id.ToString());
+                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForImageWTMsPresets: start for " + presetProperty.Id.ToString());
                     bool volumeRestorePreset = false;
                     string oldImageFile = null;
 
@@ -359,24 +359,24 @@ namespace LayoutEditor
 
                     int nPos = ((ImageWatermarksPreset)presetProperty).ImageFile.LastIndexOf("\\");
 
-                    if (((ImageWatermarksPreset)presetProperty).Location == NovaUtil.LocationType.Network && nPos >= 0)
+                    if (((ImageWatermarksPreset)presetProperty).Location == NovaPDFUtils.NovaUtil.LocationType.Network && nPos >= 0)
                     {
                         ConnectToServer(((ImageWatermarksPreset)presetProperty).ImageFile.Substring(0, nPos), ((ImageWatermarksPreset)presetProperty).UserName, ((ImageWatermarksPreset)presetProperty).Password);
                     }
 
-                    Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForImageWTMsPresets: after getting image");
+                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForImageWTMsPresets: after getting image");
 
                     ImageWTMsComponent.CurrentPreset = presetProperty;
                     Image imageWTMCombo = ImageWTMsComponent.GetPreview(-1, -1) as Image;
 
-                    Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForImageWTMsPresets: after getting preview");
+                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForImageWTMsPresets: after getting preview");
 
                     _previewComboContainer = new Grid();
                     _previewComboContainer.Children.Add(imageWTMCombo);
                     _previewComboContainer.Width = 200;
                     _previewComboContainer.Height = 200;
 
-                    Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForImageWTMsPresets: before setting preview size");
+                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForImageWTMsPresets: before setting preview size");
 
                     _imageWTMsPreviews.Add(presetProperty.Id, _previewComboContainer);
 
@@ -387,7 +387,7 @@ namespace LayoutEditor
 
                     ImageWTMsComponent.CurrentPreset = presetProperty;
 
-                    if (((ImageWatermarksPreset)presetProperty).Location == NovaUtil.LocationType.Network)
+                    if (((ImageWatermarksPreset)presetProperty).Location == NovaPDFUtils.NovaUtil.LocationType.Network)
                     {
                         DisconnectFromServer(((ImageWatermarksPreset)presetProperty).ImageFile);
                     }
@@ -395,24 +395,24 @@ namespace LayoutEditor
             }
             catch (Exception exception)
             {
-                Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "GeneratePreviewsForImageWTMsPresets: error generate preview for - " + exception.Message);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "GeneratePreviewsForImageWTMsPresets: error generate preview for - " + exception.Message);
             }
-            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForImageWTMsPresets: end");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForImageWTMsPresets: end");
             return _imageWTMsPreviews;
         }
 
         private Dictionary<Guid, Grid> GeneratePreviewsForOverlaysPresets()
         {
-            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForOverlaysPresets: start");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForOverlaysPresets: start");
             try
             {
                 foreach (var presetProperty in OverlaysComponent.Presets)
                 {
-                    Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForOverlaysPresets: start for " + presetProperty.Id.ToString());
+                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForOverlaysPresets: start for " + presetProperty.Id.ToString());
                     OverlaysComponent.CurrentPreset = presetProperty;
                     GridContainer overlayCombo = OverlaysComponent.GetPreview(Workspace._formWidth, Workspace._formHeight) as GridContainer;
 
-                    Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForOverlaysPresets: after getting preview");
+                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForOverlaysPresets: after getting preview");
 
                     Viewbox viewBox = new Viewbox();
                     viewBox.Child = overlayCombo;
@@ -436,20 +436,20 @@ namespace LayoutEditor
             }
             catch (Exception exception)
             {
-                Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "GeneratePreviewsForOverlaysPresets: error generate preview - " + exception.Message);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "GeneratePreviewsForOverlaysPresets: error generate preview - " + exception.Message);
             }
-            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForOverlaysPresets: end");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForOverlaysPresets: end");
             return _overlaysPreviews;
         }
 
         private Dictionary<Guid, Grid> GeneratePreviewsForSignaturesPresets()
         {
-            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForSignaturesPresets: start");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForSignaturesPresets: start");
             try
             {
                 foreach (var presetProperty in _comboSignatureComponent.Presets)
                 {
-                    Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForSignaturesPresets: start for " + presetProperty.Id.ToString());
+                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForSignaturesPresets: start for " + presetProperty.Id.ToString());
                     bool volumeRestorePreset = false;
                     string oldImageFile = null;
 
@@ -464,16 +464,16 @@ namespace LayoutEditor
 
                     int nPos = ((SignaturesPreset)presetProperty).ImageFileName.LastIndexOf("\\");
 
-                    if (((SignaturesPreset)presetProperty).ImageLocation == NovaUtil.LocationType.Network && nPos >= 0)
+                    if (((SignaturesPreset)presetProperty).ImageLocation == NovaPDFUtils.NovaUtil.LocationType.Network && nPos >= 0)
                     {
                         ConnectToServer(((SignaturesPreset)presetProperty).ImageFileName.Substring(0, nPos), ((SignaturesPreset)presetProperty).ImageUserName, ((SignaturesPreset)presetProperty).ImagePassword);
                     }
 
-                    Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForSignaturesPresets: before getting preview");
+                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForSignaturesPresets: before getting preview");
 
                     PreviewAtom signatureCombo = _comboSignatureComponent.GetPreview(-1, -1) as PreviewAtom;
 
-                    Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForSignaturesPresets: after getting preview");
+                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForSignaturesPresets: after getting preview");
 
                     Viewbox viewBox = new Viewbox();
                     viewBox.Child = signatureCombo;
@@ -500,7 +500,7 @@ namespace LayoutEditor
 
                     _comboSignatureComponent.CurrentPreset = presetProperty;
 
-                    if (((SignaturesPreset)presetProperty).ImageLocation == NovaUtil.LocationType.Network)
+                    if (((SignaturesPreset)presetProperty).ImageLocation == NovaPDFUtils.NovaUtil.LocationType.Network)
                     {
                         DisconnectFromServer(((SignaturesPreset)presetProperty).ImageFileName);
                     }
@@ -508,9 +508,9 @@ namespace LayoutEditor
             }
             catch (Exception exception)
             {
-                Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "GeneratePreviewsForSignaturesPresets: error generate preview - " + exception.Message);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "GeneratePreviewsForSignaturesPresets: error generate preview - " + exception.Message);
             }
-            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForSignaturesPresets: end");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForSignaturesPresets: end");
             return _signaturesPreviews;
         }
 

@@ -1632,7 +1632,7 @@ namespace LayoutEditor
     /// </param>
     private void SelectedObjectMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
     {
-      if (_operationMode == OperationMode.Create)
+      if (_operationMode == OperationMode.Select)
       {
         if (this._selectedComponent == null || this.CheckMouseClickLocation(e.GetPosition(this.Page).X, e.GetPosition(this.Page).Y) == false)
         {

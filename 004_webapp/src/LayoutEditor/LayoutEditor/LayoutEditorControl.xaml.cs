@@ -47,7 +47,7 @@ namespace LayoutEditor
         /// <param name="image">The image that contains the signature</param>
         public void ReplaceSignature(Preset selectedPreset, int signatureIndex, bool isNew, GridContainer image)
         {
-            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "AddSignatureLayout: start");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "AddSignatureLayout: start");
 
             // remove old references
             this.LayoutEditorComponents[signatureIndex].ActualPreset.References[Semantics.LAYOUT].Clear();
@@ -80,7 +80,7 @@ namespace LayoutEditor
             }
 
             this.LayoutEditorComponents[signatureIndex].ActualPreset = selectedPreset;
-            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "AddSignatureLayout: end");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "AddSignatureLayout: end");
         }
 
         /// <summary>
@@ -91,7 +91,7 @@ namespace LayoutEditor
         /// <param name="image">The image.</param>
         public void AddImageWTMPreset(Preset selectedPreset, LayoutComponent layoutComponent, object image)
         {
-            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "AddImageWTMPreset: start");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "AddImageWTMPreset: start");
             if (this.GetNumberOfOccurencesById(selectedPreset, this.LayoutEditorComponents) == 0)
             {
                 this.CurrentProfile.AddReference(Semantics.IMAGE_WATERMARK, selectedPreset);
@@ -121,7 +121,7 @@ namespace LayoutEditor
                 this.undoButton.IsEnabled = true;
             }
 
-            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "AddImageWTMPreset: end");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "AddImageWTMPreset: end");
         }
 
         /// <summary>
@@ -132,7 +132,7 @@ namespace LayoutEditor
         private void ComboBoxListSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             this.LayoutEditorData.SetUserInteractionValue(false);
-            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ComboBoxListSelectionChanged: start");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ComboBoxListSelectionChanged: start");
             if (this.CurrentProfile != null && !this._appSelection)
             {
                 int index = ((ListBox)e.OriginalSource).SelectedIndex;
@@ -251,7 +251,7 @@ namespace LayoutEditor
             }
 
             this.LayoutEditorData.SetUserInteractionValue(true);
-            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ComboBoxListSelectionChanged: end");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ComboBoxListSelectionChanged: end");
         }
 
         #region Methods

@@ -109,7 +109,7 @@ namespace LayoutEditor
         {
             try
             {
-                Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient,
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient,
     System.IO.Path.GetFileName(new StackFrame(true).GetFileName()),
     new StackFrame(true).GetFileLineNumber(),
     "TRACE",
@@ -133,7 +133,7 @@ namespace LayoutEditor
                     _comboSignatureComponent.Presets = SignaturesComponent.Presets;
 
                     string caller = ((ToggleButton)e.OriginalSource).Name;
-                    Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "DropDownButtonClick: button is " + caller);
+                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "DropDownButtonClick: button is " + caller);
                     if (((DropDownButton)e.Source).Name == "ButtonTextWTM")
                     {
                         if (TextWTMsComponent.Presets != null)
@@ -209,7 +209,7 @@ namespace LayoutEditor
                         if (Forms == null)
                             Forms = Form.GetAvailableForms(LayoutEditorData);
                         var formsSizes = new ObservableCollection<DropDownItemTemplate>();
-                        Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "DropDownButtonClick: befoore adding forms");
+                        ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "DropDownButtonClick: befoore adding forms");
                         foreach (Form form in Forms)
                         {
                             BitmapImage bi = null;
@@ -259,7 +259,7 @@ namespace LayoutEditor
                     }
                     else if (((DropDownButton)e.Source).Name == "ButtonOrientation")
                     {
-                        Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient,
+                        ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient,
     System.IO.Path.GetFileName(new StackFrame(true).GetFileName()),
     new StackFrame(true).GetFileLineNumber(),
     "TRACE",
@@ -273,7 +273,7 @@ namespace LayoutEditor
                         _toBeAdded = DropDownItemsType.Orientation;
                         (e.Source as DropDownButton).ManagementGrid.Visibility = System.Windows.Visibility.Collapsed;
                         _appSelection = false;
-                        Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient,
+                        ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient,
     System.IO.Path.GetFileName(new StackFrame(true).GetFileName()),
     new StackFrame(true).GetFileLineNumber(),
     "TRACE",
@@ -285,7 +285,7 @@ namespace LayoutEditor
             }
             catch (Exception ex)
             {
-                Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient,
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient,
     System.IO.Path.GetFileName(new StackFrame(true).GetFileName()),
     new StackFrame(true).GetFileLineNumber(),
     "ERROR",
@@ -304,7 +304,7 @@ namespace LayoutEditor
 
         public void AddOverlayLayout(Preset selectedPreset, LayoutComponent layoutComponent, object image)
         {
-            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient,
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient,
     System.IO.Path.GetFileName(new StackFrame(true).GetFileName()),
     new StackFrame(true).GetFileLineNumber(),
     "TRACE",
@@ -312,7 +312,7 @@ namespace LayoutEditor
             if (GetNumberOfOccurencesById(selectedPreset, LayoutEditorComponents) == 0)
                 CurrentProfile.AddReference(Semantics.OVERLAY, selectedPreset);
             LayoutsPreset lp = AddNewLayoutComponent(DropDownItemsType.Overlay, selectedPreset, layoutComponent, image);
-            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient,
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient,
     System.IO.Path.GetFileName(new StackFrame(true).GetFileName()),
     new StackFrame(true).GetFileLineNumber(),
     "TRACE",
@@ -335,7 +335,7 @@ namespace LayoutEditor
                 CheckActionIndex();
                 undoButton.IsEnabled = true;
             }
-            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient,
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient,
     System.IO.Path.GetFileName(new StackFrame(true).GetFileName()),
     new StackFrame(true).GetFileLineNumber(),
     "TRACE",
@@ -344,7 +344,7 @@ namespace LayoutEditor
 
         public void AddTextWTMLayout(Preset selectedPreset, LayoutComponent layoutComponent, object image)
         {
-            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient,
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient,
     System.IO.Path.GetFileName(new StackFrame(true).GetFileName()),
     new StackFrame(true).GetFileLineNumber(),
     "TRACE",
@@ -369,7 +369,7 @@ namespace LayoutEditor
                 CheckActionIndex();
                 undoButton.IsEnabled = true;
             }
-            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient,
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient,
     System.IO.Path.GetFileName(new StackFrame(true).GetFileName()),
     new StackFrame(true).GetFileLineNumber(),
     "TRACE",
@@ -378,7 +378,7 @@ namespace LayoutEditor
 
         public void AddSignatureLayout(Preset selectedPreset, LayoutComponent layoutComponent, object image)
         {
-            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient,
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient,
     System.IO.Path.GetFileName(new StackFrame(true).GetFileName()),
     new StackFrame(true).GetFileLineNumber(),
     "TRACE",
@@ -437,7 +437,7 @@ namespace LayoutEditor
                     }
                 }
             }
-            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient,
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient,
     System.IO.Path.GetFileName(new StackFrame(true).GetFileName()),
     new StackFrame(true).GetFileLineNumber(),
     "TRACE",

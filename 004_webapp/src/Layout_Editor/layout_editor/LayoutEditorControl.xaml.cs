@@ -98,13 +98,13 @@ namespace LayoutEditor
         {
             try
             {
-                Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "BordersSelectionsAtom_NewButtonClick_1: start", (string)null);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "BordersSelectionsAtom_NewButtonClick_1: start", (string)null);
                 LayoutEditorData.SendObjectRequest(((Component)BorderComponent).GUID, BorderComponent.SelectedPreset as Preset, true, Semantics.PROFILE + "/" + Semantics.CONTENT + "/" + Semantics.LAYOUT + "/" + Semantics.BORDER);
-                Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "BordersSelectionsAtom_NewButtonClick_1: end", (string)null);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "BordersSelectionsAtom_NewButtonClick_1: end", (string)null);
             }
             catch (Exception ex)
             {
-                Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "BordersSelectionsAtom_NewButtonClick_1: exception " + ex.Message, (string)null);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "BordersSelectionsAtom_NewButtonClick_1: exception " + ex.Message, (string)null);
             }
         }
 
@@ -112,13 +112,13 @@ namespace LayoutEditor
         {
             try
             {
-                Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "BordersSelectionsAtom_ManageButtonClick: start", (string)null);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "BordersSelectionsAtom_ManageButtonClick: start", (string)null);
                 LayoutEditorData.SendObjectRequest(((Component)BorderComponent).GUID, BorderComponent.SelectedPreset as Preset, false, Semantics.PROFILE + "/" + Semantics.CONTENT + "/" + Semantics.LAYOUT + "/" + Semantics.BORDER);
-                Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "BordersSelectionsAtom_ManageButtonClick: end", (string)null);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "BordersSelectionsAtom_ManageButtonClick: end", (string)null);
             }
             catch (Exception ex)
             {
-                Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "BordersSelectionsAtom_ManageButtonClick: exception " + ex.Message, (string)null);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "BordersSelectionsAtom_ManageButtonClick: exception " + ex.Message, (string)null);
             }
         }
 
@@ -126,13 +126,13 @@ namespace LayoutEditor
         {
             try
             {
-                Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ButtonTextWTM_NewButtonClick: start", (string)null);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ButtonTextWTM_NewButtonClick: start", (string)null);
                 LayoutEditorData.SendObjectRequest(((Component)TextWTMsComponent).GUID, (Preset)null, true, Semantics.TEXT_WATERMARK);
-                Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ButtonTextWTM_NewButtonClick: end", (string)null);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ButtonTextWTM_NewButtonClick: end", (string)null);
             }
             catch (Exception ex)
             {
-                Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "ButtonTextWTM_NewButtonClick: exception " + ex.Message, (string)null);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "ButtonTextWTM_NewButtonClick: exception " + ex.Message, (string)null);
             }
         }
 
@@ -140,13 +140,13 @@ namespace LayoutEditor
         {
             try
             {
-                Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ButtonTextWTM_ManageButtonClick: start", (string)null);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ButtonTextWTM_ManageButtonClick: start", (string)null);
                 LayoutEditorData.SendObjectRequest(((Component)TextWTMsComponent).GUID, (Preset)null, false, Semantics.TEXT_WATERMARK);
-                Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ButtonTextWTM_ManageButtonClick: end", (string)null);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ButtonTextWTM_ManageButtonClick: end", (string)null);
             }
             catch (Exception ex)
             {
-                Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "ButtonTextWTM_ManageButtonClick: exception " + ex.Message, (string)null);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "ButtonTextWTM_ManageButtonClick: exception " + ex.Message, (string)null);
             }
         }
 
@@ -164,13 +164,13 @@ namespace LayoutEditor
         {
             try
             {
-                Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ButtonOverlays_NewButtonClick: start", (string)null);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ButtonOverlays_NewButtonClick: start", (string)null);
                 LayoutEditorData.SendObjectRequest(((Component)OverlaysComponent).GUID, (Preset)null, true, Semantics.OVERLAY);
-                Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ButtonOverlays_NewButtonClick: end", (string)null);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ButtonOverlays_NewButtonClick: end", (string)null);
             }
             catch (Exception ex)
             {
-                Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "ButtonOverlays_NewButtonClick: exception " + ex.Message, (string)null);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "ButtonOverlays_NewButtonClick: exception " + ex.Message, (string)null);
             }
         }
 
@@ -178,13 +178,13 @@ namespace LayoutEditor
         {
             try
             {
-                Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ButtonOverlays_ManageButtonClick: start", (string)null);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ButtonOverlays_ManageButtonClick: start", (string)null);
                 LayoutEditorData.SendObjectRequest(((Component)OverlaysComponent).GUID, (Preset)null, false, Semantics.OVERLAY);
-                Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ButtonOverlays_ManageButtonClick: end", (string)null);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ButtonOverlays_ManageButtonClick: end", (string)null);
             }
             catch (Exception ex)
             {
-                Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "ButtonOverlays_ManageButtonClick: exception " + ex.Message, (string)null);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "ButtonOverlays_ManageButtonClick: exception " + ex.Message, (string)null);
             }
         }
 

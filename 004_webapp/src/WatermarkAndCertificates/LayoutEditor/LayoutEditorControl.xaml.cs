@@ -52,6 +52,22 @@ namespace LayoutEditor
             ButtonSignatures = new DropDownButton { Name = "ButtonSignatures" };
             OtherGroupLabel = new Label { Name = "OtherGroupLabel" };
             OtherGroupSeparator = new Separator { Name = "OtherGroupSeparator" };
+            foreach (DropDownButton button in new DropDownButton[] { ButtonForms, ButtonOrientation, ButtonTextWTM, ButtonOverlays, ButtonSignatures })
+            {
+                button.DropDownButtonClick += DropDownButtonClick;
+                button.DropDownListSelectionChanged += ComboBoxListSelectionChanged;
+            }
+            ButtonTextWTM.NewButtonClick += ButtonTextWTM_NewButtonClick;
+            ButtonTextWTM.ManageButtonClick += ButtonTextWTM_ManageButtonClick;
+            ButtonOverlays.NewButtonClick += ButtonOverlays_NewButtonClick;
+            ButtonOverlays.ManageButtonClick += ButtonOverlays_ManageButtonClick;
+            ButtonSignatures.NewButtonClick += ButtonSignatures_NewButtonClick;
+            ButtonSignatures.ManageButtonClick += ButtonSignatures_ManageButtonClick;
+            ButtonImageWTM.ImageDropDownButtonClick += ButtonImageWTM_ImageDropDownButtonClick;
+            ButtonImageWTM.FocusedItemChanged += ButtonImageWTM_FocusedItemChanged;
+            ButtonImageWTM.DropDownListSelectionChanged += ComboBoxListSelectionChanged;
+            ButtonImageWTM.NewButtonClick += ButtonImageWTM_NewButtonClick;
+            ButtonImageWTM.ManageButtonClick += ButtonImageWTM_ManageButtonClick;
             undoButton = new Button { Name = "undoButton" };
             undoButton.Click += UndoButton_Click;
             redoButton = new Button { Name = "redoButton" };
@@ -97,6 +113,7 @@ namespace LayoutEditor
             downButton = new Button { Name = "downButton" };
             downButton.Click += DownButton_Click;
             ButtonLock = new LockButton { Name = "ButtonLock" };
+            ButtonLock.LockButtonClick += LockButton_Click;
             deleteButton = new Button { Name = "deleteButton" };
             deleteButton.Click += DeleteButton_Click;
             editButton = new Button { Name = "editButton" };
@@ -116,6 +133,7 @@ namespace LayoutEditor
             LayoutAtomsPanel.Children.Add (NameAtom);
 
             this.LayoutValues = new LayoutValues { Name = "LayoutValues" };
+            this.LayoutValues.LayoutDropDownButtonClick += LayoutDropDownButtonClick;
             Grid.SetRow (this.LayoutValues, 2);
             LayoutAtomsPanel.Children.Add (this.LayoutValues);
 
@@ -146,6 +164,7 @@ namespace LayoutEditor
             BordersSelectionsAtom = new BorderSelectionAtom2 { Name = "BordersSelectionsAtom" };
             BordersSelectionsAtom.PresetSelectionChanged += BordersSelectionsAtom_PresetSelectionChanged;
             BordersSelectionsAtom.NewButtonClick += BordersSelectionsAtom_NewButtonClick_1;
+            BordersSelectionsAtom.NewButtonClick += BordersSelectionsAtom_NewButtonClick;
             BordersSelectionsAtom.ManageButtonClick += BordersSelectionsAtom_ManageButtonClick;
             BorderContainer.Children.Add (BordersSelectionsAtom);
             PagesAtom = new PagesAtom { Name = "PagesAtom" };
@@ -181,6 +200,9 @@ namespace LayoutEditor
             sliderZoomValue = new Label { Name = "sliderZoomValue" };
             buttonResetMode = new Button { Name = "buttonResetMode" };
             buttonResetMode.Click += ButtonResetMode_Click;
+            buttonSelect.KeyDown += buttonShow_KeyDown;
+            buttonTransform.KeyDown += buttonShow_KeyDown;
+            buttonPanMode.KeyDown += buttonShow_KeyDown;
             selectRoot.Children.Add (buttonSelect);
             selectRoot.Children.Add (buttonTransform);
             selectRoot.Children.Add (buttonPanMode);

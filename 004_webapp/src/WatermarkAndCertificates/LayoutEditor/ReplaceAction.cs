@@ -54,11 +54,11 @@ namespace LayoutEditor
             {
                 case ActionType.Undo:
                     if (ObjectType == DropDownItemsType.Signature)
-                        LayoutEditorControl.ReplaceSignature (PreviousObjectPreset, ObjectIndex, isRestore: false, previousPreview: PreviousObjectPreview);
+                        LayoutEditorControl.ReplaceSignature (PreviousObjectPreset, ObjectIndex, isNew: false, image: PreviousObjectPreview);
                 break;
                 case ActionType.Redo:
                     if (ObjectType == DropDownItemsType.Signature)
-                        LayoutEditorControl.ReplaceSignature (CurrentObjectPreset, ObjectIndex, isRestore: false, previousPreview: CurrentObjectPreview);
+                        LayoutEditorControl.ReplaceSignature (CurrentObjectPreset, ObjectIndex, isNew: false, image: CurrentObjectPreview);
                 break;
             }
         }

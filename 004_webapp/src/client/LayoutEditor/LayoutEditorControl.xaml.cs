@@ -35,7 +35,7 @@ namespace LayoutEditor
         //compares an existent layout editor profile with the new profile
         private int ExistProfileActionsList(Guid id)
         {
-            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ExistProfileActionsList: start");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ExistProfileActionsList: start");
             int index = -1;
             //iterate the collection holding all the profiles with their actions
             for (int i = 0; i < ProfilesActions.Count; i++)
@@ -48,7 +48,7 @@ namespace LayoutEditor
                     break;
                 }
             }
-            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ExistProfileActionsList: returning " + index);
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ExistProfileActionsList: returning " + index);
             return index;
         }
 
@@ -86,9 +86,9 @@ namespace LayoutEditor
 
         public static void ConnectToServer(string file, string username, string password)
         {
-            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ConnectToServer: before connecting to server");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ConnectToServer: before connecting to server");
             PinvokeWindowsNetworking.connectToRemote(file, username, password);
-            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ConnectToServer: after connecting to server");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ConnectToServer: after connecting to server");
         }
 
         public static void DisconnectFromServer(string file)
@@ -96,9 +96,9 @@ namespace LayoutEditor
             int lastBackSlashIndex = file.LastIndexOf(@"\");
             if (lastBackSlashIndex >= 0)
             {
-                Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "DisconnectFromServer: before disconnecting to server");
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "DisconnectFromServer: before disconnecting to server");
                 PinvokeWindowsNetworking.disconnectRemote(file.Substring(0, lastBackSlashIndex));
-                Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "DisconnectFromServer: after disconnecting to server");
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "DisconnectFromServer: after disconnecting to server");
             }
         }
 
@@ -107,7 +107,7 @@ namespace LayoutEditor
         /// </summary>
         public void GetDefaultFormSize(ILayoutEditorData layoutEditorData)
         {
-            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GetDefaultFormSize: start");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GetDefaultFormSize: start");
             var printerName = layoutEditorData.GetPrinterName();
             IntPtr hPrinter;
             PrinterUtils.OpenPrinter(printerName, out hPrinter, IntPtr.Zero);
@@ -186,14 +186,14 @@ namespace LayoutEditor
             }
 
             PrinterUtils.ClosePrinter(hPrinter);
-            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GetDefaultFormSize: end");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GetDefaultFormSize: end");
         }
 
         #region refesh layout method
         //reads current profile information and refreshes the layout editor with the new settings
         public void RefreshLayoutPresets()
         {
-            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshLayoutPresets: start");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshLayoutPresets: start");
             //deleting layout collection items
             try
             {
@@ -202,7 +202,7 @@ namespace LayoutEditor
             }
             catch (Exception ex)
             {
-                Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "RefreshLayoutPresets: exception - " + ex.Message);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "RefreshLayoutPresets: exception - " + ex.Message);
             }
 
             int index = 0;
@@ -210,7 +210,7 @@ namespace LayoutEditor
 
             workspace.Page.Children.Clear();
             workspace.PreviewData.Clear();
-            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshLayoutPresets: after clearing previous data");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshLayoutPresets: after clearing previous data");
             
             GetDefaultFormSize(LayoutEditorData);
 
@@ -219,7 +219,7 @@ namespace LayoutEditor
                 #region content layout
                 if (CurrentProfile.References.ContainsKey(Semantics.CONTENT))
                 {
-                    Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshLayoutPresets: start reading content layout");
+                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshLayoutPresets: start reading content layout");
                     index++;
                     var contentPresets = CurrentProfile.References[Semantics.CONTENT];
                     if (contentPresets != null && contentPresets.Count > 0)
@@ -263,7 +263,7 @@ namespace LayoutEditor
                             }
                         }
                     }
-                    Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshLayoutPresets: end reading content layout");
+                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshLayoutPresets: end reading content layout");
                 }
                 #endregion
 
@@ -276,7 +276,7 @@ namespace LayoutEditor
                         var overlayPresets = CurrentProfile.References[Semantics.OVERLAY];
                         if (overlayPresets != null && overlayPresets.Count > 0)
                         {
-                            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshLayoutPresets: start reading overlay layout");
+                            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshLayoutPresets: start reading overlay layout");
                             foreach (var overlayPreset in overlayPresets)
                             {
                                 if (overlayPreset.References.ContainsKey(Semantics.LAYOUT) && overlayPreset.References[Semantics.LAYOUT].Count > 0)
@@ -307,7 +307,7 @@ namespace LayoutEditor
                                     }
                                 }
                             }
-                            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshLayoutPresets: end reading overlay layout");
+                            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshLayoutPresets: end reading overlay layout");
                         }
                     }
                     else
@@ -325,7 +325,7 @@ namespace LayoutEditor
                         var imgWTMsPresets = CurrentProfile.References[Semantics.IMAGE_WATERMARK];
                         if (imgWTMsPresets != null && imgWTMsPresets.Count > 0)
                         {
-                            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshLayoutPresets: start reading image watermarks layout");
+                            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshLayoutPresets: start reading image watermarks layout");
                             foreach (var imgWTMsPreset in imgWTMsPresets)
                             {
                                 if (imgWTMsPreset.References.ContainsKey(Semantics.LAYOUT) && imgWTMsPreset.References[Semantics.LAYOUT].Count > 0)
@@ -357,7 +357,7 @@ namespace LayoutEditor
                                     }
                                 }
                             }
-                            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshLayoutPresets: end reading image watermarks layout");
+                            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshLayoutPresets: end reading image watermarks layout");
                         }
                     }
                     else
@@ -375,7 +375,7 @@ namespace LayoutEditor
                         var textWTMsPresets = CurrentProfile.References[Semantics.TEXT_WATERMARK];
                         if (textWTMsPresets != null && textWTMsPresets.Count > 0)
                         {
-                            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshLayoutPresets: start reading text watermarks layout");
+                            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshLayoutPresets: start reading text watermarks layout");
                             foreach (var textWTMsPreset in textWTMsPresets)
                             {
                                 if (textWTMsPreset.References.ContainsKey(Semantics.LAYOUT) && textWTMsPreset.References[Semantics.LAYOUT].Count > 0)
@@ -407,7 +407,7 @@ namespace LayoutEditor
                                     }
                                 }
                             }
-                            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshLayoutPresets: end reading text watermarks layout");
+                            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshLayoutPresets: end reading text watermarks layout");
                         }
                     }
                     else
@@ -425,7 +425,7 @@ namespace LayoutEditor
                         var signaturesPresets = CurrentProfile.References[Semantics.SIGNATURE];
                         if (signaturesPresets != null && signaturesPresets.Count > 0)
                         {
-                            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshLayoutPresets: start reading signatures layout");
+                            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshLayoutPresets: start reading signatures layout");
                             foreach (var signaturesPreset in signaturesPresets)
                             {
                                 if (signaturesPreset.References.ContainsKey(Semantics.LAYOUT) && signaturesPreset.References[Semantics.LAYOUT].Count > 0)
@@ -467,7 +467,7 @@ namespace LayoutEditor
                                     }
                                 }
                             }
-                            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshLayoutPresets: end reading signature layout");
+                            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshLayoutPresets: end reading signature layout");
                         }
                     }
                     else
@@ -498,12 +498,12 @@ namespace LayoutEditor
                 item.LayoutComponent.PreModifyEvent -= PreModifyHandler;
             }
 
-            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshLayoutPresets: before setting form and page");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshLayoutPresets: before setting form and page");
             workspace.SetNewForm(formID, Workspace._formWidth, Workspace._formHeight, this.Orientation,
                                 this.Orientation == Orientation.Portrait ? GetFormMargins(Workspace._formWidth, Workspace._formHeight) : GetFormMargins(Workspace._formHeight, Workspace._formWidth), false);
 
             workspace.ModifySize(false);
-            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshLayoutPresets: after setting form and page");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshLayoutPresets: after setting form and page");
 
             //enabling the pre modify event for all layout objects
             foreach (var item in LayoutEditorComponents)
@@ -512,7 +512,7 @@ namespace LayoutEditor
                 item.LayoutComponent.LoadedEnded = true;
             }
 
-            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshLayoutPresets: end");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshLayoutPresets: end");
         }
         #endregion
     }

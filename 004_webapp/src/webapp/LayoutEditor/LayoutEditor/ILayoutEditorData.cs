@@ -23,7 +23,7 @@ namespace LayoutEditor
 
         string GetOEMID();
         string GetFilesPath();
-        NovaUtil.LocationType GetServiceLocation();
+        NovaPDFUtils.NovaUtil.LocationType GetServiceLocation();
         void RegisterComponentToGlobal(Component component);
 
         void SetPredefinedSelectedValue(string value);

@@ -1,17 +1,17 @@
 namespace LayoutEditor
 {    
     using Microsoft.Win32;
-    using IxleFenComponent;
-    using IxleFenComponent.BordersComponentNamespace;
-    using IxleFenComponent.ContentComponentNamespace;
-    using IxleFenComponent.DocumentOptionsComponentNamespace;
-    using IxleFenComponent.FontsManagerComponentNamespace;
-    using IxleFenComponent.ImageWatermarksComponentNamespace;
-    using IxleFenComponent.LayoutComponentNamespace;
-    using IxleFenComponent.OverlaysComponentNamespace;
-    using IxleFenComponent.SignaturesComponentNamespace;
-    using IxleFenComponent.TextWatermarksComponentNamespace;
-    using IxleFenComponent.TransformationComponentNamespace;
+    using NovaPDFComponent;
+    using NovaPDFComponent.BordersComponentNamespace;
+    using NovaPDFComponent.ContentComponentNamespace;
+    using NovaPDFComponent.DocumentOptionsComponentNamespace;
+    using NovaPDFComponent.FontsManagerComponentNamespace;
+    using NovaPDFComponent.ImageWatermarksComponentNamespace;
+    using NovaPDFComponent.LayoutComponentNamespace;
+    using NovaPDFComponent.OverlaysComponentNamespace;
+    using NovaPDFComponent.SignaturesComponentNamespace;
+    using NovaPDFComponent.TextWatermarksComponentNamespace;
+    using NovaPDFComponent.TransformationComponentNamespace;
     using ServiceClient;
     using System;
     using System.Collections.Generic;
@@ -118,7 +118,7 @@ namespace LayoutEditor
         {
 
             LogMonitor = new ServiceClient.LogRegistryMonitor();
-            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "LayoutEditorControl: start");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "LayoutEditorControl: start");
             shouldZoom = false;
             ActionsCleaner = new ClearActionsEventDef();
             ActionsCleaner.ClearActionsEvent += new ClearActionsEventDef.ClearActionsDelegate(LayoutEditor_ClearActionsEvent);
@@ -132,9 +132,9 @@ namespace LayoutEditor
             this.LayoutEditorComponents = new ObservableCollection<LayoutItemTemplate>();
 
             InitializeComponent();
-            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "LayoutEditorControl: after comp initialization");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "LayoutEditorControl: after comp initialization");
             this.ButtonImageWTM.SetCenterContainerStyle();
-            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "LayoutEditorControl: after SetCenterContainerStyle");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "LayoutEditorControl: after SetCenterContainerStyle");
             this.workspace._layoutEditor = this;
             this.LayoutAtomsPanel.DataContext = this.LayoutEditorComponents;
             this.selectedLayoutObjects.DataContext = this;
@@ -161,7 +161,7 @@ namespace LayoutEditor
             this.OrientationIndex = -1;
             this.FormIndex = -1;
             this._appSelection = false;
-            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "LayoutEditorControl: ending");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "LayoutEditorControl: ending");
         }
 
         private bool FinishedUpdateEvent_FinishedUpdateEvent(object sender, System.EventArgs e)
@@ -208,7 +208,7 @@ namespace LayoutEditor
 
         private void CopyPresetsInComponent(Collection<Preset> presets, WAFramework.Component component, bool ignoreDefaults)
         {
-            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "CopyPresetsInComponent: start");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "CopyPresetsInComponent: start");
             if (presets != null)
             {
                 foreach (Preset preset in presets)
@@ -226,20 +226,20 @@ namespace LayoutEditor
                     }
                 }
             }
-            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "CopyPresetsInComponent: end");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "CopyPresetsInComponent: end");
         }
 
         public void RefreshPresetsLists()
         {
-            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: start");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: start");
             if (this.workspace == null)
             {
-                Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR", "RefreshPresetsLists: null workspace");
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR", "RefreshPresetsLists: null workspace");
             }
             this.workspace._selectedComponent = null;
             if (this.TextWTMsComponent == null)
             {
-                Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: first time load so init components");
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: first time load so init components");
 
                 try
                 {
@@ -248,7 +248,7 @@ namespace LayoutEditor
                 }
                 catch (Exception exc)
                 {
-                    Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR", "RefreshPresetsLists: exception initializing text watermark component " + exc.Message);
+                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR", "RefreshPresetsLists: exception initializing text watermark component " + exc.Message);
                 }
 
                 try
@@ -258,7 +258,7 @@ namespace LayoutEditor
                 }
                 catch (Exception exc)
                 {
-                    Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR", "RefreshPresetsLists: exception initializing image watermark component " + exc.Message);
+                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR", "RefreshPresetsLists: exception initializing image watermark component " + exc.Message);
                 }
 
                 try
@@ -268,7 +268,7 @@ namespace LayoutEditor
                 }
                 catch (Exception exc)
                 {
-                    Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR", "RefreshPresetsLists: exception initializing overlay component " + exc.Message);
+                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR", "RefreshPresetsLists: exception initializing overlay component " + exc.Message);
                 }
 
                 try
@@ -278,7 +278,7 @@ namespace LayoutEditor
                 }
                 catch (Exception exc)
                 {
-                    Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR", "RefreshPresetsLists: exception initializing signatures component " + exc.Message);
+                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR", "RefreshPresetsLists: exception initializing signatures component " + exc.Message);
                 }
                 try
                 {
@@ -287,7 +287,7 @@ namespace LayoutEditor
                 }
                 catch (Exception exc)
                 {
-                    Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR", "RefreshPresetsLists: exception initializing content component " + exc.Message);
+                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR", "RefreshPresetsLists: exception initializing content component " + exc.Message);
                 }
                 try
                 {
@@ -296,7 +296,7 @@ namespace LayoutEditor
                 }
                 catch (Exception exc)
                 {
-                    Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR", "RefreshPresetsLists: exception initializing borders component " + exc.Message);
+                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR", "RefreshPresetsLists: exception initializing borders component " + exc.Message);
                 }
 
                 try
@@ -305,7 +305,7 @@ namespace LayoutEditor
                 }
                 catch (Exception exc)
                 {
-                    Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR", "RefreshPresetsLists: exception registering text wtm component " + exc.Message);
+                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR", "RefreshPresetsLists: exception registering text wtm component " + exc.Message);
                 }
                 try
                 {
@@ -313,7 +313,7 @@ namespace LayoutEditor
                 }
                 catch (Exception exc)
                 {
-                    Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR", "RefreshPresetsLists: exception registering image wtm component " + exc.Message);
+                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR", "RefreshPresetsLists: exception registering image wtm component " + exc.Message);
                 }
                 try
                 {
@@ -321,7 +321,7 @@ namespace LayoutEditor
                 }
                 catch (Exception exc)
                 {
-                    Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR", "RefreshPresetsLists: exception registering signatures component " + exc.Message);
+                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR", "RefreshPresetsLists: exception registering signatures component " + exc.Message);
                 }
                 try
                 {
@@ -329,7 +329,7 @@ namespace LayoutEditor
                 }
                 catch (Exception exc)
                 {
-                    Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR", "RefreshPresetsLists: exception registering overlays component " + exc.Message);
+                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR", "RefreshPresetsLists: exception registering overlays component " + exc.Message);
                 }
             }
             else
@@ -345,44 +345,44 @@ namespace LayoutEditor
                 }
                 catch (Exception exc)
                 {
-                    Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR", "RefreshPresetsLists: exception clearing presets list " + exc.Message);
+                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR", "RefreshPresetsLists: exception clearing presets list " + exc.Message);
                 }
             }
-            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: after init components");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: after init components");
             if (this.LayoutEditorData == null)
             {
-                Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: layout editor data is null");
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: layout editor data is null");
             }
             else
             {
-                Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: layout editor data is NOT null");
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: layout editor data is NOT null");
             }
             this.CurrentProfile = this.LayoutEditorData.GetCurrentProfile();
             SetProfileActions(this.CurrentProfile);
             this.ComponentPresets = LayoutEditorData.GetPresetsForComponent(new Guid("fc4a8291e1c94448b8d8152445009d12"));
-            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: after getting text watermarks");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: after getting text watermarks");
             this.CopyPresetsInComponent(this.ComponentPresets, this.TextWTMsComponent, true);
-            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: after copying text watermarks");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: after copying text watermarks");
             this.ComponentPresets = LayoutEditorData.GetPresetsForComponent(new Guid("6a75c3ba38b04ed497b18610cfe74bac"));
-            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: after getting image watermarks");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: after getting image watermarks");
             this.CopyPresetsInComponent(this.ComponentPresets, this.ImageWTMsComponent, true);
-            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: after copying image watermarks");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: after copying image watermarks");
             this.ComponentPresets = LayoutEditorData.GetPresetsForComponent(new Guid("19065584fe214478a84b4b92f8732e4e"));
-            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: after getting overlays");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: after getting overlays");
             this.CopyPresetsInComponent(this.ComponentPresets, this.OverlaysComponent, true);
-            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: after copying overlays");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: after copying overlays");
             this.ComponentPresets = LayoutEditorData.GetPresetsForComponent(new Guid("b031158d12e74a5482d595420e73a321"));
-            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: after getting signatures");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: after getting signatures");
             this.CopyPresetsInComponent(this.ComponentPresets, this.SignaturesComponent, true);
             if (this.ComponentPresets.Count == 0)
             {
                 this.ButtonSignatures.ChangePopupOffset = false;
             }
-            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: after copying signatures");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: after copying signatures");
             this.ComponentPresets = LayoutEditorData.GetPresetsForComponent(new Guid("11A38B979DAC4220807B107F3B313ACE"));
-            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: after getting borders");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: after getting borders");
             this.CopyPresetsInComponent(this.ComponentPresets, this.BorderComponent, false);
-            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: after copying borders");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: after copying borders");
             if (this.BorderComponent.Presets.Count > 0)
             {
                 this.BorderComponent.SelectedPreset = this.BorderComponent.Presets[0];
@@ -423,7 +423,7 @@ namespace LayoutEditor
             {
                 _overlaysPreviews.Clear();
             }
-            Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: end");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: end");
         }
 
 
