@@ -36,7 +36,7 @@ namespace ActivationClientLibrary
             string strLocalLicenseFilePath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Prilaria\\novaPDF " + Assembly.GetEntryAssembly().GetName().Version.Major.ToString() + "\\" + avm.Oem + "\\" + avm.Oem + ".lic";
             string actPath = strLocalLicenseFilePath.Substring(0, strLocalLicenseFilePath.Length - 4) + ".act";
             if (System.IO.File.Exists(strLocalLicenseFilePath) && (System.IO.File.Exists(actPath) || (UtilOps.HasRegistrationInfoInRegistry() 
-                && UtilOps.ValidRegistrationInfoInRegistry(UtilOps.GetKey(avm.Oem, "KLK", FileType.DigitalAssetHash)))))     //  has local registration info (.act file or RegistrationInfo in registry)
+                && UtilOps.ValidRegistrationInfoInRegistry(UtilOps.GetKey(avm.Oem, "KLK", FileType.License)))))     //  has local registration info (.act file or RegistrationInfo in registry)
             {
                 if (OnlineAutoActivation)   //  auto activation on (online)
                 {
@@ -45,7 +45,7 @@ namespace ActivationClientLibrary
                         if (System.IO.File.Exists(actPath))
                         {
                             response = client.ChangeActivation(
-                                UtilOps.GetKey(avm.Oem, "StickerCode", FileType.Signatures),
+                                UtilOps.GetKey(avm.Oem, "StickerCode", FileType.ACT),
                                 avm.ProductKey.Trim(),
                                 avm.Oem,
                                 hwdid,
@@ -90,10 +90,10 @@ namespace ActivationClientLibrary
                 {
                     if (System.IO.File.Exists(actPath))     //  has .act file
                     {
-                        string sticker = UtilOps.GetKey(avm.Oem, "StickerCode", FileType.Signatures);
+                        string sticker = UtilOps.GetKey(avm.Oem, "StickerCode", FileType.ACT);
                         try
                         {
-                            if(UtilOps.GetKey(avm.Oem, "KLK", FileType.DigitalAssetHash) == sticker)
+                            if(UtilOps.GetKey(avm.Oem, "KLK", FileType.License) == sticker)
                             {
                                 if (Reactivation)
                                 {
@@ -296,7 +296,7 @@ namespace ActivationClientLibrary
                 string encReq = Convert.ToBase64String(Encoding.UTF8.GetBytes(xReq.ToString()));
                 if (encReq.Length > (3 * MAX_REQUEST_LENGTH / 4))
                 {
-                    MessageBoxWindow cm = new MessageBoxWindow(MessageBoxWindow.MessageType.MessageBoxInformation, MessageBoxWindow.BoxType.MessageBoxOk)
+                    MessageBoxWindow cm = new MessageBoxWindow(MessageBoxWindow.MessageType.Info, MessageBoxWindow.BoxType.Ok)
                     {
                         MessageCaption = string.Format(_resources["ApplicationTitle"].ToString(), Assembly.GetEntryAssembly().GetName().Version.Major.ToString()),
                         MessageText = _resources["CannotSendEmailError"].ToString()
@@ -363,11 +363,11 @@ namespace ActivationClientLibrary
         private void SaveRegDescription(string errorNr = "0", string errorMsg = "")
         {
             string descriptionPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Prilaria\\novaPDF " + Assembly.GetEntryAssembly().GetName().Version.Major.ToString() + "\\" + (this.DataContext as ActivationViewModel).Oem + "\\";
-            if (!System.IO.File.Exists(descriptionPath + "activation.desc"))
+            if (!System.IO.File.Exists(descriptionPath + ACTIVATION_DESC))
             {
-                System.IO.File.Create(descriptionPath + "activation.desc").Close();
+                System.IO.File.Create(descriptionPath + ACTIVATION_DESC).Close();
             }
-            IniParser regSettings = new IniParser((descriptionPath + "activation.desc"), true);
+            IniParser regSettings = new IniParser((descriptionPath + ACTIVATION_DESC), true);
             regSettings.AddSetting("Activation", "RegQuantity", (this.DataContext as ActivationViewModel).Quantity.ToString());
             regSettings.AddSetting("Activation", "RegFirstName", (this.DataContext as ActivationViewModel).FirstName);
             regSettings.AddSetting("Activation", "RegLastName", (this.DataContext as ActivationViewModel).LastName);
@@ -408,7 +408,7 @@ namespace ActivationClientLibrary
                 string licenseFilePath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Prilaria\\novaPDF " + Assembly.GetEntryAssembly().GetName().Version.Major.ToString() + "\\" + avm.Oem + "\\" + avm.Oem + ".act";
                 if (!System.IO.File.Exists(licenseFilePath) || System.IO.File.ReadAllLines(licenseFilePath, Encoding.Unicode) == null || System.IO.File.ReadAllLines(licenseFilePath, Encoding.Unicode).Count() == 0)
                 {
-                    MessageBoxWindow m = new MessageBoxWindow(MessageBoxWindow.MessageType.MessageBoxInformation, MessageBoxWindow.BoxType.MessageBoxOk)
+                    MessageBoxWindow m = new MessageBoxWindow(MessageBoxWindow.MessageType.Info, MessageBoxWindow.BoxType.Ok)
                     {
                         MessageCaption = string.Format(_resources["ApplicationTitle"].ToString(), Assembly.GetEntryAssembly().GetName().Version.Major.ToString()),
                         MessageText = _resources["InvalidActivationFileMessage"].ToString()
@@ -426,14 +426,14 @@ namespace ActivationClientLibrary
                 }
                 try
                 {
-                    sticker = UtilOps.GetKey(avm.Oem, "StickerCode", FileType.Signatures);
+                    sticker = UtilOps.GetKey(avm.Oem, "StickerCode", FileType.ACT);
                 }
                 catch
                 { }
             }
             if (avm.LicenseFilePath == string.Empty && avm.FirstActivation)
             {
-                MessageBoxWindow m = new MessageBoxWindow(MessageBoxWindow.MessageType.MessageBoxInformation, MessageBoxWindow.BoxType.MessageBoxOk)
+                MessageBoxWindow m = new MessageBoxWindow(MessageBoxWindow.MessageType.Info, MessageBoxWindow.BoxType.Ok)
                 {
                     MessageCaption = string.Format(_resources["ApplicationTitle"].ToString(), Assembly.GetEntryAssembly().GetName().Version.Major.ToString()),
                     MessageText = _resources["NoLicFileErrorMessage"].ToString()
@@ -456,7 +456,7 @@ namespace ActivationClientLibrary
                 licLines = System.IO.File.ReadAllLines(avm.LicenseFilePath, Encoding.Unicode);
                 if (!licLines[0].StartsWith("SLIC#"))
                 {
-                    MessageBoxWindow m = new MessageBoxWindow(MessageBoxWindow.MessageType.MessageBoxInformation, MessageBoxWindow.BoxType.MessageBoxOk)
+                    MessageBoxWindow m = new MessageBoxWindow(MessageBoxWindow.MessageType.Info, MessageBoxWindow.BoxType.Ok)
                     {
                         MessageCaption = string.Format(_resources["ApplicationTitle"].ToString(), Assembly.GetEntryAssembly().GetName().Version.Major.ToString()),
                         MessageText = _resources["InvalidLicFileErrorMessage"].ToString()
@@ -476,7 +476,7 @@ namespace ActivationClientLibrary
                 {
                     if (!licLines[0].StartsWith("SLIC#01"))
                     {
-                        MessageBoxWindow m = new MessageBoxWindow(MessageBoxWindow.MessageType.MessageBoxInformation, MessageBoxWindow.BoxType.MessageBoxOk)
+                        MessageBoxWindow m = new MessageBoxWindow(MessageBoxWindow.MessageType.Info, MessageBoxWindow.BoxType.Ok)
                         {
                             MessageCaption = string.Format(_resources["ApplicationTitle"].ToString(), Assembly.GetEntryAssembly().GetName().Version.Major.ToString()),
                             MessageText = _resources["InvalidLicFileErrorMessage"].ToString()
@@ -497,7 +497,7 @@ namespace ActivationClientLibrary
             }
             catch
             {
-                MessageBoxWindow m = new MessageBoxWindow(MessageBoxWindow.MessageType.MessageBoxInformation, MessageBoxWindow.BoxType.MessageBoxOk)
+                MessageBoxWindow m = new MessageBoxWindow(MessageBoxWindow.MessageType.Info, MessageBoxWindow.BoxType.Ok)
                 {
                     MessageCaption = string.Format(_resources["ApplicationTitle"].ToString(), Assembly.GetEntryAssembly().GetName().Version.Major.ToString()),
                     MessageText = _resources["InvalidLicFileErrorMessage"].ToString()
@@ -515,7 +515,7 @@ namespace ActivationClientLibrary
             }
             if (licLines == null || licLines.Count() == 0)
             {
-                MessageBoxWindow m = new MessageBoxWindow(MessageBoxWindow.MessageType.MessageBoxInformation, MessageBoxWindow.BoxType.MessageBoxOk)
+                MessageBoxWindow m = new MessageBoxWindow(MessageBoxWindow.MessageType.Info, MessageBoxWindow.BoxType.Ok)
                 {
                     MessageCaption = string.Format(_resources["ApplicationTitle"].ToString(), Assembly.GetEntryAssembly().GetName().Version.Major.ToString()),
                     MessageText = _resources["InvalidLicFileErrorMessage"].ToString()
@@ -562,7 +562,7 @@ namespace ActivationClientLibrary
                 }
                 if (!foundOemId)
                 {
-                    MessageBoxWindow m = new MessageBoxWindow(MessageBoxWindow.MessageType.MessageBoxInformation, MessageBoxWindow.BoxType.MessageBoxOk)
+                    MessageBoxWindow m = new MessageBoxWindow(MessageBoxWindow.MessageType.Info, MessageBoxWindow.BoxType.Ok)
                     {
                         MessageCaption = string.Format(_resources["ApplicationTitle"].ToString(), Assembly.GetEntryAssembly().GetName().Version.Major.ToString()),
                         MessageText = _resources["InvalidLicFileErrorMessage"].ToString()

@@ -61,7 +61,7 @@ namespace ActivationClientLibrary
 
                 helpId = 1472;
 
-                var useAdvancedActivation = Ops.UtilOps.GetKey(data.Oem, "KEN", Ops.FileType.Lic);
+                var useAdvancedActivation = Ops.UtilOps.GetKey(data.Oem, "KEN", Ops.FileType.License);
                 switch (useAdvancedActivation)
                 {
                     case "Standard":
@@ -139,7 +139,7 @@ namespace ActivationClientLibrary
         {
             try
             {
-                var activationFilePath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Softland\novaPDF " + System.Reflection.Assembly.GetEntryAssembly().GetName().Version.Major + "\\" + (DataContext as ActivationViewModel).Oem + "\\";
+                var activationFilePath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Prilaria\novaPDF " + System.Reflection.Assembly.GetEntryAssembly().GetName().Version.Major + "\\" + (DataContext as ActivationViewModel).Oem + "\\";
                 string destination = activationFilePath + (DataContext as ActivationViewModel).Oem + ".lic";
                 string source = activationFilePath + fileName;
                 File.Copy(source, destination, true);
@@ -172,7 +172,7 @@ namespace ActivationClientLibrary
         {
             try
             {
-                var activationFilePath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Softland\novaPDF " + System.Reflection.Assembly.GetEntryAssembly().GetName().Version.Major + "\\" + (DataContext as ActivationViewModel).Oem + "\\" + (DataContext as ActivationViewModel).Oem;
+                var activationFilePath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Prilaria\novaPDF " + System.Reflection.Assembly.GetEntryAssembly().GetName().Version.Major + "\\" + (DataContext as ActivationViewModel).Oem + "\\" + (DataContext as ActivationViewModel).Oem;
                 var actKeyFile = activationFilePath + ".lic";
 
                 //if the license file is not there we try to copy the lite trial license
@@ -221,7 +221,7 @@ namespace ActivationClientLibrary
         private bool ReadActivationFile()
         {
             var data = DataContext as ActivationViewModel;
-            string activationFilesPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Softland\novaPDF " + System.Reflection.Assembly.GetEntryAssembly().GetName().Version.Major + @"\" + data.Oem + @"\";
+            string activationFilesPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Prilaria\novaPDF " + System.Reflection.Assembly.GetEntryAssembly().GetName().Version.Major + @"\" + data.Oem + @"\";
             var activationFile = activationFilesPath + data.Oem + ".act";
 
             if (!File.Exists(activationFile))
@@ -317,7 +317,7 @@ namespace ActivationClientLibrary
         public void TryReactivateAppOnline(bool handleExceptions, bool writeToWindowsEventLog)
         {
             if ((ReadActivationFile() == true) ||
-                ((Ops.UtilOps.HasRegistrationInfoInRegistry() == true) && (Ops.UtilOps.ValidRegistrationInfoInRegistry(Ops.UtilOps.GetKey((DataContext as ActivationViewModel).Oem, "KLK", Ops.FileType.Lic)) == true)))
+                ((Ops.UtilOps.HasRegistrationInfoInRegistry() == true) && (Ops.UtilOps.ValidRegistrationInfoInRegistry(Ops.UtilOps.GetKey((DataContext as ActivationViewModel).Oem, "KLK", Ops.FileType.License)) == true)))
             {
                 try
                 {
@@ -442,7 +442,7 @@ namespace ActivationClientLibrary
 
             if (ForceReactivation == true)
             {
-                dataModel.ProductKey = Ops.UtilOps.GetKey(dataModel.Oem, "KLK", Ops.FileType.Lic);
+                dataModel.ProductKey = Ops.UtilOps.GetKey(dataModel.Oem, "KLK", Ops.FileType.License);
             }
 
             //Check the key format
@@ -506,6 +506,7 @@ namespace ActivationClientLibrary
 
                     if (client == null)
                         client = new ServiceClient.ActivationWebService.ActivationAPIService();
+                    if (!string.IsNullOrEmpty(dataModel.WebServiceURL)) client.Url = dataModel.WebServiceURL;
 
                     dataModel.ProxyData = Client.GetProxySettings(dataModel.Oem);
                     if (dataModel.ProxyData == null || dataModel.ProxyData.UseProxy == false)

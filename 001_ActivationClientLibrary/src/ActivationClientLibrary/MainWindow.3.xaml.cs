@@ -367,7 +367,7 @@ namespace ActivationClientLibrary
                                             int num2 = Convert.ToInt32(arg);
                                             if (File.Exists(text4 + ".act"))
                                             {
-                                                int num3 = Convert.ToInt32(UtilOps.GetKey((this.DataContext as ActivationViewModel).Oem, "Quantity", FileType.Lic, null, false));
+                                                int num3 = Convert.ToInt32(UtilOps.GetKey((this.DataContext as ActivationViewModel).Oem, "Quantity", FileType.License, null, false));
                                                 if (num2 < num3)
                                                 {
                                                     this.DeleteFile(text4 + ".act");
@@ -420,7 +420,7 @@ namespace ActivationClientLibrary
                                         int num4 = Convert.ToInt32(arg3);
                                         if (File.Exists(text4 + ".act"))
                                         {
-                                            int num5 = Convert.ToInt32(UtilOps.GetKey((this.DataContext as ActivationViewModel).Oem, "Quantity", FileType.Lic, null, false));
+                                            int num5 = Convert.ToInt32(UtilOps.GetKey((this.DataContext as ActivationViewModel).Oem, "Quantity", FileType.License, null, false));
                                             if (num4 < num5)
                                             {
                                                 this.DeleteFile(text4 + ".act");
@@ -513,7 +513,7 @@ namespace ActivationClientLibrary
             }
         }
 
-        private void ShowResultGrid(int errorCode, OperationType operation, string errorMessage, string faqLink, string actionLink)
+        private void ShowResultGrid(int errorCode, OperationType operation, string errorMessage = "", string faqLink = "", string actionLink = "")
         {
             this.OnlineResultGrid.Visibility = System.Windows.Visibility.Visible;
             this.OnlineActivationGrid.Visibility = System.Windows.Visibility.Collapsed;
@@ -589,7 +589,7 @@ namespace ActivationClientLibrary
                 this.ActionButton.Visibility = System.Windows.Visibility.Collapsed;
             }
             string path = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Prilaria\\novaPDF " + Assembly.GetEntryAssembly().GetName().Version.Major.ToString() + "\\" + (this.DataContext as ActivationViewModel).Oem + "\\" + (this.DataContext as ActivationViewModel).Oem + ".lic";
-            if (errorCode != 40 && errorCode != 4 && File.Exists(path) && UtilOps.GetKey((this.DataContext as ActivationViewModel).Oem, "KTR", FileType.Hardware, null, false) != "1")
+            if (errorCode != 40 && errorCode != 4 && File.Exists(path) && UtilOps.GetKey((this.DataContext as ActivationViewModel).Oem, "KTR", FileType.License, null, false) != "1")
             {
                 this.ActionDeactivateButton.Visibility = System.Windows.Visibility.Visible;
             }

@@ -354,7 +354,7 @@ namespace ActivationClientLibrary
                     string activationFile = folder + viewModel.Oem + ".act";
                     try
                     {
-                        key = Ops.UtilOps.GetKey(viewModel.Oem, "KLK", Ops.FileType.DefaultActivation);
+                        key = Ops.UtilOps.GetKey(viewModel.Oem, "KLK", Ops.FileType.License);
 
                         if (key == string.Empty)
                         {
@@ -369,6 +369,7 @@ namespace ActivationClientLibrary
                             errorWindow.Owner = this;
                             errorWindow.ShowDialog();
                             deactivationMainWindow.Close();
+                            return;
                         }
 
                         hardwareId = Ops.UtilOps.GetHardwareId();
@@ -388,11 +389,11 @@ namespace ActivationClientLibrary
 
                             DeleteFile(licenseFile);
                             DeleteFile(activationFile);
-                            if (!File.Exists(folder + "activation.desc"))
+                            if (!File.Exists(folder + ACTIVATION_DESC))
                             {
-                                File.Create(folder + "activation.desc");
+                                File.Create(folder + ACTIVATION_DESC).Close();
                             }
-                            IniParser iniParser = new IniParser(folder + "activation.desc", true);
+                            IniParser iniParser = new IniParser(folder + ACTIVATION_DESC, true);
                             iniParser.AddSetting("Activation", "ActError", "0");
                             iniParser.AddSetting("Activation", "ActErrorMsg", "");
                             iniParser.AddSetting("Activation", "ActLastErrDate", ((int)(DateTime.UtcNow.Subtract(new DateTime(1970, 1, 1))).TotalSeconds).ToString());
@@ -403,6 +404,7 @@ namespace ActivationClientLibrary
 
 
                             deactivationMainWindow.Close();
+                            return;
                         }
                     }
                     catch (Exception ex)
@@ -411,17 +413,17 @@ namespace ActivationClientLibrary
                     }
 
                     if (!File.Exists(activationFile) && Ops.UtilOps.HasRegistrationInfoInRegistry() && Ops.UtilOps.ValidRegistrationInfoInRegistry(key) ||
-                        (File.Exists(activationFile) && Ops.UtilOps.GetKey(viewModel.Oem, "KOV", Ops.FileType.DefaultActivation) == "0" && Ops.UtilOps.GetKey(viewModel.Oem, "KRC", Ops.FileType.DefaultActivation) == "0"))
+                        (File.Exists(activationFile) && Ops.UtilOps.GetKey(viewModel.Oem, "KOV", Ops.FileType.License) == "0" && Ops.UtilOps.GetKey(viewModel.Oem, "KRC", Ops.FileType.License) == "0"))
                     {
                         //delete lic/act file just to be sure
                         DeleteFile(licenseFile);
                         DeleteFile(activationFile);
 
-                        if (!File.Exists(folder + "activation.desc"))
+                        if (!File.Exists(folder + ACTIVATION_DESC))
                         {
-                            File.Create(folder + "activation.desc");
+                            File.Create(folder + ACTIVATION_DESC).Close();
                         }
-                        IniParser iniParser = new IniParser(folder + "activation.desc", true);
+                        IniParser iniParser = new IniParser(folder + ACTIVATION_DESC, true);
                         iniParser.AddSetting("Activation", "ActError", "0");
                         iniParser.AddSetting("Activation", "ActErrorMsg", "");
                         iniParser.AddSetting("Activation", "ActLastErrDate", ((int)(DateTime.UtcNow.Subtract(new DateTime(1970, 1, 1))).TotalSeconds).ToString());
@@ -440,6 +442,7 @@ namespace ActivationClientLibrary
                     string DeactivationResponse = null;
 
                     ServiceClient.ActivationWebService.ActivationAPIService webService = new ServiceClient.ActivationWebService.ActivationAPIService();
+                    if (!string.IsNullOrEmpty((this.DataContext as ActivationViewModel).WebServiceURL)) webService.Url = (this.DataContext as ActivationViewModel).WebServiceURL;
 
                     ProxyData proxyData = Client.GetProxySettings(viewModel.Oem);
                     string[] env = { "RegistrationSource=ActivationClientDeactivateButton", "SKU=" + Ops.UtilOps.GetSystemDescription(), "Version=" + Ops.UtilOps.GetProductVersion() };
@@ -518,11 +521,11 @@ namespace ActivationClientLibrary
                             {
                                 DeleteFile(licenseFile);
                                 DeleteFile(activationFile);
-                                if (!File.Exists(folder + "activation.desc"))
+                                if (!File.Exists(folder + ACTIVATION_DESC))
                                 {
-                                    File.Create(folder + "activation.desc");
+                                    File.Create(folder + ACTIVATION_DESC).Close();
                                 }
-                                IniParser iniParser = new IniParser(folder + "activation.desc", true);
+                                IniParser iniParser = new IniParser(folder + ACTIVATION_DESC, true);
                                 iniParser.AddSetting("Activation", "ActError", "0");
                                 iniParser.AddSetting("Activation", "ActErrorMsg", "");
                                 iniParser.AddSetting("Activation", "ActLastErrDate", ((int)(DateTime.UtcNow.Subtract(new DateTime(1970, 1, 1))).TotalSeconds).ToString());
@@ -568,11 +571,11 @@ namespace ActivationClientLibrary
                                 ShowResultGrid(0, OperationType.Deactivation);
                                 Ops.MessageHelper.SendNotifyMessage(Ops.MessageHelper.HWND_BROADCAST, WM_LICENSE_DEACTIVATED, 0, 0);
                                 AddValidationInfo(true);
-                                if (!File.Exists(folder + "activation.desc"))
+                                if (!File.Exists(folder + ACTIVATION_DESC))
                                 {
-                                    File.Create(folder + "activation.desc");
+                                    File.Create(folder + ACTIVATION_DESC).Close();
                                 }
-                                IniParser iniParser = new IniParser(folder + "activation.desc", true);
+                                IniParser iniParser = new IniParser(folder + ACTIVATION_DESC, true);
                                 iniParser.AddSetting("Activation", "ActError", "0");
                                 iniParser.AddSetting("Activation", "ActErrorMsg", "");
                                 iniParser.AddSetting("Activation", "ActLastErrDate", ((int)(DateTime.UtcNow.Subtract(new DateTime(1970, 1, 1))).TotalSeconds).ToString());

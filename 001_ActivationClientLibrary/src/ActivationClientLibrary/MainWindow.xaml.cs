@@ -381,7 +381,7 @@ namespace ActivationClientLibrary
                                 manualDeactivationURL = value;
                                 break;
                             case "CAE":
-                                manualActivationEmail = value;
+                                manualActivationEmail = viewModel.ManualActivationEmail = value;
                                 break;
                             case "CRL":
                                 registerOnlineLink = value;

@@ -20,7 +20,6 @@ using NovaPDFUtils;
 using System.Windows.Data;
 using System.Windows.Threading;
 using CryptUtil;
-using Ops.Properties;
 
 
 namespace ActivationClientLibrary
@@ -92,7 +91,7 @@ namespace ActivationClientLibrary
             }
             else
             {
-                string period = UtilOps.GetKey(viewModel.Oem, "KED", FileType.Key, null);
+                string period = UtilOps.GetKey(viewModel.Oem, "KED", FileType.License, null);
                 if (String.IsNullOrEmpty(period) && viewModel.State != States.ExpiredLicense)
                 {
                     info += _resources["PermanentLabel"].ToString() + Environment.NewLine;
@@ -135,11 +134,11 @@ namespace ActivationClientLibrary
                         info += _resources["ActivationLabel"].ToString() + ": " + _resources["ValidLabel"].ToString() + ". ";
                     }
 
-                    if (viewModel.ReccurentCheck != DateTime.MinValue && UtilOps.GetKey(viewModel.Oem, "KOV", FileType.Key, null) == "1")
+                    if (viewModel.ReccurentCheck != DateTime.MinValue && UtilOps.GetKey(viewModel.Oem, "KOV", FileType.License, null) == "1")
                     {
                         if (this.gracePeriodLicense)
                         {
-                            if (System.IO.File.Exists(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Softland\novaPDF " + System.Reflection.Assembly.GetEntryAssembly().GetName().Version.Major + @"\" + viewModel.Oem + @"\" + viewModel.Oem + ".act"))
+                            if (System.IO.File.Exists(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Prilaria\novaPDF " + System.Reflection.Assembly.GetEntryAssembly().GetName().Version.Major + @"\" + viewModel.Oem + @"\" + viewModel.Oem + ".act"))
                             {
                                 info += string.Format(_resources["ExpiredOnLabel"].ToString(), viewModel.ReccurentCheck.ToString("yyyy MMMM dd"), DateTime.Now.Subtract(viewModel.ReccurentCheck).Days) + ". " + string.Format(_resources["MustReactivateLabel"].ToString(), viewModel.ReccurentCheck.AddDays(viewModel.GracePeriod).Subtract(DateTime.Now).Days);
                             }
@@ -151,7 +150,7 @@ namespace ActivationClientLibrary
                         }
                         else if (this.mustReactivateLicense)
                         {
-                            if (System.IO.File.Exists(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Softland\novaPDF " + System.Reflection.Assembly.GetEntryAssembly().GetName().Version.Major + @"\" + viewModel.Oem + @"\" + viewModel.Oem + ".act"))
+                            if (System.IO.File.Exists(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Prilaria\novaPDF " + System.Reflection.Assembly.GetEntryAssembly().GetName().Version.Major + @"\" + viewModel.Oem + @"\" + viewModel.Oem + ".act"))
                             {
                                 info += string.Format(_resources["ExpiredOnLabel"].ToString(), viewModel.ReccurentCheck.ToString("yyyy MMMM dd"), DateTime.Now.Subtract(viewModel.ReccurentCheck).Days);
                             }
@@ -171,7 +170,7 @@ namespace ActivationClientLibrary
                 {
                     info += _resources["ActivationLabel"].ToString() + ": " + _resources["WarningLabel"].ToString() + ". ";
 
-                    if (System.IO.File.Exists(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Softland\novaPDF " + System.Reflection.Assembly.GetEntryAssembly().GetName().Version.Major + @"\" + viewModel.Oem + @"\" + viewModel.Oem + ".act"))
+                    if (System.IO.File.Exists(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Prilaria\novaPDF " + System.Reflection.Assembly.GetEntryAssembly().GetName().Version.Major + @"\" + viewModel.Oem + @"\" + viewModel.Oem + ".act"))
                     {
                         info += string.Format(_resources["ExpiredOnLabel"].ToString(), viewModel.ReccurentCheck.ToString("yyyy MMMM dd"), DateTime.Now.Subtract(viewModel.ReccurentCheck).Days) + ". " + string.Format(_resources["MustReactivateLabel"].ToString(), viewModel.ReccurentCheck.AddDays(viewModel.GracePeriod).Subtract(DateTime.Now).Days);
                     }
@@ -184,7 +183,7 @@ namespace ActivationClientLibrary
                 else if (viewModel.State == States.MustReactivateLicense)
                 {
                     info += _resources["ActivationLabel"].ToString() + ": " + _resources["ErrorLabel"].ToString() + ". ";
-                    if (System.IO.File.Exists(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Softland\novaPDF " + System.Reflection.Assembly.GetEntryAssembly().GetName().Version.Major + @"\" + viewModel.Oem + @"\" + viewModel.Oem + ".act"))
+                    if (System.IO.File.Exists(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Prilaria\novaPDF " + System.Reflection.Assembly.GetEntryAssembly().GetName().Version.Major + @"\" + viewModel.Oem + @"\" + viewModel.Oem + ".act"))
                     {
                         info += string.Format(_resources["ExpiredOnLabel"].ToString(), viewModel.ReccurentCheck.ToString("yyyy MMMM dd"), DateTime.Now.Subtract(viewModel.ReccurentCheck).Days);
                     }
@@ -282,9 +281,9 @@ namespace ActivationClientLibrary
 
                 viewModel.ProductKey = ini.GetSetting("Activation", "Key");
                 viewModel.Quantity = Convert.ToInt32(ini.GetSetting("Activation", "Quantity"));
-                if (String.IsNullOrEmpty(viewModel.ProductKey) == true && File.Exists(filePath + viewModel.Oem + ".lic") && UtilOps.GetKey(viewModel.Oem, "KTR", FileType.Key) != "1")
+                if (String.IsNullOrEmpty(viewModel.ProductKey) == true && File.Exists(filePath + viewModel.Oem + ".lic") && UtilOps.GetKey(viewModel.Oem, "KTR", FileType.License) != "1")
                 {
-                    Int32 limit = Convert.ToInt32(UtilOps.GetKey(viewModel.Oem, "KLC", FileType.Key));
+                    Int32 limit = Convert.ToInt32(UtilOps.GetKey(viewModel.Oem, "KLC", FileType.License));
                     try
                     {
                         if (viewModel.Quantity > limit) viewModel.Quantity = limit;
@@ -328,7 +327,7 @@ namespace ActivationClientLibrary
         {
             ActivationViewModel viewModel = this.DataContext as ActivationViewModel;
 
-            string filePath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Softland\novaPDF " + System.Reflection.Assembly.GetEntryAssembly().GetName().Version.Major + @"\" + viewModel.Oem + @"\";
+            string filePath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Prilaria\novaPDF " + System.Reflection.Assembly.GetEntryAssembly().GetName().Version.Major + @"\" + viewModel.Oem + @"\";
             if (File.Exists(filePath + ACTIVATION_DESC))
             {
                 try
@@ -390,7 +389,7 @@ namespace ActivationClientLibrary
         {
             ActivationViewModel viewModel = this.DataContext as ActivationViewModel;
 
-            string filePath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Softland\novaPDF " + System.Reflection.Assembly.GetEntryAssembly().GetName().Version.Major + @"\" + viewModel.Oem + @"\";
+            string filePath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Prilaria\novaPDF " + System.Reflection.Assembly.GetEntryAssembly().GetName().Version.Major + @"\" + viewModel.Oem + @"\";
 
             if (File.Exists(filePath + ACTIVATION_INI)) //try to parse the file and do the activation
             {
@@ -408,11 +407,11 @@ namespace ActivationClientLibrary
                     return;                    
                 }
 
-                if (File.Exists(filePath + viewModel.Oem + ".lic") && UtilOps.GetKey(viewModel.Oem, "KTR", FileType.Key) != "1" && UtilOps.GetKey(viewModel.Oem, "KOV", FileType.Key) == "1") //try the manual activation
+                if (File.Exists(filePath + viewModel.Oem + ".lic") && UtilOps.GetKey(viewModel.Oem, "KTR", FileType.License) != "1" && UtilOps.GetKey(viewModel.Oem, "KOV", FileType.License) == "1") //try the manual activation
                 {
                     if (UtilOps.ValidLicense(viewModel.Oem, null)) //is valid.lic 
                     {
-                        viewModel.ProductKey = UtilOps.GetKey(viewModel.Oem, "KLK", FileType.Key);
+                        viewModel.ProductKey = UtilOps.GetKey(viewModel.Oem, "KLK", FileType.License);
                         if (String.IsNullOrEmpty(viewModel.FirstName) == false && String.IsNullOrEmpty(viewModel.LastName) == false && String.IsNullOrEmpty(viewModel.Email) == false && ValidSecretKey())
                         {
                             DeleteFile(filePath + viewModel.Oem + ".act");

@@ -50,7 +50,7 @@ namespace ActivationClientLibrary
             int regCheckResult = ReadRegistrationInfo();
            
             if (!File.Exists(commonFolderPath + m_ViewModel.Oem + ".lic") ||
-                (File.Exists(commonFolderPath + m_ViewModel.Oem + ".lic") && UtilOps.GetKey(m_ViewModel.Oem, "KPV", FileType.LIC, null, false) != Assembly.GetEntryAssembly().GetName().Version.Major.ToString()))
+                (File.Exists(commonFolderPath + m_ViewModel.Oem + ".lic") && UtilOps.GetKey(m_ViewModel.Oem, "KPV", FileType.License, null, false) != Assembly.GetEntryAssembly().GetName().Version.Major.ToString()))
             {
                 if (regCheckResult == (int)API_ERROR_CODES.API_HD_BLOCKED)
                 {
@@ -89,16 +89,16 @@ namespace ActivationClientLibrary
             }
             else
             {
-                m_ViewModel.Edition = UtilOps.GetKey(m_ViewModel.Oem, "KEN", FileType.LIC, null, false);
-                m_ViewModel.HasActivation = UtilOps.GetKey(m_ViewModel.Oem, "KOV", FileType.LIC, null, false) == "1" ? true : false;
+                m_ViewModel.Edition = UtilOps.GetKey(m_ViewModel.Oem, "KEN", FileType.License, null, false);
+                m_ViewModel.HasActivation = UtilOps.GetKey(m_ViewModel.Oem, "KOV", FileType.License, null, false) == "1" ? true : false;
 
-                m_ViewModel.LicenseType = Convert.ToInt32(UtilOps.GetKey(m_ViewModel.Oem, "KLT", FileType.LIC, null, false));
+                m_ViewModel.LicenseType = Convert.ToInt32(UtilOps.GetKey(m_ViewModel.Oem, "KLT", FileType.License, null, false));
 
-                IsTrial =  (UtilOps.GetKey(m_ViewModel.Oem, "KTR", FileType.LIC, null, false)=="1")?true:false;
+                IsTrial =  (UtilOps.GetKey(m_ViewModel.Oem, "KTR", FileType.License, null, false)=="1")?true:false;
                 
                 if (!IsTrial)
                 {
-                    m_ViewModel.ProductKey = UtilOps.GetKey(m_ViewModel.Oem, "KLK", FileType.LIC, null, false);
+                    m_ViewModel.ProductKey = UtilOps.GetKey(m_ViewModel.Oem, "KLK", FileType.License, null, false);
                 }
 
                 if (regCheckResult == (int)API_ERROR_CODES.API_BLOCKED_KEY)
@@ -166,7 +166,7 @@ namespace ActivationClientLibrary
                 }
                 else
                 {
-                    string strExpDate = UtilOps.GetKey(m_ViewModel.Oem, "KED", FileType.LIC, null, false);
+                    string strExpDate = UtilOps.GetKey(m_ViewModel.Oem, "KED", FileType.License, null, false);
                     DateTime keyExpDate;
                     if (strExpDate != null && strExpDate != string.Empty)
                     {
@@ -206,8 +206,8 @@ namespace ActivationClientLibrary
                                     m_ViewModel.Company = UtilOps.GetKey(m_ViewModel.Oem, "RegistrationCompanyName", FileType.ACT, null, false);
                                     m_ViewModel.Comments = UtilOps.GetKey(m_ViewModel.Oem, "RegistrationComment", FileType.ACT, null, false);
 
-                                    hasReccurentCheck = UtilOps.GetKey(m_ViewModel.Oem, "KRC", FileType.LIC, null, false);
-                                    strictReccurentCheck = UtilOps.GetKey(m_ViewModel.Oem, "KRS", FileType.LIC, null, false);
+                                    hasReccurentCheck = UtilOps.GetKey(m_ViewModel.Oem, "KRC", FileType.License, null, false);
+                                    strictReccurentCheck = UtilOps.GetKey(m_ViewModel.Oem, "KRS", FileType.License, null, false);
                                     if (string.IsNullOrEmpty(strictReccurentCheck))
                                     {
                                         strictReccurentCheck = STRICT_REC_STOP;
@@ -280,7 +280,7 @@ namespace ActivationClientLibrary
                                 {
                                     if (UtilOps.ValidRegistrationInfoInRegistry(m_ViewModel.ProductKey))
                                     {
-                                        string strictRecCheck = UtilOps.GetKey(m_ViewModel.Oem, "KRS", FileType.LIC, null, false);
+                                        string strictRecCheck = UtilOps.GetKey(m_ViewModel.Oem, "KRS", FileType.License, null, false);
                                         m_ViewModel.Quantity = Convert.ToInt32(UtilOps.GetRegInfoFromRegistry(RegistrationRegInfo.REG_QUANTITY));
                                         if (string.IsNullOrEmpty(strictRecCheck))
                                         {
@@ -290,7 +290,7 @@ namespace ActivationClientLibrary
                                         {
                                             try
                                             {
-                                                DateTime reccurentCheck = DateTime.FromFileTimeUtc(Convert.ToInt64(UtilOps.GetRegInfoFromRegistry(RegistrationRegInfo.REG_RECURRENT_CHECK)));
+                                                DateTime reccurentCheck = DateTime.FromFileTimeUtc(Convert.ToInt64(UtilOps.GetRegInfoFromRegistry(RegistrationRegInfo.RegistrationDate)));
 
                                                 if (reccurentCheck.AddDays(SECRET_KEY_REC_CHECK + SECRET_KEY_GRACE_PERIOD).CompareTo(DateTime.UtcNow) < 0)
                                                 {
@@ -393,14 +393,14 @@ namespace ActivationClientLibrary
             {
 
                 int dayCount = 0;
-                String strNoDayDisplay = UtilOps.GetKey(m_ViewModel.Oem, "KEA", FileType.LIC, null, false);
+                String strNoDayDisplay = UtilOps.GetKey(m_ViewModel.Oem, "KEA", FileType.License, null, false);
                 if (strNoDayDisplay != string.Empty)
                 {
                     dayCount = DateTime.UtcNow.Subtract(m_ViewModel.ExpirationDate).Days + Convert.ToInt32(strNoDayDisplay);
                 }
 
                 webBrowserGrid.Visibility = Visibility.Collapsed;
-                announcements = new Announcements(UtilOps.GetKey(m_ViewModel.Oem, "KLK", FileType.LIC, null, false),
+                announcements = new Announcements(UtilOps.GetKey(m_ViewModel.Oem, "KLK", FileType.License, null, false),
                             m_ViewModel.Oem,
                             Announcements.NOVAPDF_TRIAL_CONTEXT,
                             annLink,
