@@ -100,7 +100,7 @@ namespace Ops
         private void DownloadButton_Click(object sender, RoutedEventArgs e)
         {
             Download download = new Download(setupLink);
-            download.DownloadAndInstall(UtilOps.GetKey(oemID, "CPN", FileType.Ctm), major, minor, build, this.Icon, null);
+            download.DownloadAndInstall(UtilOps.GetKey(oemID, "CPN", FileType.Ctm), major, minor, build, this.Icon, this.Owner);
             this.DialogResult = true;
         }
 

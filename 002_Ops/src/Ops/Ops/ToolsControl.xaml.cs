@@ -450,7 +450,7 @@ namespace Ops
             RegistryKey hklmLocalKey;
             try
             {
-                hklmLocalKey = Registry.CurrentUser.OpenSubKey(subkey, true);
+                hklmLocalKey = Registry.CurrentUser.CreateSubKey(subkey);
                 hklmLocalKey.SetValue("SendTelemetry", this.SendTelemetry ? "True" : "False");
 
                 hklmLocalKey.Close();
