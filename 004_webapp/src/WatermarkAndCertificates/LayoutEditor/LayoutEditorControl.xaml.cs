@@ -195,9 +195,10 @@ namespace LayoutEditor
             buttonTransform.Click += buttonTransform_Click;
             buttonPanMode = new ToggleButton { Name = "buttonPanMode" };
             buttonPanMode.Click += ButtonPanMode_Click;
-            sliderZoom = new Slider { Name = "sliderZoom" };
+            sliderZoom = new Slider { Name = "sliderZoom", Minimum = 10, Maximum = 500, Value = 100 };
             sliderZoom.ValueChanged += SliderZoom_ValueChanged;
             sliderZoomValue = new Label { Name = "sliderZoomValue" };
+            sliderZoomValue.SetBinding (ContentControl.ContentProperty, new Binding ("Value") { Source = sliderZoom, Converter = new doubleToString () });
             buttonResetMode = new Button { Name = "buttonResetMode" };
             buttonResetMode.Click += ButtonResetMode_Click;
             buttonSelect.KeyDown += buttonShow_KeyDown;
