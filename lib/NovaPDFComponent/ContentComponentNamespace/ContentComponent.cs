@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Media;
 using System.Windows.Shapes;
+using NovaPDFComponent.LayoutComponentNamespace;
 using WAFramework;
 
 namespace NovaPDFComponent.ContentComponentNamespace
@@ -22,7 +23,7 @@ namespace NovaPDFComponent.ContentComponentNamespace
         /// <param name="height">form height, thousandths of a millimeter</param>
         public override object GetPreview(double width, double height)
         {
-            GridContainer grid = new GridContainer() { ObjectType = ObjectType.Content, Width = PreviewSize.ToDIP(width), Height = PreviewSize.ToDIP(height) };
+            GridContainer grid = new GridContainer() { ObjectType = ObjectType.Content, Width = Convertors.MillimetersToDIP(width / 1000), Height = Convertors.MillimetersToDIP(height / 1000) };
             grid.Children.Add(new Rectangle() { Stroke = Brushes.Gray, StrokeThickness = 1, Fill = Brushes.WhiteSmoke });
             return grid;
         }

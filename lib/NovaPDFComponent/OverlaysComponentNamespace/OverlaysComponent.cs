@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Shapes;
+using NovaPDFComponent.LayoutComponentNamespace;
 using WAFramework;
 
 namespace NovaPDFComponent.OverlaysComponentNamespace
@@ -29,7 +30,7 @@ namespace NovaPDFComponent.OverlaysComponentNamespace
             {
                 return null;
             }
-            GridContainer grid = new GridContainer() { ObjectType = ObjectType.Overlay, Width = PreviewSize.ToDIP(width), Height = PreviewSize.ToDIP(height) };
+            GridContainer grid = new GridContainer() { ObjectType = ObjectType.Overlay, Width = Convertors.MillimetersToDIP(width / 1000), Height = Convertors.MillimetersToDIP(height / 1000) };
             grid.Children.Add(new Rectangle() { Stroke = Brushes.SteelBlue, StrokeThickness = 2, StrokeDashArray = new DoubleCollection() { 4, 2 }, Fill = new SolidColorBrush(Color.FromArgb(0x20, 0x46, 0x82, 0xB4)) });
             string name = string.IsNullOrEmpty(preset.FileName) ? preset.Metadata.Name : System.IO.Path.GetFileName(preset.FileName);
             grid.Children.Add(new TextBlock() { Text = name, HorizontalAlignment = HorizontalAlignment.Center, VerticalAlignment = VerticalAlignment.Center, Foreground = Brushes.SteelBlue });
