@@ -17,7 +17,7 @@ namespace Microsoft.Windows.Controls
         public static readonly RoutedEvent ValueChangedEvent = EventManager.RegisterRoutedEvent("ValueChanged", RoutingStrategy.Bubble,
             typeof(RoutedPropertyChangedEventHandler<object>), typeof(DoubleUpDown));
 
-        private readonly TextBox textBox = new TextBox() { VerticalContentAlignment = VerticalAlignment.Center };
+        private readonly TextBox textBox = new TextBox() { Name = "PART_TextBox", VerticalContentAlignment = VerticalAlignment.Center };
 
         public DoubleUpDown()
         {
