@@ -23,7 +23,7 @@ namespace Tests
         public void ActivationDescIsWrittenAndReadBack()
         {
             // as SaveRegDescription does: an empty file, settings added, one of them replaced, saved
-            string desc = Path.Combine(folder, "activation.desc");
+            string desc = Path.Combine(folder, MainWindow.ACTIVATION_DESC);
             File.Create(desc).Close();
             IniParser writer = new IniParser(desc, true);
             writer.AddSetting("Activation", "RegQuantity", "3");
@@ -42,7 +42,7 @@ namespace Tests
         [Fact]
         public void ActivationIniGivesWhatTheSilentActivationReads()
         {
-            string ini = Path.Combine(folder, "activation.ini");
+            string ini = Path.Combine(folder, MainWindow.ACTIVATION_INI);
             File.WriteAllText(ini, "; silent activation\r\n[Activation]\r\nKey = 0123-4567-89AB-CDEF-0123-4567-89AB-CDEF\r\nQuantity=2\r\n" +
                 "Email=user@example.com\r\n\r\n[Proxy]\r\nUseProxy=1\r\nServer=proxy.example.com\r\nPort=8080\r\nPassword=p=w\r\n");
 
