@@ -116,6 +116,12 @@ namespace LayoutEditor
             }
 
             LayoutsPreset layoutPreset = layout.CurrentPreset as LayoutsPreset;
+            if (layout.UseBorderView && BorderComponent.SelectedPreset != null && !(layoutPreset.References.ContainsKey(Semantics.BORDER) && layoutPreset.References[Semantics.BORDER].Count > 0))
+            {
+                // Delete clears a deleted object's border reference: give it the selected border again
+                ChangeBorderReference(BorderComponent.SelectedPreset as BordersPreset, layout);
+            }
+
             layoutPreset.FormWidth = Workspace._formWidth;
             layoutPreset.FormHeight = Workspace._formHeight;
             layout.ZIndexView = LayoutEditorComponents.Count > 0 ? LayoutEditorComponents[LayoutEditorComponents.Count - 1].LayoutComponent.ZIndexView + Z_INDEX_INCREMENT : 0;

@@ -33,6 +33,8 @@ namespace LayoutEditor
                 return;
             }
 
+            // the size and anchors as they were, without the aspect ratio resizing the other side
+            LayoutComponent._modifyInWorkspace = true;
             double resize = undo ? ResizeValue : -ResizeValue;
             if (ResizeProperty == ResizeProperty.Width)
             {
@@ -51,6 +53,7 @@ namespace LayoutEditor
                 LayoutComponent.TopAnchorValueView = anchors[2];
                 LayoutComponent.BottomAnchorValueView = anchors[3];
             }
+            LayoutComponent._modifyInWorkspace = false;
         }
 
         /// <summary>

@@ -29,6 +29,8 @@ namespace LayoutEditor
             double initialWidth = LayoutComponent.InitialBoundingRectangleWidth;
             double initialHeight = LayoutComponent.InitialBoundingRectangleHeight;
 
+            // the mode first: turning it off resets the stretching, turning it on drops the aspect ratio
+            LayoutComponent.AllowStretchingView = PreviousStretchingMode;
             LayoutComponent.InitialBoundingRectangleWidth = InitialBoundingRectangleWidth;
             LayoutComponent.InitialBoundingRectangleHeight = InitialBoundingRectangleHeight;
             LayoutComponent.RotationXStretchingView = StretchingValues[0];
@@ -36,7 +38,6 @@ namespace LayoutEditor
             LayoutComponent.XStretchingView = StretchingValues[2];
             LayoutComponent.YStretchingView = StretchingValues[3];
             LayoutComponent.AspectRatioView = PreviousAspectRatio;
-            LayoutComponent.AllowStretchingView = PreviousStretchingMode;
 
             PreviousStretchingMode = stretchingMode;
             PreviousAspectRatio = aspectRatio;

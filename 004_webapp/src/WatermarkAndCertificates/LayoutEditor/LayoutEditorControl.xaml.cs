@@ -42,15 +42,15 @@ namespace LayoutEditor
 
             ButtonForms = new DropDownButton { Name = "ButtonForms" };
             ButtonOrientation = new DropDownButton { Name = "ButtonOrientation" };
-            ViewGroupLabel = new Label { Name = "ViewGroupLabel" };
+            ViewGroupLabel = new Label { Name = "ViewGroupLabel", Content = "View" };
             ViewGroupSeparator = new Separator { Name = "ViewGroupSeparator" };
             ButtonTextWTM = new DropDownButton { Name = "ButtonTextWTM" };
             ButtonImageWTM = new ImageDropDownButton { Name = "ButtonImageWTM" };
-            WatermarksGroupLabel = new Label { Name = "WatermarksGroupLabel" };
+            WatermarksGroupLabel = new Label { Name = "WatermarksGroupLabel", Content = "Watermarks" };
             WatermarksGroupSeparator = new Separator { Name = "WatermarksGroupSeparator" };
             ButtonOverlays = new DropDownButton { Name = "ButtonOverlays" };
             ButtonSignatures = new DropDownButton { Name = "ButtonSignatures" };
-            OtherGroupLabel = new Label { Name = "OtherGroupLabel" };
+            OtherGroupLabel = new Label { Name = "OtherGroupLabel", Content = "Other" };
             OtherGroupSeparator = new Separator { Name = "OtherGroupSeparator" };
             foreach (DropDownButton button in new DropDownButton[] { ButtonForms, ButtonOrientation, ButtonTextWTM, ButtonOverlays, ButtonSignatures })
             {
@@ -68,9 +68,9 @@ namespace LayoutEditor
             ButtonImageWTM.DropDownListSelectionChanged += ComboBoxListSelectionChanged;
             ButtonImageWTM.NewButtonClick += ButtonImageWTM_NewButtonClick;
             ButtonImageWTM.ManageButtonClick += ButtonImageWTM_ManageButtonClick;
-            undoButton = new Button { Name = "undoButton" };
+            undoButton = new Button { Name = "undoButton", Content = "Undo" };
             undoButton.Click += UndoButton_Click;
-            redoButton = new Button { Name = "redoButton" };
+            redoButton = new Button { Name = "redoButton", Content = "Redo" };
             redoButton.Click += RedoButton_Click;
 
             groupsPanel.Children.Add (ButtonForms);
@@ -102,21 +102,21 @@ namespace LayoutEditor
             LayoutsListBoxGrid.ColumnDefinitions.Add (new ColumnDefinition ());
             LayoutsListBoxGrid.ColumnDefinitions.Add (new ColumnDefinition { Width = GridLength.Auto });
 
-            selectedLayoutObjects = new ListBox { Name = "selectedLayoutObjects" };
+            selectedLayoutObjects = new ListBox { Name = "selectedLayoutObjects", DisplayMemberPath = "Name" };
             selectedLayoutObjects.SelectionChanged += SelectedLayoutObjects_SelectionChanged;
             LayoutsListBoxGrid.Children.Add (selectedLayoutObjects);
 
             StackPanel objectButtonsPanel = new StackPanel ();
             Grid.SetColumn (objectButtonsPanel, 1);
-            upButton = new Button { Name = "upButton" };
+            upButton = new Button { Name = "upButton", Content = "Up" };
             upButton.Click += UpButton_Click;
-            downButton = new Button { Name = "downButton" };
+            downButton = new Button { Name = "downButton", Content = "Down" };
             downButton.Click += DownButton_Click;
             ButtonLock = new LockButton { Name = "ButtonLock" };
             ButtonLock.LockButtonClick += LockButton_Click;
-            deleteButton = new Button { Name = "deleteButton" };
+            deleteButton = new Button { Name = "deleteButton", Content = "Delete" };
             deleteButton.Click += DeleteButton_Click;
-            editButton = new Button { Name = "editButton" };
+            editButton = new Button { Name = "editButton", Content = "Edit" };
             editButton.Click += editButton_Click;
             objectButtonsPanel.Children.Add (upButton);
             objectButtonsPanel.Children.Add (downButton);
@@ -140,7 +140,7 @@ namespace LayoutEditor
             TabControl valuesTabs = new TabControl ();
             Grid.SetRow (valuesTabs, 3);
 
-            ObjectValuesTab = new TabItem { Name = "ObjectValuesTab" };
+            ObjectValuesTab = new TabItem { Name = "ObjectValuesTab", Header = "Object" };
             StackPanel objectValuesPanel = new StackPanel ();
             MeasurementUnitAtom = new MeasurementUnitAtom { Name = "MeasurementUnitAtom" };
             AnchorsAtom = new AnchorsAtom { Name = "AnchorsAtom" };
@@ -157,7 +157,7 @@ namespace LayoutEditor
             ObjectValuesTab.Content = objectValuesPanel;
             valuesTabs.Items.Add (ObjectValuesTab);
 
-            PageValuesTab = new TabItem { Name = "PageValuesTab" };
+            PageValuesTab = new TabItem { Name = "PageValuesTab", Header = "Page" };
             StackPanel pageValuesPanel = new StackPanel ();
             UseBordersAtom = new BordersAtom { Name = "UseBordersAtom" };
             BorderContainer = new Grid { Name = "BorderContainer" };
@@ -189,17 +189,17 @@ namespace LayoutEditor
 
             selectRoot = new StackPanel { Name = "selectRoot", Orientation = System.Windows.Controls.Orientation.Horizontal };
             Grid.SetRow (selectRoot, 1);
-            buttonSelect = new ToggleButton { Name = "buttonSelect" };
+            buttonSelect = new ToggleButton { Name = "buttonSelect", Content = "Select" };
             buttonSelect.Click += buttonSelect_Click;
-            buttonTransform = new ToggleButton { Name = "buttonTransform" };
+            buttonTransform = new ToggleButton { Name = "buttonTransform", Content = "Transform" };
             buttonTransform.Click += buttonTransform_Click;
-            buttonPanMode = new ToggleButton { Name = "buttonPanMode" };
+            buttonPanMode = new ToggleButton { Name = "buttonPanMode", Content = "Pan" };
             buttonPanMode.Click += ButtonPanMode_Click;
             sliderZoom = new Slider { Name = "sliderZoom", Minimum = 10, Maximum = 500, Value = 100 };
             sliderZoom.ValueChanged += SliderZoom_ValueChanged;
             sliderZoomValue = new Label { Name = "sliderZoomValue" };
             sliderZoomValue.SetBinding (ContentControl.ContentProperty, new Binding ("Value") { Source = sliderZoom, Converter = new doubleToString () });
-            buttonResetMode = new Button { Name = "buttonResetMode" };
+            buttonResetMode = new Button { Name = "buttonResetMode", Content = "Fit" };
             buttonResetMode.Click += ButtonResetMode_Click;
             buttonSelect.KeyDown += buttonShow_KeyDown;
             buttonTransform.KeyDown += buttonShow_KeyDown;
