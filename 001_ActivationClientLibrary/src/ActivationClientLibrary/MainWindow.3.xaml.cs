@@ -367,7 +367,7 @@ namespace ActivationClientLibrary
                                             int num2 = Convert.ToInt32(arg);
                                             if (File.Exists(text4 + ".act"))
                                             {
-                                                int num3 = Convert.ToInt32(UtilOps.GetKey((this.DataContext as ActivationViewModel).Oem, "Quantity", FileType.License, null, false));
+                                                int num3 = Convert.ToInt32(UtilOps.GetKey((this.DataContext as ActivationViewModel).Oem, "Quantity", FileType.ACT, null, false));
                                                 if (num2 < num3)
                                                 {
                                                     this.DeleteFile(text4 + ".act");
@@ -420,7 +420,7 @@ namespace ActivationClientLibrary
                                         int num4 = Convert.ToInt32(arg3);
                                         if (File.Exists(text4 + ".act"))
                                         {
-                                            int num5 = Convert.ToInt32(UtilOps.GetKey((this.DataContext as ActivationViewModel).Oem, "Quantity", FileType.License, null, false));
+                                            int num5 = Convert.ToInt32(UtilOps.GetKey((this.DataContext as ActivationViewModel).Oem, "Quantity", FileType.ACT, null, false));
                                             if (num4 < num5)
                                             {
                                                 this.DeleteFile(text4 + ".act");
