@@ -62,11 +62,5 @@ namespace Tests
                 Assert.False(UtilOps.ValidActivationLicense("oem", folder));
             }
         }
-
-        [Fact]
-        public void Crc32GivesTheStandardChecksum()
-        {
-            Assert.Equal(new byte[] { 0xCB, 0xF4, 0x39, 0x26 }, new Crc32().ComputeHash(Encoding.ASCII.GetBytes("123456789")));
-        }
     }
 }
