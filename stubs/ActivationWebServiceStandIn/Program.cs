@@ -60,15 +60,15 @@ namespace ActivationWebServiceStandIn
             }
             string method = (context.Request.Headers["SOAPAction"] ?? string.Empty).Trim('"');
             method = method.StartsWith(SoapNamespace) ? method.Substring(SoapNamespace.Length) : string.Empty;
-            XElement request = body == null ? null : body.Element(XName.Get(method, SoapNamespace));
-            Console.WriteLine((method == string.Empty ? context.Request.Headers["SOAPAction"] : method) + " refused");
-
-            if (request == null || (method != "Activate" && method != "ChangeActivation" && method != "DeactivateEx"))
+            bool known = method == "Activate" || method == "ChangeActivation" || method == "DeactivateEx";
+            if (!known || body == null || body.Element(XName.Get(method, SoapNamespace)) == null)
             {
                 Write(context.Response, 500, "text/xml; charset=utf-8", Envelope(new XElement(Soap + "Fault", new XElement("faultcode", "soap:Client"),
                     new XElement("faultstring", "Server did not recognize the value of HTTP Header SOAPAction: " + context.Request.Headers["SOAPAction"]))));
                 return;
             }
+
+            Console.WriteLine(method + " refused");
 
             // the response document ActivateApp reads: ResponseCode, ResponseMessage and faq_link in base64, ActivationToken's first attribute
             XElement response = new XElement("ActivationResponse",
