@@ -70,11 +70,19 @@ namespace ActivationWebServiceStandIn
 
             Console.WriteLine(method + " refused");
 
+            // the client takes any DeactivateEx answer for a done deactivation: the server refuses one with a fault
+            if (method == "DeactivateEx")
+            {
+                Write(context.Response, 500, "text/xml; charset=utf-8", Envelope(new XElement(Soap + "Fault", new XElement("faultcode", "soap:Server"),
+                    new XElement("faultstring", REFUSED_MESSAGE))));
+                return;
+            }
+
             // the response document ActivateApp reads: ResponseCode, ResponseMessage and faq_link in base64, ActivationToken's first attribute
             XElement response = new XElement("ActivationResponse",
                 new XElement("ResponseCode", REFUSED_CODE),
                 new XElement("ResponseMessage", Base64(REFUSED_MESSAGE)),
-                new XElement("ActivationToken", new XAttribute("type", method == "DeactivateEx" ? "deactivate" : "activate")),
+                new XElement("ActivationToken", new XAttribute("type", "activate")),
                 new XElement("faq_link", Base64(context.Request.Url.GetLeftPart(UriPartial.Path))));
             XNamespace ns = SoapNamespace;
             Write(context.Response, 200, "text/xml; charset=utf-8",
