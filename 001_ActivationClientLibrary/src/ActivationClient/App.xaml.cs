@@ -23,6 +23,8 @@ namespace ActivationClient
             {
                 ActivationClientLibrary.MainWindow silentWindow = new ActivationClientLibrary.MainWindow();
                 Connect(silentWindow, oem);
+                //the .ctm's data (the activation web service's address, CWL) before the activation
+                silentWindow.CheckState(false);
                 silentWindow.TryActivateLicense();
                 Shutdown();
                 return;
