@@ -44,6 +44,7 @@ namespace OpsExample
             if (Upgrade.CheckForUpdates(oemID))
             {
                 Upgrade.AddFeatures(productKey, Height, productName, Icon);
+                Upgrade.PropertyChanged += (sender, e) => { if (!Upgrade.HasMajorVersionInfo) UpgradeTab.Visibility = Upgrade.Visibility = Visibility.Collapsed; };
             }
             else
             {
