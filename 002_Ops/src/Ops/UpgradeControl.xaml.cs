@@ -461,7 +461,7 @@ namespace Ops
             {
                 Utils.WriteLog(Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "hideButton_Click: try to set hide value in current user registry key");
                 string subKeyName = @"SOFTWARE\Prilaria\novaPDF " + Assembly.GetEntryAssembly().GetName().Version.Major;
-                RegistryKey currentUserKey = Registry.CurrentUser.OpenSubKey(subKeyName, true);
+                RegistryKey currentUserKey = Registry.CurrentUser.CreateSubKey(subKeyName);
                 if (currentUserKey != null)
                 {
                     currentUserKey.SetValue("HideUpgradeInfo", 1);

@@ -166,7 +166,7 @@ namespace Telemetry
             string rypath = @"SOFTWARE\Prilaria\novaPDF " + version.Major + @"\" + oemID;
             try
             {
-                var regkey = key.OpenSubKey(rypath, true);                
+                var regkey = key.CreateSubKey(rypath);                
                 regkey.SetValue(valueName, flag);
                 regkey.Close();
 
