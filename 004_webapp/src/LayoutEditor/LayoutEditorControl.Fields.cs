@@ -124,8 +124,26 @@ namespace LayoutEditor
 
             layoutPreset.FormWidth = Workspace._formWidth;
             layoutPreset.FormHeight = Workspace._formHeight;
-            layout.ZIndexView = LayoutEditorComponents.Count > 0 ? LayoutEditorComponents[LayoutEditorComponents.Count - 1].LayoutComponent.ZIndexView + Z_INDEX_INCREMENT : 0;
-            LayoutEditorComponents.Add(new LayoutItemTemplate()
+
+            // a new object goes on top; one brought back goes to its place in the z order, above it moves up again (as Delete moved it down)
+            int insertIndex = 0;
+            if (layoutComponent == null)
+            {
+                layout.ZIndexView = LayoutEditorComponents.Count > 0 ? LayoutEditorComponents[LayoutEditorComponents.Count - 1].LayoutComponent.ZIndexView + Z_INDEX_INCREMENT : 0;
+                insertIndex = LayoutEditorComponents.Count;
+            }
+
+            while (insertIndex < LayoutEditorComponents.Count && LayoutEditorComponents[insertIndex].LayoutComponent.ZIndexView < layout.ZIndexView)
+            {
+                insertIndex++;
+            }
+
+            for (int i = insertIndex; i < LayoutEditorComponents.Count; i++)
+            {
+                LayoutEditorComponents[i].LayoutComponent.ZIndexView += Z_INDEX_INCREMENT;
+            }
+
+            LayoutEditorComponents.Insert(insertIndex, new LayoutItemTemplate()
             {
                 ActualPreset = selectedPreset,
                 LayoutComponent = layout,

@@ -357,8 +357,8 @@ namespace LayoutEditor
             {
                 ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: layout editor data is NOT null");
             }
-            this.CurrentProfile = this.LayoutEditorData.GetCurrentProfile();
             SetProfileActions(this.CurrentProfile);
+            this.CurrentProfile = this.LayoutEditorData.GetCurrentProfile();
             this.ComponentPresets = LayoutEditorData.GetPresetsForComponent(new Guid("fc4a8291e1c94448b8d8152445009d12"));
             ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: after getting text watermarks");
             this.CopyPresetsInComponent(this.ComponentPresets, this.TextWTMsComponent, true);
