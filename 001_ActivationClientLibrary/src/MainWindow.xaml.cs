@@ -217,7 +217,7 @@ namespace ActivationClientLibrary
             int licenseCount = Int32.MaxValue;
             try
             {
-                Convert.ToInt32(UtilOps.GetKey(avm.Oem, "KCA"));
+                licenseCount = Convert.ToInt32(UtilOps.GetKey(avm.Oem, "KCA"));
 
             }
             catch
