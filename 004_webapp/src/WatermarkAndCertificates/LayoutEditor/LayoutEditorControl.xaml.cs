@@ -184,7 +184,7 @@ namespace LayoutEditor
             workspaceGrid.RowDefinitions.Add (new RowDefinition ());
             workspaceGrid.RowDefinitions.Add (new RowDefinition { Height = GridLength.Auto });
 
-            workspace = new Workspace { Name = "workspace" };
+            workspace = new Workspace { Name = "workspace", ClipToBounds = true };
             workspaceGrid.Children.Add (workspace);
 
             selectRoot = new StackPanel { Name = "selectRoot", Orientation = System.Windows.Controls.Orientation.Horizontal };
