@@ -102,7 +102,7 @@ namespace LayoutEditor
             LayoutsListBoxGrid.ColumnDefinitions.Add (new ColumnDefinition ());
             LayoutsListBoxGrid.ColumnDefinitions.Add (new ColumnDefinition { Width = GridLength.Auto });
 
-            selectedLayoutObjects = new ListBox { Name = "selectedLayoutObjects", DisplayMemberPath = "Name" };
+            selectedLayoutObjects = new ListBox { Name = "selectedLayoutObjects", DisplayMemberPath = "LayoutComponent.PresetNameView" };
             selectedLayoutObjects.SelectionChanged += SelectedLayoutObjects_SelectionChanged;
             LayoutsListBoxGrid.Children.Add (selectedLayoutObjects);
 
