@@ -102,7 +102,7 @@ namespace LayoutEditor
             LayoutsListBoxGrid.ColumnDefinitions.Add (new ColumnDefinition ());
             LayoutsListBoxGrid.ColumnDefinitions.Add (new ColumnDefinition { Width = GridLength.Auto });
 
-            selectedLayoutObjects = new ListBox { Name = "selectedLayoutObjects", DisplayMemberPath = "Name" };
+            selectedLayoutObjects = new ListBox { Name = "selectedLayoutObjects", DisplayMemberPath = "LayoutComponent.PresetNameView" };
             selectedLayoutObjects.SelectionChanged += SelectedLayoutObjects_SelectionChanged;
             LayoutsListBoxGrid.Children.Add (selectedLayoutObjects);
 
@@ -184,7 +184,7 @@ namespace LayoutEditor
             workspaceGrid.RowDefinitions.Add (new RowDefinition ());
             workspaceGrid.RowDefinitions.Add (new RowDefinition { Height = GridLength.Auto });
 
-            workspace = new Workspace { Name = "workspace" };
+            workspace = new Workspace { Name = "workspace", ClipToBounds = true };
             workspaceGrid.Children.Add (workspace);
 
             selectRoot = new StackPanel { Name = "selectRoot", Orientation = System.Windows.Controls.Orientation.Horizontal };
