@@ -118,6 +118,7 @@ namespace NovaPDFComponent.LayoutComponentNamespace
             set
             {
                 base.CurrentPreset = value;
+                this.LoadPlacement(value as LayoutsPreset);
                 this.OnPropertyChanged("PresetNameView");
             }
         }
@@ -1326,8 +1327,106 @@ namespace NovaPDFComponent.LayoutComponentNamespace
         /// </summary>
         private void Notify(string propertyName, string info)
         {
+            this.SavePlacement(this.CurrentPreset as LayoutsPreset);
             this.OnPropertyChanged(propertyName);
             this.OnRefresh(info);
+        }
+
+        /// <summary>
+        /// Takes the placement kept in the layout preset into the fields, so nothing is redrawn or recorded; the form the
+        /// object was last placed on is the form its stretching is for
+        /// </summary>
+        private void LoadPlacement(LayoutsPreset preset)
+        {
+            if (preset == null)
+            {
+                return;
+            }
+
+            this._widthView = preset.Width;
+            this._heightView = preset.Height;
+            this._rotationView = preset.Rotation;
+            this._unitView = new ComboData { Index = (int)preset.Unit };
+            this._leftAnchorCheckView = preset.LeftAnchorCheck;
+            this._leftAnchorPercentView = preset.LeftAnchorPercent;
+            this._leftAnchorValueView = preset.LeftAnchorValue;
+            this._rightAnchorCheckView = preset.RightAnchorCheck;
+            this._rightAnchorPercentView = preset.RightAnchorPercent;
+            this._rightAnchorValueView = preset.RightAnchorValue;
+            this._topAnchorCheckView = preset.TopAnchorCheck;
+            this._topAnchorPercentView = preset.TopAnchorPercent;
+            this._topAnchorValueView = preset.TopAnchorValue;
+            this._bottomAnchorCheckView = preset.BottomAnchorCheck;
+            this._bottomAnchorPercentView = preset.BottomAnchorPercent;
+            this._bottomAnchorValueView = preset.BottomAnchorValue;
+            this._verticalAnchorCheckView = preset.VerticalAnchorCheck;
+            this._verticalAnchorPercentView = preset.VerticalAnchorPercent;
+            this._verticalAnchorValueView = preset.VerticalAnchorValue;
+            this._horizontalAnchorCheckView = preset.HorizontalAnchorCheck;
+            this._horizontalAnchorPercentView = preset.HorizontalAnchorPercent;
+            this._horizontalAnchorValueView = preset.HorizontalAnchorValue;
+            this._aspectRatioView = preset.AspectRatio;
+            this._allowStretchingView = preset.AllowStretching;
+            this._xStretchingView = preset.XStretching;
+            this._yStretchingView = preset.YStretching;
+            this._rotationXStretchingView = preset.RotationXStretching;
+            this._rotationYStretchingView = preset.RotationYStretching;
+            this._initialFormWidthView = preset.FormWidth;
+            this._initialFormHeightView = preset.FormHeight;
+            this._useBorderView = preset.UseBorder;
+            this._borderPositionView = new ComboData { Index = preset.BorderPosition };
+            this._pagesView = preset.Pages;
+            this._rangePagesView = preset.RangePages;
+            this._selectedShowOnFormView = new ComboData { Index = preset.SelectedShowOnForm };
+            this._selectedShowOnOrientationView = new ComboData { Index = preset.SelectedShowOnOrientation };
+            this._selectedShowOnPageView = new ComboData { Index = preset.SelectedShowOnPage };
+        }
+
+        /// <summary>
+        /// Keeps the placement in the layout preset, after each change
+        /// </summary>
+        private void SavePlacement(LayoutsPreset preset)
+        {
+            if (preset == null)
+            {
+                return;
+            }
+
+            preset.Width = this._widthView;
+            preset.Height = this._heightView;
+            preset.Rotation = this._rotationView;
+            preset.Unit = (MeasurementUnit)this._unitView.Index;
+            preset.LeftAnchorCheck = this._leftAnchorCheckView;
+            preset.LeftAnchorPercent = this._leftAnchorPercentView;
+            preset.LeftAnchorValue = this._leftAnchorValueView;
+            preset.RightAnchorCheck = this._rightAnchorCheckView;
+            preset.RightAnchorPercent = this._rightAnchorPercentView;
+            preset.RightAnchorValue = this._rightAnchorValueView;
+            preset.TopAnchorCheck = this._topAnchorCheckView;
+            preset.TopAnchorPercent = this._topAnchorPercentView;
+            preset.TopAnchorValue = this._topAnchorValueView;
+            preset.BottomAnchorCheck = this._bottomAnchorCheckView;
+            preset.BottomAnchorPercent = this._bottomAnchorPercentView;
+            preset.BottomAnchorValue = this._bottomAnchorValueView;
+            preset.VerticalAnchorCheck = this._verticalAnchorCheckView;
+            preset.VerticalAnchorPercent = this._verticalAnchorPercentView;
+            preset.VerticalAnchorValue = this._verticalAnchorValueView;
+            preset.HorizontalAnchorCheck = this._horizontalAnchorCheckView;
+            preset.HorizontalAnchorPercent = this._horizontalAnchorPercentView;
+            preset.HorizontalAnchorValue = this._horizontalAnchorValueView;
+            preset.AspectRatio = this._aspectRatioView;
+            preset.AllowStretching = this._allowStretchingView;
+            preset.XStretching = this._xStretchingView;
+            preset.YStretching = this._yStretchingView;
+            preset.RotationXStretching = this._rotationXStretchingView;
+            preset.RotationYStretching = this._rotationYStretchingView;
+            preset.UseBorder = this._useBorderView;
+            preset.BorderPosition = this._borderPositionView.Index;
+            preset.Pages = this._pagesView;
+            preset.RangePages = this._rangePagesView;
+            preset.SelectedShowOnForm = this._selectedShowOnFormView.Index;
+            preset.SelectedShowOnOrientation = this._selectedShowOnOrientationView.Index;
+            preset.SelectedShowOnPage = this._selectedShowOnPageView.Index;
         }
 
         /// <summary>
