@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
+using System.Linq;
 using System.Windows;
 using LayoutEditor;
 using NovaPDFComponent.BordersComponentNamespace;
@@ -85,7 +86,8 @@ namespace LayoutEditorExample
 
         public Preset LoadPresetById(Guid id)
         {
-            foreach (Collection<Preset> presets in _presets.Values)
+            // the components' presets and the profile's content preset
+            foreach (Collection<Preset> presets in _presets.Values.Concat(new[] { _profile.References[Semantics.CONTENT] }))
             {
                 foreach (Preset preset in presets)
                 {

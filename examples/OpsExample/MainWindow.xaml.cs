@@ -86,6 +86,7 @@ namespace OpsExample
         private void Window_Closed(object sender, EventArgs e)
         {
             ctrlMng.CloseHandler.Close();
+            (NewsTab.Content as NewsControl).announcements.SaveShownAnnouncements();
         }
 
         public string GetOemID()

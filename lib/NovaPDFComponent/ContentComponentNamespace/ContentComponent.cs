@@ -24,7 +24,7 @@ namespace NovaPDFComponent.ContentComponentNamespace
         public override object GetPreview(double width, double height)
         {
             GridContainer grid = new GridContainer() { ObjectType = ObjectType.Content, Width = Convertors.MillimetersToDIP(width / 1000), Height = Convertors.MillimetersToDIP(height / 1000) };
-            grid.Children.Add(new Rectangle() { Stroke = Brushes.Gray, StrokeThickness = 1, Fill = Brushes.WhiteSmoke });
+            grid.Children.Add(new Rectangle() { Stroke = Brushes.Gray, StrokeThickness = 1, Fill = Brushes.Transparent });
             return grid;
         }
     }

@@ -802,7 +802,7 @@ namespace LayoutEditor
                     selectedLayoutObject.LoadedEnded = true;
                 }
 
-                this.LayoutEditorData.SetUserInteractionValue(false);
+                this.LayoutEditorData.SetUserInteractionValue(true);
             }
         }
         #endregion Methods
