@@ -104,7 +104,8 @@ namespace OpsExample
                 string port = string.Empty;
                 if (key != null)
                 {
-                    port = key.GetValue("ServicePort").ToString();
+                    port = key.GetValue("ServicePort", string.Empty).ToString();
+                    key.Close();
                 }
                 remoteAddress = "http://localhost:" + port + "/novaPDF" + Assembly.GetEntryAssembly().GetName().Version.Major + "Service/Soap";
             }

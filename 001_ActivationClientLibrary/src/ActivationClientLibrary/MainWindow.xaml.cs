@@ -143,7 +143,8 @@ namespace ActivationClientLibrary
                 string port = string.Empty;
                 if (key != null)
                 {
-                    port = key.GetValue("ServicePort").ToString();
+                    port = key.GetValue("ServicePort", string.Empty).ToString();
+                    key.Close();
                 }
                 remoteAddress = "http://localhost:" + port + "/novaPDF" + Assembly.GetEntryAssembly().GetName().Version.Major + "Service/Soap";
             }

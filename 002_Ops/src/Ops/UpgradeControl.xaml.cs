@@ -485,8 +485,7 @@ namespace Ops
             }
             else if (installType == InstallType.UpgradeKey)
             {
-                this.UpgradePrices = string.Format(this.UpgradePrices, key);
-                Process.Start(this.UpgradePrices);
+                Process.Start(string.Format(this.UpgradePrices, key));
             }
             else
                 Process.Start(link);

@@ -36,8 +36,11 @@ namespace Ops
                 mutex = new Mutex(false, "Local\\" + name, out mutexWasCreated, mutexSecurity);
 
                 Name = name;
-                mutex.WaitOne();
-                existingClient = false;
+                if (mutexWasCreated)
+                {
+                    mutex.WaitOne();
+                }
+                existingClient = !mutexWasCreated;
             }
             else
             {
@@ -51,7 +54,10 @@ namespace Ops
             {
                 if (mutex != null)
                 {
-                    mutex.ReleaseMutex();
+                    if (!existingClient)
+                    {
+                        mutex.ReleaseMutex();
+                    }
                     mutex.Dispose();
                     mutex.Close();
                     mutex = null;

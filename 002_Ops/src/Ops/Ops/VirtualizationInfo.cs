@@ -59,10 +59,10 @@ namespace Ops
 
             try
             {
-                byte[] a = CpuID.Invoke(0);
+                byte[] a = CpuID.Invoke(1);
                 if (a != null)
                 {
-                    //ecx is held in bytes 8 to 11 of the array; its last byte carries the hypervisor flag in its high bit
+                    //ecx of leaf 1 is held in bytes 8 to 11 of the array; its last byte carries the hypervisor flag in its high bit
                     var ecx = a.Skip(8).Take(4).ToArray()[3];
                     bool isSetHypervisorFlag = ((ecx >> 7) & 1) == 1;
 
@@ -72,8 +72,9 @@ namespace Ops
                         return result;
                     }
 
-                    //the vendor id string is made of the registers ebx, edx and ecx in that order
-                    string cpuid_s = new string(Encoding.ASCII.GetChars(a.Skip(4).Take(4).Concat(a.Skip(12).Take(4)).Concat(a.Skip(8).Take(4)).ToArray()));
+                    //the hypervisor vendor id string (leaf 0x40000000) is made of the registers ebx, ecx and edx in that order
+                    a = CpuID.Invoke(0x40000000);
+                    string cpuid_s = new string(Encoding.ASCII.GetChars(a.Skip(4).Take(12).ToArray())).TrimEnd('\0');
 
                     switch (cpuid_s.ToLower())
                     {
@@ -86,7 +87,7 @@ namespace Ops
                         case "microsoft hv":
                             result = MachineType.Microsoft;
                             break;
-                        case "kvmkvmkvmkvm":
+                        case "kvmkvmkvm":
                             result = MachineType.KVM;
                             break;
                         default:
@@ -118,7 +119,7 @@ namespace Ops
 
                foreach (ManagementObject s in objCol)
                {
-                   string manufacturer = s.GetPropertyValue("Manufacturer").ToString();
+                   string manufacturer = Convert.ToString(s.GetPropertyValue("Manufacturer"));
                    if (!String.IsNullOrEmpty(manufacturer) && manufacturer.ToLower().Contains("microsoft"))
                    {
                        return MachineType.Microsoft;
@@ -128,7 +129,7 @@ namespace Ops
                        return MachineType.VMWare;
                    }
 
-                   string product = s.GetPropertyValue("Product").ToString();
+                   string product = Convert.ToString(s.GetPropertyValue("Product"));
                    if (!String.IsNullOrEmpty(product) && product.ToLower().Contains("virtualbox"))
                    {
                        return MachineType.VirtualBox;
@@ -144,7 +145,7 @@ namespace Ops
 
                foreach (ManagementObject s in objCol)
                {
-                   string serialNumber = s.GetPropertyValue("SerialNumber").ToString();
+                   string serialNumber = Convert.ToString(s.GetPropertyValue("SerialNumber"));
                    if (!String.IsNullOrEmpty(serialNumber) && serialNumber.ToLower().StartsWith("vmw"))
                    {
                        return MachineType.VMWare;

@@ -35,7 +35,7 @@ namespace Ops
             }
             catch (Exception ex)
             {
-                string message = ex.Message;
+                ServiceClient.Utils.WriteLog(ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR", "GetHash: error generating hash - " + ex.Message);
             }
 
             return s;
