@@ -156,7 +156,7 @@ namespace LayoutEditor
         private int GetMaxCounter(Preset preset)
         {
             //compute the maximum value of "counter" for the already existing presets, having the same name(to avoid reusing "old" values of counters)
-            int maxCounter = -1;
+            int maxCounter = 0;
             for (int i = 0; i < LayoutEditorComponents.Count; i++)
             {
                 if (LayoutEditorComponents[i].ActualPreset.Id == preset.Id)
@@ -164,13 +164,13 @@ namespace LayoutEditor
                     if (i < LayoutEditorComponents.Count)
                     {
                         String[] children = LayoutEditorComponents[i].LayoutComponent.CurrentPreset.Metadata.Name.Split(new Char[] { '_' });
-                        if (children.Length == 2)
+                        if (children.Length >= 2)
                         {
                             try
                             {
-                                if (maxCounter < Convert.ToInt32(children[1]))
+                                if (maxCounter < Convert.ToInt32(children[children.Length - 1]))
                                 {
-                                    maxCounter = Convert.ToInt32(children[1]);
+                                    maxCounter = Convert.ToInt32(children[children.Length - 1]);
                                 }
                             }
                             catch (Exception)
@@ -233,7 +233,7 @@ namespace LayoutEditor
             if (existName == 1)
             {
                 int maxCounter = GetMaxCounter(preset);
-                if (maxCounter <= 9)
+                if (maxCounter < 9)
                 {
                     return preset.Metadata.Name + "_0" + (maxCounter + 1);
                 }

@@ -670,8 +670,9 @@ namespace LayoutEditor
                       double sizeDifferenceX = this.PageWidth - component.PreviewComponent.BoundingRectangleWidthView;
                       component.PreviewComponent.LeftAnchorValueView = Convertors.GetConvertedAnchorValue(sizeDifferenceX / 2, component.PreviewComponent.LeftAnchorPercentView, (MeasurementUnit)component.PreviewComponent.UnitView.Index, component.PreviewComponent.FormWidthView);
                       component.PreviewComponent.RightAnchorValueView = Convertors.GetConvertedAnchorValue(sizeDifferenceX / 2, component.PreviewComponent.RightAnchorPercentView, (MeasurementUnit)component.PreviewComponent.UnitView.Index, component.PreviewComponent.FormWidthView);
-                      component.PreviewComponent.ToBeUpdated = true;
                     }
+
+                    component.PreviewComponent.ToBeUpdated = true;
                   }
 
                   this.Redraw(component.PreviewComponent, "Bottom");
@@ -693,7 +694,7 @@ namespace LayoutEditor
 
                 double oldComponentWidth = Utils.GetBoundingRectangleWidth(component.PreviewComponent.PreviousObjectWidth * this.oldPageWidth, component.PreviewComponent.PreviousObjectHeight * this.oldPageHeight, component.PreviewComponent.RotationView);
                 double oldComponentHeigth = Utils.GetBoundingRectangleHeight(component.PreviewComponent.PreviousObjectWidth * this.oldPageWidth, component.PreviewComponent.PreviousObjectHeight * this.oldPageHeight, component.PreviewComponent.RotationView);
-                if (Math.Abs(differenceX / oldComponentWidth) <= Math.Abs(differenceY / this.oldPageHeight))
+                if (Math.Abs(differenceX / oldComponentWidth) <= Math.Abs(differenceY / oldComponentHeigth))
                 {
                   double ow = component.PreviewComponent.PreviousObjectWidth * this.oldPageWidth;
                   double oh = component.PreviewComponent.PreviousObjectHeight * this.oldPageHeight;
@@ -955,7 +956,7 @@ namespace LayoutEditor
 
       for (int index = 0; index < this.Page.Children.Count; index++)
       {
-        if (this.Page.Children[index].GetType().BaseType == typeof(GridContainer))
+        if (this.Page.Children[index] is GridContainer)
         {
           this.SetObjectInitialDimensions(this.Page.Children[index] as GridContainer);
         }

@@ -965,6 +965,7 @@ namespace NovaPDFComponent.LayoutComponentNamespace
 
             set
             {
+                this.PreviousPresetName = this.PresetNameView;
                 if (this.CurrentPreset != null)
                 {
                     this.CurrentPreset.Metadata.Name = value;
@@ -1279,6 +1280,8 @@ namespace NovaPDFComponent.LayoutComponentNamespace
         #endregion
 
         #region Previous values, read for undo
+
+        public string PreviousPresetName { get; set; }
 
         public double PreviousWidth { get; set; }
 

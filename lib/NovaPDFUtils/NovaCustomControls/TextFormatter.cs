@@ -93,7 +93,7 @@ namespace NovaPDFUtils.NovaCustomControls
 
         protected override void OnRender(DrawingContext drawingContext)
         {
-            drawingContext.DrawGeometry(Outline ? Fill : Stroke, new Pen(Stroke, StrokeThickness), TextGeometry);
+            drawingContext.DrawGeometry(Outline ? Fill : Stroke, Outline ? new Pen(Stroke, StrokeThickness) : null, TextGeometry);
         }
     }
 }

@@ -181,14 +181,15 @@ namespace LayoutEditor
                         if (this.LayoutEditorComponents.Count >= 2 && this.IsSignatureOnPosition(this.LayoutEditorComponents.Count - 2))
                         {
                             this.MoveUp(false);
-                            if (selectedPreset.Creator == PresetCreator.Vendor)
-                            {
-                                this.LayoutEditorData.SetPredefinedSelectedValue(selectedPreset.VendorName);
-                            }
-                            else
-                            {
-                                this.LayoutEditorData.SetPredefinedSelectedValue(string.Empty);
-                            }
+                        }
+
+                        if (selectedPreset.Creator == PresetCreator.Vendor)
+                        {
+                            this.LayoutEditorData.SetPredefinedSelectedValue(selectedPreset.VendorName);
+                        }
+                        else
+                        {
+                            this.LayoutEditorData.SetPredefinedSelectedValue(string.Empty);
                         }
                     }
                     else if (this._toBeAdded == DropDownItemsType.ImageWatermark)

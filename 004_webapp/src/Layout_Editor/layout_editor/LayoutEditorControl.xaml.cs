@@ -70,8 +70,7 @@ namespace LayoutEditor
             var renameAction = new RenameAction();
             var layoutComponent = LayoutEditorComponents[selectedLayoutObjects.SelectedIndex].LayoutComponent;
             renameAction.LayoutComponent = layoutComponent;
-            var source = e.OriginalSource as TextBox;
-            renameAction.PreviousName = source.Text;
+            renameAction.PreviousName = layoutComponent.PreviousPresetName;
             workspace.AddAction(renameAction);
             CheckActionIndex();
         }
@@ -466,8 +465,8 @@ namespace LayoutEditor
 
             Button newButton = FindVisualChildByName<Button>(panel, "NewButton");
             Button manageButton = FindVisualChildByName<Button>(panel, "ManageButton");
-            newButton.Visibility = Visibility.Hidden;
-            manageButton.Visibility = Visibility.Hidden;
+            newButton.Visibility = isVisible ? Visibility.Visible : Visibility.Hidden;
+            manageButton.Visibility = isVisible ? Visibility.Visible : Visibility.Hidden;
         }
 
         public static T FindVisualChildByName<T>(DependencyObject parent, string name) where T : DependencyObject

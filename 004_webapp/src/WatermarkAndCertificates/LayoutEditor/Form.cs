@@ -55,6 +55,7 @@ namespace LayoutEditor
             byte[] printerResKeyData = new byte[100];
             uint printerDataNeeded;
             PrinterUtils.GetPrinterData (hWinSpoolPrinter, "nvUID", out printerResKeyType, printerResKeyData, (uint) printerResKeyData.Length, out printerDataNeeded);
+            PrinterUtils.ClosePrinter (hWinSpoolPrinter);
 
             string uID = System.Text.Encoding.Unicode.GetString (printerResKeyData);
             uID = uID.TrimEnd ('\0');

@@ -197,6 +197,10 @@ namespace LayoutEditor
             //deleting layout collection items
             try
             {
+                foreach (LayoutItemTemplate item in LayoutEditorComponents)
+                {
+                    WafGlobalInformation.Instance.ValuesUpdated -= item.LayoutComponent.GlobalInformationUpdated;
+                }
                 LayoutEditorComponents.Clear();
                 addedSignature = false;
             }
@@ -433,7 +437,7 @@ namespace LayoutEditor
                                     if (((signaturesPreset as SignaturesPreset).CertificateType == CertificateType.FileCertificate && LayoutEditorData.GetLicFeature(LicFeatureType.FileCertificate) == "0") ||
                                         ((signaturesPreset as SignaturesPreset).CertificateType == CertificateType.SystemCertificate && LayoutEditorData.GetLicFeature(LicFeatureType.SystemCertificate) == "0"))
                                     {
-                                        hiddenZIndexCount += CurrentProfile.References[Semantics.SIGNATURE].Count;
+                                        hiddenZIndexCount++;
                                     }
                                     else
                                     {

@@ -376,7 +376,7 @@ namespace LayoutEditor
                         dOrigin = Math.Sin(angle) * dx / 4 + Math.Cos(angle) * dy / 4;
                     }
                 }
-                if (layoutComponent.HorizontalAnchorCheckView)
+                if (layoutComponent.HorizontalAnchorCheckView && IsSenderNameApplicable)
                 {
                     if (!(IsSenderName_tc && layoutComponent.RotationView == 0))
                     {
@@ -393,7 +393,7 @@ namespace LayoutEditor
                         }
                     }
                 }
-                if (layoutComponent.VerticalAnchorCheckView)
+                if (layoutComponent.VerticalAnchorCheckView && IsSenderNameApplicable)
                 {
                     if (!(IsSenderName_cl && layoutComponent.RotationView == 0))
                     {
