@@ -16,8 +16,22 @@ namespace NovaPDFUtils.NovaCustomControls
 
         public event EventHandler ValueChangedEvent;
 
-        public int Minimum { get; set; }
-        public int Maximum { get; set; }
+        private int minimum;
+        private int maximum;
+
+        //the value is coerced again into new limits, whether they are set before or after it
+        public int Minimum
+        {
+            get { return minimum; }
+            set { minimum = value; CoerceValue(ValueProperty); }
+        }
+
+        public int Maximum
+        {
+            get { return maximum; }
+            set { maximum = value; CoerceValue(ValueProperty); }
+        }
+
         public int Increment { get; set; }
 
         public int Value
