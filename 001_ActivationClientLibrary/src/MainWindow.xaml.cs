@@ -316,11 +316,9 @@ namespace ActivationClientLibrary
                 {
                     StringBuilder sb = new StringBuilder();
                     sb.Append("mailto:").Append((this.DataContext as ActivationViewModel).ManualActivationEmail)
-                        .Append("?subject=Manual activation request")
+                        .Append("?subject=").Append(Uri.EscapeDataString("Manual activation request"))
                         .Append("&Body=")
-                        .Append("-----BEGIN ACTIVATION REQUEST-----\r\n")
-                        .Append(encReq)
-                        .Append("\r\n-----END ACTIVATION REQUEST-----");
+                        .Append(Uri.EscapeDataString("-----BEGIN ACTIVATION REQUEST-----\r\n" + encReq + "\r\n-----END ACTIVATION REQUEST-----"));
                     using (Process P = new Process())
                     {
                         P.StartInfo.FileName = sb.ToString();

@@ -76,11 +76,9 @@ namespace DeactivationClientLibrary
         {
             StringBuilder sb = new StringBuilder();
             sb.Append("mailto:").Append((DataContext as DeactivationViewModel).ManualActivationEmail)
-                .Append("?subject=Manual deactivation request")
+                .Append("?subject=").Append(Uri.EscapeDataString("Manual deactivation request"))
                 .Append("&Body=")
-                .Append("-----BEGIN DEACTIVATION REQUEST-----\r\n")
-                .Append(RequestTextBox.Text)
-                .Append("\r\n-----END DEACTIVATION REQUEST-----");
+                .Append(Uri.EscapeDataString("-----BEGIN DEACTIVATION REQUEST-----\r\n" + RequestTextBox.Text + "\r\n-----END DEACTIVATION REQUEST-----"));
             StartShell(sb.ToString());
         }
 

@@ -118,6 +118,7 @@ namespace ActivationClientLibrary
                             directory = rkey.GetValue("DriverPath").ToString();
                         }
                         catch { }
+                        rkey.Close();
                         if (string.IsNullOrEmpty(directory) == false)
                         {
                             var processInfo = new System.Diagnostics.ProcessStartInfo
