@@ -143,10 +143,10 @@ namespace Telemetry
         {
             string flag = null;
 
-            string rypath = @"SOFTWARE\Prilaria\novaPDF " + version.Major + @"\" + oemID;
+            string registryPath = @"SOFTWARE\Prilaria\novaPDF " + version.Major + @"\" + oemID;
             try
             {
-                var regkey = key.OpenSubKey(rypath);
+                var regkey = key.OpenSubKey(registryPath);
                 if (regkey != null && regkey.GetValueNames().Contains(valueName))
                 {
                     flag = regkey.GetValue(valueName).ToString();
@@ -163,10 +163,10 @@ namespace Telemetry
 
         private void SetTelemetryFlag(Microsoft.Win32.RegistryKey key, string valueName, string flag)
         {
-            string rypath = @"SOFTWARE\Prilaria\novaPDF " + version.Major + @"\" + oemID;
+            string registryPath = @"SOFTWARE\Prilaria\novaPDF " + version.Major + @"\" + oemID;
             try
             {
-                var regkey = key.CreateSubKey(rypath);                
+                var regkey = key.CreateSubKey(registryPath);                
                 regkey.SetValue(valueName, flag);
                 regkey.Close();
 
@@ -218,8 +218,7 @@ namespace Telemetry
                 {                    
                     try
                     {                        
-                        Action action = null;
-                        action = new Action(() =>
+                        Action action = new Action(() =>
                         {
                             if (ChangedControls[index].Window.Name == (info as Window).Name)
                             {
@@ -429,11 +428,11 @@ namespace Telemetry
                     }
                     else if (currentItem is LayoutEditor.DropDownButton)
                     {
-                        (currentItem as LayoutEditor.DropDownButton).DropDownListSelectionChanged += ControlsManagement_DropDownListSelectionChanged; ;
+                        (currentItem as LayoutEditor.DropDownButton).DropDownListSelectionChanged += ControlsManagement_DropDownListSelectionChanged;
                     }
                     else if (currentItem is LayoutEditor.ImageDropDownButton)
                     {
-                        (currentItem as LayoutEditor.ImageDropDownButton).DropDownListSelectionChanged += ControlsManagement_DropDownListSelectionChanged; ;
+                        (currentItem as LayoutEditor.ImageDropDownButton).DropDownListSelectionChanged += ControlsManagement_DropDownListSelectionChanged;
                     }
                     else if (currentItem is System.Windows.Controls.Primitives.ToggleButton)
                     {
@@ -652,7 +651,7 @@ namespace Telemetry
                    
         public void AddControlChange(DependencyObject changedControl, string value)
         {
-            ThreadPool.QueueUserWorkItem(new WaitCallback(add => AddChange(changedControl, value)));
+            ThreadPool.QueueUserWorkItem(new WaitCallback(state => AddChange(changedControl, value)));
         }
 
         private void AddChange(DependencyObject changedControl,string value)
@@ -808,8 +807,7 @@ namespace Telemetry
             TabControl tabControl = null;
             try
             {
-                Action action = null;
-                action = new Action(() =>
+                Action action = new Action(() =>
                 {
                     tabControl = FindTabControlChild(window) as TabControl;
                     if ((tabControl != null) && (tabControl.SelectedItem != null))
@@ -832,8 +830,7 @@ namespace Telemetry
             TabControl tabControl = null;
             try
             {
-                Action action = null;
-                action = new Action(() =>
+                Action action = new Action(() =>
                 {
                     tabControl = FindTabControlChild(tabItemParent.Content as DependencyObject) as TabControl;
                     if ((tabControl != null) && (tabControl.SelectedItem != null))
@@ -860,8 +857,7 @@ namespace Telemetry
             int count = 0;
             try
             {
-                Action action = null;
-                action = new Action(() =>
+                Action action = new Action(() =>
                 {
                     count = VisualTreeHelper.GetChildrenCount(parent);
                 });
@@ -889,8 +885,7 @@ namespace Telemetry
             string name = String.Empty;
             try
             {
-                Action action = null;
-                action = new Action(() =>
+                Action action = new Action(() =>
                 {
                     if (control is Button) { name = (control as Button).Name; }
                     else if (control is LayoutEditor.DropDownButton) { name = (control as LayoutEditor.DropDownButton).Name; }
@@ -924,8 +919,7 @@ namespace Telemetry
             string path = String.Empty;
             try
             {
-                Action action = null;
-                action = new Action(() =>
+                Action action = new Action(() =>
                 {
                     path =  oemID + "/" + appName + "/" + control.Window.Name + (control.MainTab != null ? "/" + control.MainTab.Name + (control.SecondTab != null ? "/" + control.SecondTab.Name : "") : "")
                             + (!String.IsNullOrEmpty(control.AdditionalInfo) ? ("/" + control.AdditionalInfo) : "")
