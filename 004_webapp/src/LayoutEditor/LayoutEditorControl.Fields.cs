@@ -15,7 +15,7 @@ using WAFramework;
 namespace LayoutEditor
 {
     /// <summary>
-    /// The controls the hand-written InitializeComponent creates, and the steps the other pieces call
+    /// The controls the hand-written InitializeComponent creates, and the steps the other partial files call
     /// </summary>
     public partial class LayoutEditorControl : UserControl
     {
