@@ -25,7 +25,7 @@ namespace LayoutEditor
         {
             if (selectedLayoutObjects.SelectedItem == null || _refresh)
                 return;
-            var val = ((Component)BorderComponent).SelectedPreset as BordersPreset;
+            var val = BorderComponent.SelectedPreset as BordersPreset;
             var layoutEditorComponent = (selectedLayoutObjects.SelectedItem as LayoutItemTemplate).LayoutComponent;
             workspace.SelectedBorderWidth = val.BorderWidth;
             if (!_refresh && !undo && (!redo && !layoutEditorComponent._modifyInWorkspace) && (layoutEditorComponent.CurrentPreset.References.ContainsKey(Semantics.BORDER) && layoutEditorComponent.CurrentPreset.References[Semantics.BORDER].Count > 0 && (layoutEditorComponent.CurrentPreset.References[Semantics.BORDER][0] as BordersPreset).Id != val.Id))
@@ -97,13 +97,13 @@ namespace LayoutEditor
         {
             try
             {
-                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "BordersSelectionsAtom_NewButtonClick_1: start", (string)null);
-                LayoutEditorData.SendObjectRequest(((Component)BorderComponent).GUID, BorderComponent.SelectedPreset as Preset, true, Semantics.PROFILE + "/" + Semantics.CONTENT + "/" + Semantics.LAYOUT + "/" + Semantics.BORDER);
-                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "BordersSelectionsAtom_NewButtonClick_1: end", (string)null);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "BordersSelectionsAtom_NewButtonClick_1: start", null);
+                LayoutEditorData.SendObjectRequest(BorderComponent.GUID, BorderComponent.SelectedPreset as Preset, true, Semantics.PROFILE + "/" + Semantics.CONTENT + "/" + Semantics.LAYOUT + "/" + Semantics.BORDER);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "BordersSelectionsAtom_NewButtonClick_1: end", null);
             }
             catch (Exception ex)
             {
-                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "BordersSelectionsAtom_NewButtonClick_1: exception " + ex.Message, (string)null);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "BordersSelectionsAtom_NewButtonClick_1: exception " + ex.Message, null);
             }
         }
 
@@ -111,13 +111,13 @@ namespace LayoutEditor
         {
             try
             {
-                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "BordersSelectionsAtom_ManageButtonClick: start", (string)null);
-                LayoutEditorData.SendObjectRequest(((Component)BorderComponent).GUID, BorderComponent.SelectedPreset as Preset, false, Semantics.PROFILE + "/" + Semantics.CONTENT + "/" + Semantics.LAYOUT + "/" + Semantics.BORDER);
-                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "BordersSelectionsAtom_ManageButtonClick: end", (string)null);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "BordersSelectionsAtom_ManageButtonClick: start", null);
+                LayoutEditorData.SendObjectRequest(BorderComponent.GUID, BorderComponent.SelectedPreset as Preset, false, Semantics.PROFILE + "/" + Semantics.CONTENT + "/" + Semantics.LAYOUT + "/" + Semantics.BORDER);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "BordersSelectionsAtom_ManageButtonClick: end", null);
             }
             catch (Exception ex)
             {
-                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "BordersSelectionsAtom_ManageButtonClick: exception " + ex.Message, (string)null);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "BordersSelectionsAtom_ManageButtonClick: exception " + ex.Message, null);
             }
         }
 
@@ -125,13 +125,13 @@ namespace LayoutEditor
         {
             try
             {
-                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ButtonTextWTM_NewButtonClick: start", (string)null);
-                LayoutEditorData.SendObjectRequest(((Component)TextWTMsComponent).GUID, (Preset)null, true, Semantics.TEXT_WATERMARK);
-                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ButtonTextWTM_NewButtonClick: end", (string)null);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ButtonTextWTM_NewButtonClick: start", null);
+                LayoutEditorData.SendObjectRequest(TextWTMsComponent.GUID, null, true, Semantics.TEXT_WATERMARK);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ButtonTextWTM_NewButtonClick: end", null);
             }
             catch (Exception ex)
             {
-                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "ButtonTextWTM_NewButtonClick: exception " + ex.Message, (string)null);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "ButtonTextWTM_NewButtonClick: exception " + ex.Message, null);
             }
         }
 
@@ -139,37 +139,37 @@ namespace LayoutEditor
         {
             try
             {
-                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ButtonTextWTM_ManageButtonClick: start", (string)null);
-                LayoutEditorData.SendObjectRequest(((Component)TextWTMsComponent).GUID, (Preset)null, false, Semantics.TEXT_WATERMARK);
-                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ButtonTextWTM_ManageButtonClick: end", (string)null);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ButtonTextWTM_ManageButtonClick: start", null);
+                LayoutEditorData.SendObjectRequest(TextWTMsComponent.GUID, null, false, Semantics.TEXT_WATERMARK);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ButtonTextWTM_ManageButtonClick: end", null);
             }
             catch (Exception ex)
             {
-                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "ButtonTextWTM_ManageButtonClick: exception " + ex.Message, (string)null);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "ButtonTextWTM_ManageButtonClick: exception " + ex.Message, null);
             }
         }
 
         private void ButtonImageWTM_NewButtonClick(object sender, RoutedEventArgs e)
         {
-            LayoutEditorData.SendObjectRequest(((Component)ImageWTMsComponent).GUID, (Preset)null, true, Semantics.IMAGE_WATERMARK);
+            LayoutEditorData.SendObjectRequest(ImageWTMsComponent.GUID, null, true, Semantics.IMAGE_WATERMARK);
         }
 
         private void ButtonImageWTM_ManageButtonClick(object sender, RoutedEventArgs e)
         {
-            LayoutEditorData.SendObjectRequest(((Component)ImageWTMsComponent).GUID, (Preset)null, false, Semantics.IMAGE_WATERMARK);
+            LayoutEditorData.SendObjectRequest(ImageWTMsComponent.GUID, null, false, Semantics.IMAGE_WATERMARK);
         }
 
         private void ButtonOverlays_NewButtonClick(object sender, RoutedEventArgs e)
         {
             try
             {
-                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ButtonOverlays_NewButtonClick: start", (string)null);
-                LayoutEditorData.SendObjectRequest(((Component)OverlaysComponent).GUID, (Preset)null, true, Semantics.OVERLAY);
-                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ButtonOverlays_NewButtonClick: end", (string)null);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ButtonOverlays_NewButtonClick: start", null);
+                LayoutEditorData.SendObjectRequest(OverlaysComponent.GUID, null, true, Semantics.OVERLAY);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ButtonOverlays_NewButtonClick: end", null);
             }
             catch (Exception ex)
             {
-                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "ButtonOverlays_NewButtonClick: exception " + ex.Message, (string)null);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "ButtonOverlays_NewButtonClick: exception " + ex.Message, null);
             }
         }
 
@@ -177,24 +177,24 @@ namespace LayoutEditor
         {
             try
             {
-                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ButtonOverlays_ManageButtonClick: start", (string)null);
-                LayoutEditorData.SendObjectRequest(((Component)OverlaysComponent).GUID, (Preset)null, false, Semantics.OVERLAY);
-                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ButtonOverlays_ManageButtonClick: end", (string)null);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ButtonOverlays_ManageButtonClick: start", null);
+                LayoutEditorData.SendObjectRequest(OverlaysComponent.GUID, null, false, Semantics.OVERLAY);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ButtonOverlays_ManageButtonClick: end", null);
             }
             catch (Exception ex)
             {
-                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "ButtonOverlays_ManageButtonClick: exception " + ex.Message, (string)null);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "ButtonOverlays_ManageButtonClick: exception " + ex.Message, null);
             }
         }
 
         private void ButtonSignatures_NewButtonClick(object sender, RoutedEventArgs e)
         {
-            LayoutEditorData.SendObjectRequest(((Component)SignaturesComponent).GUID, (Preset)null, true, Semantics.SIGNATURE);
+            LayoutEditorData.SendObjectRequest(SignaturesComponent.GUID, null, true, Semantics.SIGNATURE);
         }
 
         private void ButtonSignatures_ManageButtonClick(object sender, RoutedEventArgs e)
         {
-            LayoutEditorData.SendObjectRequest(((Component)SignaturesComponent).GUID, (Preset)null, false, Semantics.SIGNATURE);
+            LayoutEditorData.SendObjectRequest(SignaturesComponent.GUID, null, false, Semantics.SIGNATURE);
         }
 
         private void LockButton_Click(object sender, RoutedEventArgs e)
@@ -225,7 +225,7 @@ namespace LayoutEditor
                         }
                     }
                 }
-                CurrentProfile.References[Semantics.IMAGE_WATERMARK].Add((Preset)preset);
+                CurrentProfile.References[Semantics.IMAGE_WATERMARK].Add(preset);
             }
             else if (actualPreset1 is TextWatermarksPreset)
             {
@@ -245,7 +245,7 @@ namespace LayoutEditor
                         }
                     }
                 }
-                CurrentProfile.References[Semantics.TEXT_WATERMARK].Add((Preset)preset);
+                CurrentProfile.References[Semantics.TEXT_WATERMARK].Add(preset);
             }
             else if (actualPreset1 is OverlaysPreset)
             {
@@ -265,7 +265,7 @@ namespace LayoutEditor
                         }
                     }
                 }
-                CurrentProfile.References[Semantics.OVERLAY].Add((Preset)preset);
+                CurrentProfile.References[Semantics.OVERLAY].Add(preset);
             }
             else if (actualPreset1 is SignaturesPreset)
             {
@@ -285,7 +285,7 @@ namespace LayoutEditor
                         }
                     }
                 }
-                CurrentProfile.References[Semantics.SIGNATURE].Add((Preset)preset);
+                CurrentProfile.References[Semantics.SIGNATURE].Add(preset);
             }
             preset.AddReference(Semantics.LAYOUT, LayoutEditorComponents[selectedIndex].LayoutComponent.CurrentPreset);
             LayoutEditorComponents[selectedIndex].LayoutComponent.OnPreModify();

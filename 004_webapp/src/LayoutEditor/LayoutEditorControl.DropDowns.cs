@@ -40,42 +40,42 @@ namespace LayoutEditor
                 if (lc.LeftAnchorCheckView)
                 {
                     if (!lc.LeftAnchorPercentView)
-                        s += "Left anchor: " + (1000 * Convertors.ConvertValueInUnit((MeasurementUnit)(lc.UnitView.Index), (MeasurementUnit)MeasurementUnit.Millimeter, lc.LeftAnchorValueView)).ToString().Replace(',', '.') + "\n";
+                        s += "Left anchor: " + (1000 * Convertors.ConvertValueInUnit((MeasurementUnit)(lc.UnitView.Index), MeasurementUnit.Millimeter, lc.LeftAnchorValueView)).ToString().Replace(',', '.') + "\n";
                     else
                         s += "Left anchor(%): " + lc.LeftAnchorValueView.ToString().Replace(',', '.') + "\n";
                 }
                 if (lc.RightAnchorCheckView)
                 {
                     if (!lc.RightAnchorPercentView)
-                        s += "Right anchor: " + (1000 * Convertors.ConvertValueInUnit((MeasurementUnit)(lc.UnitView.Index), (MeasurementUnit)MeasurementUnit.Millimeter, lc.RightAnchorValueView)).ToString().Replace(',', '.') + "\n";
+                        s += "Right anchor: " + (1000 * Convertors.ConvertValueInUnit((MeasurementUnit)(lc.UnitView.Index), MeasurementUnit.Millimeter, lc.RightAnchorValueView)).ToString().Replace(',', '.') + "\n";
                     else
                         s += "Right anchor(%): " + lc.RightAnchorValueView.ToString().Replace(',', '.') + "\n";
                 }
                 if (lc.TopAnchorCheckView)
                 {
                     if (!lc.TopAnchorPercentView)
-                        s += "Top anchor: " + (1000 * Convertors.ConvertValueInUnit((MeasurementUnit)(lc.UnitView.Index), (MeasurementUnit)MeasurementUnit.Millimeter, lc.TopAnchorValueView)).ToString().Replace(',', '.') + "\n";
+                        s += "Top anchor: " + (1000 * Convertors.ConvertValueInUnit((MeasurementUnit)(lc.UnitView.Index), MeasurementUnit.Millimeter, lc.TopAnchorValueView)).ToString().Replace(',', '.') + "\n";
                     else
                         s += "Top anchor(%): " + lc.TopAnchorValueView.ToString().Replace(',', '.') + "\n";
                 }
                 if (lc.BottomAnchorCheckView)
                 {
                     if (!lc.BottomAnchorPercentView)
-                        s += "Bottom anchor: " + (1000 * Convertors.ConvertValueInUnit((MeasurementUnit)(lc.UnitView.Index), (MeasurementUnit)MeasurementUnit.Millimeter, lc.BottomAnchorValueView)).ToString().Replace(',', '.') + "\n";
+                        s += "Bottom anchor: " + (1000 * Convertors.ConvertValueInUnit((MeasurementUnit)(lc.UnitView.Index), MeasurementUnit.Millimeter, lc.BottomAnchorValueView)).ToString().Replace(',', '.') + "\n";
                     else
                         s += "Bottom anchor(%): " + lc.BottomAnchorValueView.ToString().Replace(',', '.') + "\n";
                 }
                 if (lc.HorizontalAnchorCheckView)
                 {
                     if (!lc.HorizontalAnchorPercentView)
-                        s += "Horizontal anchor: " + (1000 * Convertors.ConvertValueInUnit((MeasurementUnit)(lc.UnitView.Index), (MeasurementUnit)MeasurementUnit.Millimeter, lc.HorizontalAnchorValueView)).ToString().Replace(',', '.') + "\n";
+                        s += "Horizontal anchor: " + (1000 * Convertors.ConvertValueInUnit((MeasurementUnit)(lc.UnitView.Index), MeasurementUnit.Millimeter, lc.HorizontalAnchorValueView)).ToString().Replace(',', '.') + "\n";
                     else
                         s += "Horizontal anchor(%): " + lc.HorizontalAnchorValueView.ToString().Replace(',', '.') + "\n";
                 }
                 if (lc.VerticalAnchorCheckView)
                 {
                     if (!lc.VerticalAnchorPercentView)
-                        s += "Vertical anchor: " + (1000 * Convertors.ConvertValueInUnit((MeasurementUnit)(lc.UnitView.Index), (MeasurementUnit)MeasurementUnit.Millimeter, lc.VerticalAnchorValueView)).ToString().Replace(',', '.') + "\n";
+                        s += "Vertical anchor: " + (1000 * Convertors.ConvertValueInUnit((MeasurementUnit)(lc.UnitView.Index), MeasurementUnit.Millimeter, lc.VerticalAnchorValueView)).ToString().Replace(',', '.') + "\n";
                     else
                         s += "Vertical anchor(%): " + lc.VerticalAnchorValueView.ToString().Replace(',', '.') + "\n";
                 }

@@ -118,7 +118,7 @@ namespace LayoutEditor
         {
 
             LogMonitor = new ServiceClient.LogRegistryMonitor();
-            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "LayoutEditorControl: start");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "LayoutEditorControl: start");
             shouldZoom = false;
             ActionsCleaner = new ClearActionsEventDef();
             ActionsCleaner.ClearActionsEvent += new ClearActionsEventDef.ClearActionsDelegate(LayoutEditor_ClearActionsEvent);
@@ -132,9 +132,9 @@ namespace LayoutEditor
             this.LayoutEditorComponents = new ObservableCollection<LayoutItemTemplate>();
 
             InitializeComponent();
-            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "LayoutEditorControl: after comp initialization");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "LayoutEditorControl: after comp initialization");
             this.ButtonImageWTM.SetCenterContainerStyle();
-            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "LayoutEditorControl: after SetCenterContainerStyle");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "LayoutEditorControl: after SetCenterContainerStyle");
             this.workspace._layoutEditor = this;
             this.LayoutAtomsPanel.DataContext = this.LayoutEditorComponents;
             this.selectedLayoutObjects.DataContext = this;
@@ -161,7 +161,7 @@ namespace LayoutEditor
             this.OrientationIndex = -1;
             this.FormIndex = -1;
             this._appSelection = false;
-            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "LayoutEditorControl: ending");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "LayoutEditorControl: ending");
         }
 
         private bool FinishedUpdateEvent_FinishedUpdateEvent(object sender, System.EventArgs e)
@@ -208,7 +208,7 @@ namespace LayoutEditor
 
         private void CopyPresetsInComponent(Collection<Preset> presets, WAFramework.Component component, bool ignoreDefaults)
         {
-            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "CopyPresetsInComponent: start");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "CopyPresetsInComponent: start");
             if (presets != null)
             {
                 foreach (Preset preset in presets)
@@ -226,20 +226,20 @@ namespace LayoutEditor
                     }
                 }
             }
-            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "CopyPresetsInComponent: end");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "CopyPresetsInComponent: end");
         }
 
         public void RefreshPresetsLists()
         {
-            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: start");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: start");
             if (this.workspace == null)
             {
-                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR", "RefreshPresetsLists: null workspace");
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR", "RefreshPresetsLists: null workspace");
             }
             this.workspace._selectedComponent = null;
             if (this.TextWTMsComponent == null)
             {
-                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: first time load so init components");
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: first time load so init components");
 
                 try
                 {
@@ -248,7 +248,7 @@ namespace LayoutEditor
                 }
                 catch (Exception exc)
                 {
-                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR", "RefreshPresetsLists: exception initializing text watermark component " + exc.Message);
+                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR", "RefreshPresetsLists: exception initializing text watermark component " + exc.Message);
                 }
 
                 try
@@ -258,7 +258,7 @@ namespace LayoutEditor
                 }
                 catch (Exception exc)
                 {
-                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR", "RefreshPresetsLists: exception initializing image watermark component " + exc.Message);
+                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR", "RefreshPresetsLists: exception initializing image watermark component " + exc.Message);
                 }
 
                 try
@@ -268,7 +268,7 @@ namespace LayoutEditor
                 }
                 catch (Exception exc)
                 {
-                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR", "RefreshPresetsLists: exception initializing overlay component " + exc.Message);
+                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR", "RefreshPresetsLists: exception initializing overlay component " + exc.Message);
                 }
 
                 try
@@ -278,7 +278,7 @@ namespace LayoutEditor
                 }
                 catch (Exception exc)
                 {
-                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR", "RefreshPresetsLists: exception initializing signatures component " + exc.Message);
+                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR", "RefreshPresetsLists: exception initializing signatures component " + exc.Message);
                 }
                 try
                 {
@@ -287,7 +287,7 @@ namespace LayoutEditor
                 }
                 catch (Exception exc)
                 {
-                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR", "RefreshPresetsLists: exception initializing content component " + exc.Message);
+                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR", "RefreshPresetsLists: exception initializing content component " + exc.Message);
                 }
                 try
                 {
@@ -296,7 +296,7 @@ namespace LayoutEditor
                 }
                 catch (Exception exc)
                 {
-                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR", "RefreshPresetsLists: exception initializing borders component " + exc.Message);
+                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR", "RefreshPresetsLists: exception initializing borders component " + exc.Message);
                 }
 
                 try
@@ -305,7 +305,7 @@ namespace LayoutEditor
                 }
                 catch (Exception exc)
                 {
-                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR", "RefreshPresetsLists: exception registering text wtm component " + exc.Message);
+                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR", "RefreshPresetsLists: exception registering text wtm component " + exc.Message);
                 }
                 try
                 {
@@ -313,7 +313,7 @@ namespace LayoutEditor
                 }
                 catch (Exception exc)
                 {
-                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR", "RefreshPresetsLists: exception registering image wtm component " + exc.Message);
+                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR", "RefreshPresetsLists: exception registering image wtm component " + exc.Message);
                 }
                 try
                 {
@@ -321,7 +321,7 @@ namespace LayoutEditor
                 }
                 catch (Exception exc)
                 {
-                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR", "RefreshPresetsLists: exception registering signatures component " + exc.Message);
+                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR", "RefreshPresetsLists: exception registering signatures component " + exc.Message);
                 }
                 try
                 {
@@ -329,7 +329,7 @@ namespace LayoutEditor
                 }
                 catch (Exception exc)
                 {
-                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR", "RefreshPresetsLists: exception registering overlays component " + exc.Message);
+                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR", "RefreshPresetsLists: exception registering overlays component " + exc.Message);
                 }
             }
             else
@@ -345,44 +345,44 @@ namespace LayoutEditor
                 }
                 catch (Exception exc)
                 {
-                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR", "RefreshPresetsLists: exception clearing presets list " + exc.Message);
+                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "ERROR", "RefreshPresetsLists: exception clearing presets list " + exc.Message);
                 }
             }
-            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: after init components");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: after init components");
             if (this.LayoutEditorData == null)
             {
-                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: layout editor data is null");
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: layout editor data is null");
             }
             else
             {
-                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: layout editor data is NOT null");
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: layout editor data is NOT null");
             }
             SetProfileActions(this.CurrentProfile);
             this.CurrentProfile = this.LayoutEditorData.GetCurrentProfile();
             this.ComponentPresets = LayoutEditorData.GetPresetsForComponent(new Guid("fc4a8291e1c94448b8d8152445009d12"));
-            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: after getting text watermarks");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: after getting text watermarks");
             this.CopyPresetsInComponent(this.ComponentPresets, this.TextWTMsComponent, true);
-            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: after copying text watermarks");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: after copying text watermarks");
             this.ComponentPresets = LayoutEditorData.GetPresetsForComponent(new Guid("6a75c3ba38b04ed497b18610cfe74bac"));
-            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: after getting image watermarks");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: after getting image watermarks");
             this.CopyPresetsInComponent(this.ComponentPresets, this.ImageWTMsComponent, true);
-            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: after copying image watermarks");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: after copying image watermarks");
             this.ComponentPresets = LayoutEditorData.GetPresetsForComponent(new Guid("19065584fe214478a84b4b92f8732e4e"));
-            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: after getting overlays");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: after getting overlays");
             this.CopyPresetsInComponent(this.ComponentPresets, this.OverlaysComponent, true);
-            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: after copying overlays");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: after copying overlays");
             this.ComponentPresets = LayoutEditorData.GetPresetsForComponent(new Guid("b031158d12e74a5482d595420e73a321"));
-            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: after getting signatures");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: after getting signatures");
             this.CopyPresetsInComponent(this.ComponentPresets, this.SignaturesComponent, true);
             if (this.ComponentPresets.Count == 0)
             {
                 this.ButtonSignatures.ChangePopupOffset = false;
             }
-            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: after copying signatures");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: after copying signatures");
             this.ComponentPresets = LayoutEditorData.GetPresetsForComponent(new Guid("11A38B979DAC4220807B107F3B313ACE"));
-            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: after getting borders");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: after getting borders");
             this.CopyPresetsInComponent(this.ComponentPresets, this.BorderComponent, false);
-            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: after copying borders");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: after copying borders");
             if (this.BorderComponent.Presets.Count > 0)
             {
                 this.BorderComponent.SelectedPreset = this.BorderComponent.Presets[0];
@@ -423,7 +423,7 @@ namespace LayoutEditor
             {
                 _overlaysPreviews.Clear();
             }
-            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), (int)new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: end");
+            ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new System.Diagnostics.StackFrame(true).GetFileName()), new System.Diagnostics.StackFrame(true).GetFileLineNumber(), "TRACE", "RefreshPresetsLists: end");
         }
 
 

@@ -871,7 +871,7 @@ namespace LayoutEditor
 
         int selectedIndex = this._layoutEditor.GetIndexOfComponent(component.PreviewComponent);
 
-        if (this._layoutEditor.LayoutEditorComponents[(int)selectedIndex].ActualPreset is ContentPreset)
+        if (this._layoutEditor.LayoutEditorComponents[selectedIndex].ActualPreset is ContentPreset)
         {
           var newPreview = this._layoutEditor.GetPreview(component.PreviewComponent, this._layoutEditor.ContentComponent.CurrentPreset);
 
