@@ -25,10 +25,10 @@ namespace LayoutEditor
         {
             if (selectedLayoutObjects.SelectedItem == null || _refresh)
                 return;
-            var val = BorderComponent.SelectedPreset as BordersPreset;
+            var border = BorderComponent.SelectedPreset as BordersPreset;
             var layoutEditorComponent = (selectedLayoutObjects.SelectedItem as LayoutItemTemplate).LayoutComponent;
-            workspace.SelectedBorderWidth = val.BorderWidth;
-            if (!_refresh && !undo && (!redo && !layoutEditorComponent._modifyInWorkspace) && (layoutEditorComponent.CurrentPreset.References.ContainsKey(Semantics.BORDER) && layoutEditorComponent.CurrentPreset.References[Semantics.BORDER].Count > 0 && (layoutEditorComponent.CurrentPreset.References[Semantics.BORDER][0] as BordersPreset).Id != val.Id))
+            workspace.SelectedBorderWidth = border.BorderWidth;
+            if (!_refresh && !undo && (!redo && !layoutEditorComponent._modifyInWorkspace) && (layoutEditorComponent.CurrentPreset.References.ContainsKey(Semantics.BORDER) && layoutEditorComponent.CurrentPreset.References[Semantics.BORDER].Count > 0 && (layoutEditorComponent.CurrentPreset.References[Semantics.BORDER][0] as BordersPreset).Id != border.Id))
             {
                 var changeBorderAction = new ChangeBorderAction();
                 changeBorderAction.LayoutEditor = this;
@@ -45,16 +45,16 @@ namespace LayoutEditor
                     p = null;
                 }
                 changeBorderAction.PreviousBorder = p as BordersPreset;
-                changeBorderAction.Border = val;
+                changeBorderAction.Border = border;
                 if (!workspace.SelectedComponentPreviousUseBorder)
                     workspace.SelectedComponentPreviousUseBorder = true;
                 workspace.AddAction(changeBorderAction);
                 CheckActionIndex();
-                ChangeBorderReference(val, layoutEditorComponent);
+                ChangeBorderReference(border, layoutEditorComponent);
                 workspace.AddBorder(layoutEditorComponent);
                 layoutEditorComponent.OnPreModify();
-                if (((Preset)val).Creator == PresetCreator.Predefined)
-                    LayoutEditorData.SetPredefinedSelectedValue(((Preset)val).VendorName);
+                if (border.Creator == PresetCreator.Predefined)
+                    LayoutEditorData.SetPredefinedSelectedValue(border.VendorName);
                 else
                     LayoutEditorData.SetPredefinedSelectedValue(string.Empty);
             }
@@ -202,22 +202,22 @@ namespace LayoutEditor
             if (selectedLayoutObjects.SelectedIndex <= -1)
                 return;
             int selectedIndex = selectedLayoutObjects.SelectedIndex;
-            Preset actualPreset1 = LayoutEditorComponents[selectedIndex].ActualPreset;
-            Preset preset = LayoutEditorData.LoadPresetById(actualPreset1.Id);
+            Preset originalPreset = LayoutEditorComponents[selectedIndex].ActualPreset;
+            Preset preset = LayoutEditorData.LoadPresetById(originalPreset.Id);
             preset.IsTemporary = true;
             preset.Id = Guid.NewGuid();
             LayoutEditorComponents[selectedIndex].ActualPreset = preset;
-            if (actualPreset1 is ImageWatermarksPreset)
+            if (originalPreset is ImageWatermarksPreset)
             {
                 for (int index = 0; index < CurrentProfile.References[Semantics.IMAGE_WATERMARK].Count; ++index)
                 {
-                    if (CurrentProfile.References[Semantics.IMAGE_WATERMARK][index].Id == actualPreset1.Id)
+                    if (CurrentProfile.References[Semantics.IMAGE_WATERMARK][index].Id == originalPreset.Id)
                     {
-                        foreach (LayoutsPreset actualPreset2 in CurrentProfile.References[Semantics.IMAGE_WATERMARK][index].References[Semantics.LAYOUT])
+                        foreach (LayoutsPreset layoutPreset in CurrentProfile.References[Semantics.IMAGE_WATERMARK][index].References[Semantics.LAYOUT])
                         {
-                            if (actualPreset2.Id == LayoutEditorComponents[selectedIndex].LayoutComponent.CurrentPreset.Id)
+                            if (layoutPreset.Id == LayoutEditorComponents[selectedIndex].LayoutComponent.CurrentPreset.Id)
                             {
-                                CurrentProfile.References[Semantics.IMAGE_WATERMARK][index].RemoveReference(Semantics.LAYOUT, actualPreset2);
+                                CurrentProfile.References[Semantics.IMAGE_WATERMARK][index].RemoveReference(Semantics.LAYOUT, layoutPreset);
                                 if (CurrentProfile.References[Semantics.IMAGE_WATERMARK][index].References[Semantics.LAYOUT].Count == 0)
                                     CurrentProfile.RemoveReference(Semantics.IMAGE_WATERMARK, CurrentProfile.References[Semantics.IMAGE_WATERMARK][index]);
                                 break;
@@ -227,17 +227,17 @@ namespace LayoutEditor
                 }
                 CurrentProfile.References[Semantics.IMAGE_WATERMARK].Add(preset);
             }
-            else if (actualPreset1 is TextWatermarksPreset)
+            else if (originalPreset is TextWatermarksPreset)
             {
                 for (int index = 0; index < CurrentProfile.References[Semantics.TEXT_WATERMARK].Count; ++index)
                 {
-                    if (CurrentProfile.References[Semantics.TEXT_WATERMARK][index].Id == actualPreset1.Id)
+                    if (CurrentProfile.References[Semantics.TEXT_WATERMARK][index].Id == originalPreset.Id)
                     {
-                        foreach (LayoutsPreset actualPreset2 in CurrentProfile.References[Semantics.TEXT_WATERMARK][index].References[Semantics.LAYOUT])
+                        foreach (LayoutsPreset layoutPreset in CurrentProfile.References[Semantics.TEXT_WATERMARK][index].References[Semantics.LAYOUT])
                         {
-                            if (actualPreset2.Id == LayoutEditorComponents[selectedIndex].LayoutComponent.CurrentPreset.Id)
+                            if (layoutPreset.Id == LayoutEditorComponents[selectedIndex].LayoutComponent.CurrentPreset.Id)
                             {
-                                CurrentProfile.References[Semantics.TEXT_WATERMARK][index].RemoveReference(Semantics.LAYOUT, actualPreset2);
+                                CurrentProfile.References[Semantics.TEXT_WATERMARK][index].RemoveReference(Semantics.LAYOUT, layoutPreset);
                                 if (CurrentProfile.References[Semantics.TEXT_WATERMARK][index].References[Semantics.LAYOUT].Count == 0)
                                     CurrentProfile.RemoveReference(Semantics.TEXT_WATERMARK, CurrentProfile.References[Semantics.TEXT_WATERMARK][index]);
                                 break;
@@ -247,17 +247,17 @@ namespace LayoutEditor
                 }
                 CurrentProfile.References[Semantics.TEXT_WATERMARK].Add(preset);
             }
-            else if (actualPreset1 is OverlaysPreset)
+            else if (originalPreset is OverlaysPreset)
             {
                 for (int index = 0; index < CurrentProfile.References[Semantics.OVERLAY].Count; ++index)
                 {
-                    if (CurrentProfile.References[Semantics.OVERLAY][index].Id == actualPreset1.Id)
+                    if (CurrentProfile.References[Semantics.OVERLAY][index].Id == originalPreset.Id)
                     {
-                        foreach (LayoutsPreset actualPreset2 in CurrentProfile.References[Semantics.OVERLAY][index].References[Semantics.LAYOUT])
+                        foreach (LayoutsPreset layoutPreset in CurrentProfile.References[Semantics.OVERLAY][index].References[Semantics.LAYOUT])
                         {
-                            if (actualPreset2.Id == LayoutEditorComponents[selectedIndex].LayoutComponent.CurrentPreset.Id)
+                            if (layoutPreset.Id == LayoutEditorComponents[selectedIndex].LayoutComponent.CurrentPreset.Id)
                             {
-                                CurrentProfile.References[Semantics.OVERLAY][index].RemoveReference(Semantics.LAYOUT, actualPreset2);
+                                CurrentProfile.References[Semantics.OVERLAY][index].RemoveReference(Semantics.LAYOUT, layoutPreset);
                                 if (CurrentProfile.References[Semantics.OVERLAY][index].References[Semantics.LAYOUT].Count == 0)
                                     CurrentProfile.RemoveReference(Semantics.OVERLAY, CurrentProfile.References[Semantics.OVERLAY][index]);
                                 break;
@@ -267,17 +267,17 @@ namespace LayoutEditor
                 }
                 CurrentProfile.References[Semantics.OVERLAY].Add(preset);
             }
-            else if (actualPreset1 is SignaturesPreset)
+            else if (originalPreset is SignaturesPreset)
             {
                 for (int index = 0; index < CurrentProfile.References[Semantics.SIGNATURE].Count; ++index)
                 {
-                    if (CurrentProfile.References[Semantics.SIGNATURE][index].Id == actualPreset1.Id)
+                    if (CurrentProfile.References[Semantics.SIGNATURE][index].Id == originalPreset.Id)
                     {
-                        foreach (LayoutsPreset actualPreset2 in CurrentProfile.References[Semantics.SIGNATURE][index].References[Semantics.LAYOUT])
+                        foreach (LayoutsPreset layoutPreset in CurrentProfile.References[Semantics.SIGNATURE][index].References[Semantics.LAYOUT])
                         {
-                            if (actualPreset2.Id == LayoutEditorComponents[selectedIndex].LayoutComponent.CurrentPreset.Id)
+                            if (layoutPreset.Id == LayoutEditorComponents[selectedIndex].LayoutComponent.CurrentPreset.Id)
                             {
-                                CurrentProfile.References[Semantics.SIGNATURE][index].RemoveReference(Semantics.LAYOUT, actualPreset2);
+                                CurrentProfile.References[Semantics.SIGNATURE][index].RemoveReference(Semantics.LAYOUT, layoutPreset);
                                 if (CurrentProfile.References[Semantics.SIGNATURE][index].References[Semantics.LAYOUT].Count == 0)
                                     CurrentProfile.RemoveReference(Semantics.SIGNATURE, CurrentProfile.References[Semantics.SIGNATURE][index]);
                                 break;

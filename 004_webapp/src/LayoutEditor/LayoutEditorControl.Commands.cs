@@ -636,17 +636,17 @@ namespace LayoutEditor
                     {
                         if (imageWTM.Id == this.LayoutEditorComponents[selectedIndex].ActualPreset.Id)
                         {
-                            foreach (LayoutsPreset loayout in imageWTM.References[Semantics.LAYOUT])
+                            foreach (LayoutsPreset layout in imageWTM.References[Semantics.LAYOUT])
                             {
-                                if (loayout.Id == this.LayoutEditorComponents[selectedIndex].LayoutComponent.CurrentPreset.Id)
+                                if (layout.Id == this.LayoutEditorComponents[selectedIndex].LayoutComponent.CurrentPreset.Id)
                                 {
                                     // remove border references
-                                    if (loayout.References.ContainsKey(Semantics.BORDER))
+                                    if (layout.References.ContainsKey(Semantics.BORDER))
                                     {
-                                        loayout.References[Semantics.BORDER].Clear();
+                                        layout.References[Semantics.BORDER].Clear();
                                     }
 
-                                    imageWTM.RemoveReference(Semantics.LAYOUT, loayout);
+                                    imageWTM.RemoveReference(Semantics.LAYOUT, layout);
                                     break;
                                 }
                             }
@@ -664,17 +664,17 @@ namespace LayoutEditor
                     {
                         if (textWTM.Id == this.LayoutEditorComponents[selectedIndex].ActualPreset.Id)
                         {
-                            foreach (LayoutsPreset loayout in textWTM.References[Semantics.LAYOUT])
+                            foreach (LayoutsPreset layout in textWTM.References[Semantics.LAYOUT])
                             {
-                                if (loayout.Id == this.LayoutEditorComponents[selectedIndex].LayoutComponent.CurrentPreset.Id)
+                                if (layout.Id == this.LayoutEditorComponents[selectedIndex].LayoutComponent.CurrentPreset.Id)
                                 {
                                     // remove border references
-                                    if (loayout.References.ContainsKey(Semantics.BORDER))
+                                    if (layout.References.ContainsKey(Semantics.BORDER))
                                     {
-                                        loayout.References[Semantics.BORDER].Clear();
+                                        layout.References[Semantics.BORDER].Clear();
                                     }
 
-                                    textWTM.RemoveReference(Semantics.LAYOUT, loayout);
+                                    textWTM.RemoveReference(Semantics.LAYOUT, layout);
                                     break;
                                 }
                             }
@@ -692,17 +692,17 @@ namespace LayoutEditor
                     {
                         if (overlay.Id == this.LayoutEditorComponents[selectedIndex].ActualPreset.Id)
                         {
-                            foreach (LayoutsPreset loayout in overlay.References[Semantics.LAYOUT])
+                            foreach (LayoutsPreset layout in overlay.References[Semantics.LAYOUT])
                             {
-                                if (loayout.Id == this.LayoutEditorComponents[selectedIndex].LayoutComponent.CurrentPreset.Id)
+                                if (layout.Id == this.LayoutEditorComponents[selectedIndex].LayoutComponent.CurrentPreset.Id)
                                 {
                                     // remove border references
-                                    if (loayout.References.ContainsKey(Semantics.BORDER))
+                                    if (layout.References.ContainsKey(Semantics.BORDER))
                                     {
-                                        loayout.References[Semantics.BORDER].Clear();
+                                        layout.References[Semantics.BORDER].Clear();
                                     }
 
-                                    overlay.RemoveReference(Semantics.LAYOUT, loayout);
+                                    overlay.RemoveReference(Semantics.LAYOUT, layout);
                                     break;
                                 }
                             }

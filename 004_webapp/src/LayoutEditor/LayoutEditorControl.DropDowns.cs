@@ -323,7 +323,7 @@ namespace LayoutEditor
 
             if (!undo && !redo)
             {
-                AddDeleteAction aca = new AddDeleteAction
+                AddDeleteAction addAction = new AddDeleteAction
                 {
                     LayoutComponent = LayoutEditorComponents[LayoutEditorComponents.Count - 1].LayoutComponent,
                     LayoutEditorControl = this,
@@ -331,7 +331,7 @@ namespace LayoutEditor
                     ObjectPreview = workspace.GetPreviewGrid(LayoutEditorComponents[LayoutEditorComponents.Count - 1].LayoutComponent),
                     AddDeleteType = AddDeleteType.Add
                 };
-                workspace.AddAction(aca);
+                workspace.AddAction(addAction);
                 CheckActionIndex();
                 undoButton.IsEnabled = true;
             }
@@ -357,7 +357,7 @@ namespace LayoutEditor
                     tp.AddReference(Semantics.LAYOUT, lp);
             if (!undo && !redo)
             {
-                AddDeleteAction aca = new AddDeleteAction
+                AddDeleteAction addAction = new AddDeleteAction
                 {
                     LayoutComponent = LayoutEditorComponents[LayoutEditorComponents.Count - 1].LayoutComponent,
                     LayoutEditorControl = this,
@@ -365,7 +365,7 @@ namespace LayoutEditor
                     ObjectPreview = workspace.GetPreviewGrid(LayoutEditorComponents[LayoutEditorComponents.Count - 1].LayoutComponent),
                     AddDeleteType = AddDeleteType.Add
                 };
-                workspace.AddAction(aca);
+                workspace.AddAction(addAction);
                 CheckActionIndex();
                 undoButton.IsEnabled = true;
             }
@@ -394,7 +394,7 @@ namespace LayoutEditor
 
                 if (!undo && !redo)
                 {
-                    AddDeleteAction aca = new AddDeleteAction
+                    AddDeleteAction addAction = new AddDeleteAction
                     {
                         LayoutComponent = LayoutEditorComponents[LayoutEditorComponents.Count - 1].LayoutComponent,
                         LayoutEditorControl = this,
@@ -402,7 +402,7 @@ namespace LayoutEditor
                         ObjectPreview = workspace.GetPreviewGrid(LayoutEditorComponents[LayoutEditorComponents.Count - 1].LayoutComponent),
                         AddDeleteType = AddDeleteType.Add
                     };
-                    workspace.AddAction(aca);
+                    workspace.AddAction(addAction);
                     CheckActionIndex();
                     undoButton.IsEnabled = true;
                 }

@@ -347,14 +347,14 @@ namespace LayoutEditor
                 foreach (var presetProperty in ImageWTMsComponent.Presets)
                 {
                     ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForImageWTMsPresets: start for " + presetProperty.Id.ToString());
-                    bool volumeRestorePreset = false;
+                    bool restoreImageFile = false;
                     string oldImageFile = null;
 
                     if (((ImageWatermarksPreset)presetProperty).ImageFile == null || ((ImageWatermarksPreset)presetProperty).ImageFile.Length == 0)
                     {
                         oldImageFile = ((ImageWatermarksPreset)presetProperty).ImageFile;
                         ((ImageWatermarksPreset)presetProperty).ImageFile = LayoutEditorData.GetFilesPath() + "\\DefaultFiles\\default.png";
-                        volumeRestorePreset = true;
+                        restoreImageFile = true;
                     }
 
                     int nPos = ((ImageWatermarksPreset)presetProperty).ImageFile.LastIndexOf("\\");
@@ -380,7 +380,7 @@ namespace LayoutEditor
 
                     _imageWTMsPreviews.Add(presetProperty.Id, _previewComboContainer);
 
-                    if (volumeRestorePreset)
+                    if (restoreImageFile)
                     {
                         ((ImageWatermarksPreset)presetProperty).ImageFile = oldImageFile;
                     }
@@ -450,14 +450,14 @@ namespace LayoutEditor
                 foreach (var presetProperty in _comboSignatureComponent.Presets)
                 {
                     ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForSignaturesPresets: start for " + presetProperty.Id.ToString());
-                    bool volumeRestorePreset = false;
+                    bool restoreImageFile = false;
                     string oldImageFile = null;
 
                     if (((SignaturesPreset)presetProperty).ImageFileName == null || ((SignaturesPreset)presetProperty).ImageFileName.Length == 0)
                     {
                         oldImageFile = ((SignaturesPreset)presetProperty).ImageFileName;
                         ((SignaturesPreset)presetProperty).ImageFileName = LayoutEditorData.GetFilesPath() + "\\DefaultFiles\\default.png";
-                        volumeRestorePreset = true;
+                        restoreImageFile = true;
                     }
 
                     _comboSignatureComponent.CurrentPreset = presetProperty;
@@ -493,7 +493,7 @@ namespace LayoutEditor
                     _previewComboContainer.Width = 379.22;
                     _signaturesPreviews.Add(presetProperty.Id, _previewComboContainer);
 
-                    if (volumeRestorePreset)
+                    if (restoreImageFile)
                     {
                         ((SignaturesPreset)presetProperty).ImageFileName = oldImageFile;
                     }

@@ -147,9 +147,9 @@ namespace LayoutEditor
                             ptrZero = IntPtr.Zero;
                             if (info.pDevMode == IntPtr.Zero)
                             {
-                                IntPtr threeInts = System.Runtime.InteropServices.Marshal.AllocCoTaskMem(PrinterUtils.DocumentProperties(IntPtr.Zero, hDeviceMode, printerName, IntPtr.Zero, IntPtr.Zero, 0));
-                                PrinterUtils.DocumentProperties(IntPtr.Zero, hDeviceMode, printerName, threeInts, IntPtr.Zero, PrinterUtils.DM_OUT_BUFFER);
-                                info.pDevMode = threeInts;     // Associate the new driver-initialized devmode with printer
+                                IntPtr devModeBuffer = System.Runtime.InteropServices.Marshal.AllocCoTaskMem(PrinterUtils.DocumentProperties(IntPtr.Zero, hDeviceMode, printerName, IntPtr.Zero, IntPtr.Zero, 0));
+                                PrinterUtils.DocumentProperties(IntPtr.Zero, hDeviceMode, printerName, devModeBuffer, IntPtr.Zero, PrinterUtils.DM_OUT_BUFFER);
+                                info.pDevMode = devModeBuffer;     // Associate the new driver-initialized devmode with printer
                             }
                             ptrSystemBuffer = Marshal.AllocHGlobal(PrinterUtils.DocumentProperties(IntPtr.Zero, hDeviceMode, printerName, IntPtr.Zero, ptrZero, 0));
 
