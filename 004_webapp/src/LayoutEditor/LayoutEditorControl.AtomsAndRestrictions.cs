@@ -38,7 +38,7 @@ namespace LayoutEditor
                 object p;
                 if (layoutEditorComponent.CurrentPreset.References.ContainsKey(Semantics.BORDER))
                 {
-                    p = layoutEditorComponent.CurrentPreset.References[Semantics.BORDER].Count > 0 ? (object)(layoutEditorComponent.CurrentPreset.References[Semantics.BORDER][0] as BordersPreset) : null;
+                    p = layoutEditorComponent.CurrentPreset.References[Semantics.BORDER].Count > 0 ? (layoutEditorComponent.CurrentPreset.References[Semantics.BORDER][0] as BordersPreset) : null;
                 }
                 else
                 {
@@ -79,11 +79,11 @@ namespace LayoutEditor
         {
             add
             {
-                AddHandler(LayoutEditorControl.BorderNewButtonClickEvent, (Delegate)value);
+                AddHandler(LayoutEditorControl.BorderNewButtonClickEvent, value);
             }
             remove
             {
-                RemoveHandler(LayoutEditorControl.BorderNewButtonClickEvent, (Delegate)value);
+                RemoveHandler(LayoutEditorControl.BorderNewButtonClickEvent, value);
             }
         }
 

@@ -124,8 +124,8 @@ namespace LayoutEditor
             PrinterUtils.GetPrinter(hPrinter, 2, IntPtr.Zero, 0, out iPrinterInfo2Size);
             if (iPrinterInfo2Size > 0)
             {
-                IntPtr pPrinterInfo2 = Marshal.AllocHGlobal((int)iPrinterInfo2Size);
-                if (PrinterUtils.GetPrinter(hPrinter, 2, pPrinterInfo2, (int)iPrinterInfo2Size, out iPrinterInfo2Size))
+                IntPtr pPrinterInfo2 = Marshal.AllocHGlobal(iPrinterInfo2Size);
+                if (PrinterUtils.GetPrinter(hPrinter, 2, pPrinterInfo2, iPrinterInfo2Size, out iPrinterInfo2Size))
                 {
                     PrinterUtils.PRINTER_INFO_2 info = (PrinterUtils.PRINTER_INFO_2)Marshal.PtrToStructure(pPrinterInfo2, typeof(PrinterUtils.PRINTER_INFO_2));
                     IntPtr hDeviceMode;
