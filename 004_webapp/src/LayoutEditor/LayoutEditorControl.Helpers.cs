@@ -273,10 +273,10 @@ namespace LayoutEditor
              ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForTextWTMsPresets: start");
             try
             {
-                foreach (var presetProperty in TextWTMsComponent.Presets)
+                foreach (var preset in TextWTMsComponent.Presets)
                 {
-                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForTextWTMsPresets: start for preset " + presetProperty.Id.ToString());
-                    TextWTMsComponent.CurrentPreset = presetProperty;
+                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForTextWTMsPresets: start for preset " + preset.Id.ToString());
+                    TextWTMsComponent.CurrentPreset = preset;
                     NovaPDFUtils.NovaCustomControls.TextFormatter tf = TextWTMsComponent.GetPreview(-1, -1) as NovaPDFUtils.NovaCustomControls.TextFormatter;
 
                     ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForTextWTMsPresets: after getting preview");
@@ -312,7 +312,7 @@ namespace LayoutEditor
                     _previewComboContainer.Width = 330;
 
                     ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForTextWTMsPresets: after setting preview container size");
-                    _textWTMsPreviews.Add(presetProperty.Id, _previewComboContainer);
+                    _textWTMsPreviews.Add(preset.Id, _previewComboContainer);
                 }
             }
             catch (Exception exception)
@@ -344,29 +344,29 @@ namespace LayoutEditor
             ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForImageWTMsPresets: start");
             try
             {
-                foreach (var presetProperty in ImageWTMsComponent.Presets)
+                foreach (var preset in ImageWTMsComponent.Presets)
                 {
-                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForImageWTMsPresets: start for " + presetProperty.Id.ToString());
+                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForImageWTMsPresets: start for " + preset.Id.ToString());
                     bool restoreImageFile = false;
                     string oldImageFile = null;
 
-                    if (((ImageWatermarksPreset)presetProperty).ImageFile == null || ((ImageWatermarksPreset)presetProperty).ImageFile.Length == 0)
+                    if (((ImageWatermarksPreset)preset).ImageFile == null || ((ImageWatermarksPreset)preset).ImageFile.Length == 0)
                     {
-                        oldImageFile = ((ImageWatermarksPreset)presetProperty).ImageFile;
-                        ((ImageWatermarksPreset)presetProperty).ImageFile = LayoutEditorData.GetFilesPath() + "\\DefaultFiles\\default.png";
+                        oldImageFile = ((ImageWatermarksPreset)preset).ImageFile;
+                        ((ImageWatermarksPreset)preset).ImageFile = LayoutEditorData.GetFilesPath() + "\\DefaultFiles\\default.png";
                         restoreImageFile = true;
                     }
 
-                    int nPos = ((ImageWatermarksPreset)presetProperty).ImageFile.LastIndexOf("\\");
+                    int nPos = ((ImageWatermarksPreset)preset).ImageFile.LastIndexOf("\\");
 
-                    if (((ImageWatermarksPreset)presetProperty).Location == NovaPDFUtils.NovaUtil.LocationType.Network && nPos >= 0)
+                    if (((ImageWatermarksPreset)preset).Location == NovaPDFUtils.NovaUtil.LocationType.Network && nPos >= 0)
                     {
-                        ConnectToServer(((ImageWatermarksPreset)presetProperty).ImageFile.Substring(0, nPos), ((ImageWatermarksPreset)presetProperty).UserName, ((ImageWatermarksPreset)presetProperty).Password);
+                        ConnectToServer(((ImageWatermarksPreset)preset).ImageFile.Substring(0, nPos), ((ImageWatermarksPreset)preset).UserName, ((ImageWatermarksPreset)preset).Password);
                     }
 
                     ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForImageWTMsPresets: after getting image");
 
-                    ImageWTMsComponent.CurrentPreset = presetProperty;
+                    ImageWTMsComponent.CurrentPreset = preset;
                     Image imageWTMCombo = ImageWTMsComponent.GetPreview(-1, -1) as Image;
 
                     ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForImageWTMsPresets: after getting preview");
@@ -378,18 +378,18 @@ namespace LayoutEditor
 
                     ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForImageWTMsPresets: before setting preview size");
 
-                    _imageWTMsPreviews.Add(presetProperty.Id, _previewComboContainer);
+                    _imageWTMsPreviews.Add(preset.Id, _previewComboContainer);
 
                     if (restoreImageFile)
                     {
-                        ((ImageWatermarksPreset)presetProperty).ImageFile = oldImageFile;
+                        ((ImageWatermarksPreset)preset).ImageFile = oldImageFile;
                     }
 
-                    ImageWTMsComponent.CurrentPreset = presetProperty;
+                    ImageWTMsComponent.CurrentPreset = preset;
 
-                    if (((ImageWatermarksPreset)presetProperty).Location == NovaPDFUtils.NovaUtil.LocationType.Network)
+                    if (((ImageWatermarksPreset)preset).Location == NovaPDFUtils.NovaUtil.LocationType.Network)
                     {
-                        DisconnectFromServer(((ImageWatermarksPreset)presetProperty).ImageFile);
+                        DisconnectFromServer(((ImageWatermarksPreset)preset).ImageFile);
                     }
                 }
             }
@@ -406,10 +406,10 @@ namespace LayoutEditor
             ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForOverlaysPresets: start");
             try
             {
-                foreach (var presetProperty in OverlaysComponent.Presets)
+                foreach (var preset in OverlaysComponent.Presets)
                 {
-                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForOverlaysPresets: start for " + presetProperty.Id.ToString());
-                    OverlaysComponent.CurrentPreset = presetProperty;
+                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForOverlaysPresets: start for " + preset.Id.ToString());
+                    OverlaysComponent.CurrentPreset = preset;
                     GridContainer overlayCombo = OverlaysComponent.GetPreview(Workspace._formWidth, Workspace._formHeight) as GridContainer;
 
                     ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForOverlaysPresets: after getting preview");
@@ -431,7 +431,7 @@ namespace LayoutEditor
                     _previewComboContainer.Width = 100;
                     _previewComboContainer.Height = 50;
 
-                    _overlaysPreviews.Add(presetProperty.Id, _previewComboContainer);
+                    _overlaysPreviews.Add(preset.Id, _previewComboContainer);
                 }
             }
             catch (Exception exception)
@@ -447,26 +447,26 @@ namespace LayoutEditor
             ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForSignaturesPresets: start");
             try
             {
-                foreach (var presetProperty in _comboSignatureComponent.Presets)
+                foreach (var preset in _comboSignatureComponent.Presets)
                 {
-                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForSignaturesPresets: start for " + presetProperty.Id.ToString());
+                    ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForSignaturesPresets: start for " + preset.Id.ToString());
                     bool restoreImageFile = false;
                     string oldImageFile = null;
 
-                    if (((SignaturesPreset)presetProperty).ImageFileName == null || ((SignaturesPreset)presetProperty).ImageFileName.Length == 0)
+                    if (((SignaturesPreset)preset).ImageFileName == null || ((SignaturesPreset)preset).ImageFileName.Length == 0)
                     {
-                        oldImageFile = ((SignaturesPreset)presetProperty).ImageFileName;
-                        ((SignaturesPreset)presetProperty).ImageFileName = LayoutEditorData.GetFilesPath() + "\\DefaultFiles\\default.png";
+                        oldImageFile = ((SignaturesPreset)preset).ImageFileName;
+                        ((SignaturesPreset)preset).ImageFileName = LayoutEditorData.GetFilesPath() + "\\DefaultFiles\\default.png";
                         restoreImageFile = true;
                     }
 
-                    _comboSignatureComponent.CurrentPreset = presetProperty;
+                    _comboSignatureComponent.CurrentPreset = preset;
 
-                    int nPos = ((SignaturesPreset)presetProperty).ImageFileName.LastIndexOf("\\");
+                    int nPos = ((SignaturesPreset)preset).ImageFileName.LastIndexOf("\\");
 
-                    if (((SignaturesPreset)presetProperty).ImageLocation == NovaPDFUtils.NovaUtil.LocationType.Network && nPos >= 0)
+                    if (((SignaturesPreset)preset).ImageLocation == NovaPDFUtils.NovaUtil.LocationType.Network && nPos >= 0)
                     {
-                        ConnectToServer(((SignaturesPreset)presetProperty).ImageFileName.Substring(0, nPos), ((SignaturesPreset)presetProperty).ImageUserName, ((SignaturesPreset)presetProperty).ImagePassword);
+                        ConnectToServer(((SignaturesPreset)preset).ImageFileName.Substring(0, nPos), ((SignaturesPreset)preset).ImageUserName, ((SignaturesPreset)preset).ImagePassword);
                     }
 
                     ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, System.IO.Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "GeneratePreviewsForSignaturesPresets: before getting preview");
@@ -491,18 +491,18 @@ namespace LayoutEditor
                     _previewComboContainer.Children.Add(targetImage);
                     _previewComboContainer.Height = 105.84;
                     _previewComboContainer.Width = 379.22;
-                    _signaturesPreviews.Add(presetProperty.Id, _previewComboContainer);
+                    _signaturesPreviews.Add(preset.Id, _previewComboContainer);
 
                     if (restoreImageFile)
                     {
-                        ((SignaturesPreset)presetProperty).ImageFileName = oldImageFile;
+                        ((SignaturesPreset)preset).ImageFileName = oldImageFile;
                     }
 
-                    _comboSignatureComponent.CurrentPreset = presetProperty;
+                    _comboSignatureComponent.CurrentPreset = preset;
 
-                    if (((SignaturesPreset)presetProperty).ImageLocation == NovaPDFUtils.NovaUtil.LocationType.Network)
+                    if (((SignaturesPreset)preset).ImageLocation == NovaPDFUtils.NovaUtil.LocationType.Network)
                     {
-                        DisconnectFromServer(((SignaturesPreset)presetProperty).ImageFileName);
+                        DisconnectFromServer(((SignaturesPreset)preset).ImageFileName);
                     }
                 }
             }
