@@ -1045,30 +1045,30 @@ namespace LayoutEditor
 
         public static double CalculateHorizontalSkew(LayoutComponent layoutComponent)
         {
-            double iwx = 1;
+            double ratioX = 1;
             if (layoutComponent.LeftAnchorCheckView && layoutComponent.RightAnchorCheckView && layoutComponent.AllowStretchingView)
             {
-                double iwwf = Convertors.GetAnchorValue(layoutComponent.LeftAnchorPercentView, layoutComponent.LeftAnchorValueView, layoutComponent.InitialFormWidthView, (MeasurementUnit)layoutComponent.UnitView.Index)
+                double initialAnchorsFraction = Convertors.GetAnchorValue(layoutComponent.LeftAnchorPercentView, layoutComponent.LeftAnchorValueView, layoutComponent.InitialFormWidthView, (MeasurementUnit)layoutComponent.UnitView.Index)
                     + Convertors.GetAnchorValue(layoutComponent.RightAnchorPercentView, layoutComponent.RightAnchorValueView, layoutComponent.InitialFormWidthView, (MeasurementUnit)layoutComponent.UnitView.Index);
-                double wwf = Convertors.GetAnchorValue(layoutComponent.LeftAnchorPercentView, layoutComponent.LeftAnchorValueView, layoutComponent.FormWidthView, (MeasurementUnit)layoutComponent.UnitView.Index)
+                double anchorsFraction = Convertors.GetAnchorValue(layoutComponent.LeftAnchorPercentView, layoutComponent.LeftAnchorValueView, layoutComponent.FormWidthView, (MeasurementUnit)layoutComponent.UnitView.Index)
                     + Convertors.GetAnchorValue(layoutComponent.RightAnchorPercentView, layoutComponent.RightAnchorValueView, layoutComponent.FormWidthView, (MeasurementUnit)layoutComponent.UnitView.Index);
-                iwx = (1 - wwf) * layoutComponent.FormWidthView / ((1 - iwwf) * layoutComponent.InitialFormWidthView);
+                ratioX = (1 - anchorsFraction) * layoutComponent.FormWidthView / ((1 - initialAnchorsFraction) * layoutComponent.InitialFormWidthView);
             }
-            return iwx;
+            return ratioX;
         }
 
         public static double CalculateVerticalSkew(LayoutComponent layoutComponent)
         {
-            double iwy = 1;
+            double ratioY = 1;
             if (layoutComponent.TopAnchorCheckView && layoutComponent.BottomAnchorCheckView && layoutComponent.AllowStretchingView)
             {
-                double iwhf = Convertors.GetAnchorValue(layoutComponent.TopAnchorPercentView, layoutComponent.TopAnchorValueView, layoutComponent.InitialFormHeightView, (MeasurementUnit)layoutComponent.UnitView.Index)
+                double initialAnchorsFraction = Convertors.GetAnchorValue(layoutComponent.TopAnchorPercentView, layoutComponent.TopAnchorValueView, layoutComponent.InitialFormHeightView, (MeasurementUnit)layoutComponent.UnitView.Index)
                     + Convertors.GetAnchorValue(layoutComponent.BottomAnchorPercentView, layoutComponent.BottomAnchorValueView, layoutComponent.InitialFormHeightView, (MeasurementUnit)layoutComponent.UnitView.Index);
-                double hhf = Convertors.GetAnchorValue(layoutComponent.TopAnchorPercentView, layoutComponent.TopAnchorValueView, layoutComponent.FormHeightView, (MeasurementUnit)layoutComponent.UnitView.Index)
+                double anchorsFraction = Convertors.GetAnchorValue(layoutComponent.TopAnchorPercentView, layoutComponent.TopAnchorValueView, layoutComponent.FormHeightView, (MeasurementUnit)layoutComponent.UnitView.Index)
                     + Convertors.GetAnchorValue(layoutComponent.BottomAnchorPercentView, layoutComponent.BottomAnchorValueView, layoutComponent.FormHeightView, (MeasurementUnit)layoutComponent.UnitView.Index);
-                iwy = (1 - hhf) * layoutComponent.FormHeightView / ((1 - iwhf) * layoutComponent.InitialFormHeightView);
+                ratioY = (1 - anchorsFraction) * layoutComponent.FormHeightView / ((1 - initialAnchorsFraction) * layoutComponent.InitialFormHeightView);
             }
-            return iwy;
+            return ratioY;
         }
 
         public static void UpdateAnchorsValuesByPairs(LayoutComponent layoutComponent, double width, double height, double formWidth, double formHeight)
