@@ -23,7 +23,7 @@ namespace LayoutEditor
         public ImageDropDownButton ()
         {
             this.InitializeComponent ();
-            SetLinkVsibility (false);
+            SetLinkVisibility (false);
         }
 
         public event RoutedEventHandler ImageDropDownButtonClick
@@ -78,7 +78,7 @@ namespace LayoutEditor
         /// <summary>
         /// Shows or hides the New and Manage links under the list
         /// </summary>
-        public void SetLinkVsibility (bool isVisible)
+        public void SetLinkVisibility (bool isVisible)
         {
             NewButton.Visibility = isVisible ? Visibility.Visible : Visibility.Collapsed;
             ManageButton.Visibility = isVisible ? Visibility.Visible : Visibility.Collapsed;

@@ -118,7 +118,7 @@ namespace LayoutEditor
                 {
                     e.Handled = true;
                     
-                    ((sender as DropDownButton)).SetLinkVsibility(true);
+                    ((sender as DropDownButton)).SetLinkVisibility(true);
                     if (ListBoxPresets == null)
                         ListBoxPresets = new ObservableCollection<DropDownItemTemplate>();
                     else

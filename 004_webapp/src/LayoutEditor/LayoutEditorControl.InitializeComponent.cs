@@ -261,7 +261,7 @@ namespace LayoutEditor
             
             e.Handled = true;
             // changing the state of the current button
-            (sender as ImageDropDownButton).SetLinkVsibility (true);
+            (sender as ImageDropDownButton).SetLinkVisibility (true);
 
             // updating the template data list
             if (ListBoxPresets == null) 

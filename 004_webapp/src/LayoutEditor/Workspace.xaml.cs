@@ -597,7 +597,7 @@ namespace LayoutEditor
             component.PreviewComponent._modifyInWorkspace = true;
             component.PreviewComponent.ToBeUpdated = false;
             double componentWidth = component.PreviewComponent.BoundingRectangleWidthView;
-            double componentHeigth = component.PreviewComponent.BoundingRectangleHeightView;
+            double componentHeight = component.PreviewComponent.BoundingRectangleHeightView;
 
             if (component.PreviewComponent.LeftAnchorCheckView && component.PreviewComponent.RightAnchorCheckView && component.PreviewComponent.TopAnchorCheckView && component.PreviewComponent.BottomAnchorCheckView)
             {
@@ -611,7 +611,7 @@ namespace LayoutEditor
 
               if (component.PreviewComponent.AspectRatioView)
               {
-                if (Math.Abs(differenceX - componentWidth) <= Math.Abs(differenceY - componentHeigth))
+                if (Math.Abs(differenceX - componentWidth) <= Math.Abs(differenceY - componentHeight))
                 {
                   double ow = component.PreviewComponent.OriginalWidthView * component.PreviewComponent.FormWidthView;
                   double oh = component.PreviewComponent.OriginalHeightView * component.PreviewComponent.FormHeightView;
@@ -693,8 +693,8 @@ namespace LayoutEditor
                 }
 
                 double oldComponentWidth = Utils.GetBoundingRectangleWidth(component.PreviewComponent.PreviousObjectWidth * this.oldPageWidth, component.PreviewComponent.PreviousObjectHeight * this.oldPageHeight, component.PreviewComponent.RotationView);
-                double oldComponentHeigth = Utils.GetBoundingRectangleHeight(component.PreviewComponent.PreviousObjectWidth * this.oldPageWidth, component.PreviewComponent.PreviousObjectHeight * this.oldPageHeight, component.PreviewComponent.RotationView);
-                if (Math.Abs(differenceX / oldComponentWidth) <= Math.Abs(differenceY / oldComponentHeigth))
+                double oldComponentHeight = Utils.GetBoundingRectangleHeight(component.PreviewComponent.PreviousObjectWidth * this.oldPageWidth, component.PreviewComponent.PreviousObjectHeight * this.oldPageHeight, component.PreviewComponent.RotationView);
+                if (Math.Abs(differenceX / oldComponentWidth) <= Math.Abs(differenceY / oldComponentHeight))
                 {
                   double ow = component.PreviewComponent.PreviousObjectWidth * this.oldPageWidth;
                   double oh = component.PreviewComponent.PreviousObjectHeight * this.oldPageHeight;
