@@ -124,8 +124,8 @@ namespace LayoutEditor
             PrinterUtils.GetPrinter(hPrinter, 2, IntPtr.Zero, 0, out iPrinterInfo2Size);
             if (iPrinterInfo2Size > 0)
             {
-                IntPtr pPrinterInfo2 = Marshal.AllocHGlobal((int)iPrinterInfo2Size);
-                if (PrinterUtils.GetPrinter(hPrinter, 2, pPrinterInfo2, (int)iPrinterInfo2Size, out iPrinterInfo2Size))
+                IntPtr pPrinterInfo2 = Marshal.AllocHGlobal(iPrinterInfo2Size);
+                if (PrinterUtils.GetPrinter(hPrinter, 2, pPrinterInfo2, iPrinterInfo2Size, out iPrinterInfo2Size))
                 {
                     PrinterUtils.PRINTER_INFO_2 info = (PrinterUtils.PRINTER_INFO_2)Marshal.PtrToStructure(pPrinterInfo2, typeof(PrinterUtils.PRINTER_INFO_2));
                     IntPtr hDeviceMode;
@@ -147,9 +147,9 @@ namespace LayoutEditor
                             ptrZero = IntPtr.Zero;
                             if (info.pDevMode == IntPtr.Zero)
                             {
-                                IntPtr threeInts = System.Runtime.InteropServices.Marshal.AllocCoTaskMem(PrinterUtils.DocumentProperties(IntPtr.Zero, hDeviceMode, printerName, IntPtr.Zero, IntPtr.Zero, 0));
-                                PrinterUtils.DocumentProperties(IntPtr.Zero, hDeviceMode, printerName, threeInts, IntPtr.Zero, PrinterUtils.DM_OUT_BUFFER);
-                                info.pDevMode = threeInts;     // Associate the new driver-initialized devmode with printer
+                                IntPtr devModeBuffer = System.Runtime.InteropServices.Marshal.AllocCoTaskMem(PrinterUtils.DocumentProperties(IntPtr.Zero, hDeviceMode, printerName, IntPtr.Zero, IntPtr.Zero, 0));
+                                PrinterUtils.DocumentProperties(IntPtr.Zero, hDeviceMode, printerName, devModeBuffer, IntPtr.Zero, PrinterUtils.DM_OUT_BUFFER);
+                                info.pDevMode = devModeBuffer;     // Associate the new driver-initialized devmode with printer
                             }
                             ptrSystemBuffer = Marshal.AllocHGlobal(PrinterUtils.DocumentProperties(IntPtr.Zero, hDeviceMode, printerName, IntPtr.Zero, ptrZero, 0));
 

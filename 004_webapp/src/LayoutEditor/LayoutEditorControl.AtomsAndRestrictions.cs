@@ -25,10 +25,10 @@ namespace LayoutEditor
         {
             if (selectedLayoutObjects.SelectedItem == null || _refresh)
                 return;
-            var val = ((Component)BorderComponent).SelectedPreset as BordersPreset;
+            var border = BorderComponent.SelectedPreset as BordersPreset;
             var layoutEditorComponent = (selectedLayoutObjects.SelectedItem as LayoutItemTemplate).LayoutComponent;
-            workspace.SelectedBorderWidth = val.BorderWidth;
-            if (!_refresh && !undo && (!redo && !layoutEditorComponent._modifyInWorkspace) && (layoutEditorComponent.CurrentPreset.References.ContainsKey(Semantics.BORDER) && layoutEditorComponent.CurrentPreset.References[Semantics.BORDER].Count > 0 && (layoutEditorComponent.CurrentPreset.References[Semantics.BORDER][0] as BordersPreset).Id != val.Id))
+            workspace.SelectedBorderWidth = border.BorderWidth;
+            if (!_refresh && !undo && (!redo && !layoutEditorComponent._modifyInWorkspace) && (layoutEditorComponent.CurrentPreset.References.ContainsKey(Semantics.BORDER) && layoutEditorComponent.CurrentPreset.References[Semantics.BORDER].Count > 0 && (layoutEditorComponent.CurrentPreset.References[Semantics.BORDER][0] as BordersPreset).Id != border.Id))
             {
                 var changeBorderAction = new ChangeBorderAction();
                 changeBorderAction.LayoutEditor = this;
@@ -38,23 +38,23 @@ namespace LayoutEditor
                 object p;
                 if (layoutEditorComponent.CurrentPreset.References.ContainsKey(Semantics.BORDER))
                 {
-                    p = layoutEditorComponent.CurrentPreset.References[Semantics.BORDER].Count > 0 ? (object)(layoutEditorComponent.CurrentPreset.References[Semantics.BORDER][0] as BordersPreset) : null;
+                    p = layoutEditorComponent.CurrentPreset.References[Semantics.BORDER].Count > 0 ? (layoutEditorComponent.CurrentPreset.References[Semantics.BORDER][0] as BordersPreset) : null;
                 }
                 else
                 {
                     p = null;
                 }
                 changeBorderAction.PreviousBorder = p as BordersPreset;
-                changeBorderAction.Border = val;
+                changeBorderAction.Border = border;
                 if (!workspace.SelectedComponentPreviousUseBorder)
                     workspace.SelectedComponentPreviousUseBorder = true;
                 workspace.AddAction(changeBorderAction);
                 CheckActionIndex();
-                ChangeBorderReference(val, layoutEditorComponent);
+                ChangeBorderReference(border, layoutEditorComponent);
                 workspace.AddBorder(layoutEditorComponent);
                 layoutEditorComponent.OnPreModify();
-                if (((Preset)val).Creator == PresetCreator.Predefined)
-                    LayoutEditorData.SetPredefinedSelectedValue(((Preset)val).VendorName);
+                if (border.Creator == PresetCreator.Predefined)
+                    LayoutEditorData.SetPredefinedSelectedValue(border.VendorName);
                 else
                     LayoutEditorData.SetPredefinedSelectedValue(string.Empty);
             }
@@ -79,11 +79,11 @@ namespace LayoutEditor
         {
             add
             {
-                AddHandler(LayoutEditorControl.BorderNewButtonClickEvent, (Delegate)value);
+                AddHandler(LayoutEditorControl.BorderNewButtonClickEvent, value);
             }
             remove
             {
-                RemoveHandler(LayoutEditorControl.BorderNewButtonClickEvent, (Delegate)value);
+                RemoveHandler(LayoutEditorControl.BorderNewButtonClickEvent, value);
             }
         }
 
@@ -97,13 +97,13 @@ namespace LayoutEditor
         {
             try
             {
-                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "BordersSelectionsAtom_NewButtonClick_1: start", (string)null);
-                LayoutEditorData.SendObjectRequest(((Component)BorderComponent).GUID, BorderComponent.SelectedPreset as Preset, true, Semantics.PROFILE + "/" + Semantics.CONTENT + "/" + Semantics.LAYOUT + "/" + Semantics.BORDER);
-                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "BordersSelectionsAtom_NewButtonClick_1: end", (string)null);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "BordersSelectionsAtom_NewButtonClick_1: start", null);
+                LayoutEditorData.SendObjectRequest(BorderComponent.GUID, BorderComponent.SelectedPreset as Preset, true, Semantics.PROFILE + "/" + Semantics.CONTENT + "/" + Semantics.LAYOUT + "/" + Semantics.BORDER);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "BordersSelectionsAtom_NewButtonClick_1: end", null);
             }
             catch (Exception ex)
             {
-                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "BordersSelectionsAtom_NewButtonClick_1: exception " + ex.Message, (string)null);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "BordersSelectionsAtom_NewButtonClick_1: exception " + ex.Message, null);
             }
         }
 
@@ -111,13 +111,13 @@ namespace LayoutEditor
         {
             try
             {
-                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "BordersSelectionsAtom_ManageButtonClick: start", (string)null);
-                LayoutEditorData.SendObjectRequest(((Component)BorderComponent).GUID, BorderComponent.SelectedPreset as Preset, false, Semantics.PROFILE + "/" + Semantics.CONTENT + "/" + Semantics.LAYOUT + "/" + Semantics.BORDER);
-                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "BordersSelectionsAtom_ManageButtonClick: end", (string)null);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "BordersSelectionsAtom_ManageButtonClick: start", null);
+                LayoutEditorData.SendObjectRequest(BorderComponent.GUID, BorderComponent.SelectedPreset as Preset, false, Semantics.PROFILE + "/" + Semantics.CONTENT + "/" + Semantics.LAYOUT + "/" + Semantics.BORDER);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "BordersSelectionsAtom_ManageButtonClick: end", null);
             }
             catch (Exception ex)
             {
-                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "BordersSelectionsAtom_ManageButtonClick: exception " + ex.Message, (string)null);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "BordersSelectionsAtom_ManageButtonClick: exception " + ex.Message, null);
             }
         }
 
@@ -125,13 +125,13 @@ namespace LayoutEditor
         {
             try
             {
-                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ButtonTextWTM_NewButtonClick: start", (string)null);
-                LayoutEditorData.SendObjectRequest(((Component)TextWTMsComponent).GUID, (Preset)null, true, Semantics.TEXT_WATERMARK);
-                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ButtonTextWTM_NewButtonClick: end", (string)null);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ButtonTextWTM_NewButtonClick: start", null);
+                LayoutEditorData.SendObjectRequest(TextWTMsComponent.GUID, null, true, Semantics.TEXT_WATERMARK);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ButtonTextWTM_NewButtonClick: end", null);
             }
             catch (Exception ex)
             {
-                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "ButtonTextWTM_NewButtonClick: exception " + ex.Message, (string)null);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "ButtonTextWTM_NewButtonClick: exception " + ex.Message, null);
             }
         }
 
@@ -139,37 +139,37 @@ namespace LayoutEditor
         {
             try
             {
-                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ButtonTextWTM_ManageButtonClick: start", (string)null);
-                LayoutEditorData.SendObjectRequest(((Component)TextWTMsComponent).GUID, (Preset)null, false, Semantics.TEXT_WATERMARK);
-                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ButtonTextWTM_ManageButtonClick: end", (string)null);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ButtonTextWTM_ManageButtonClick: start", null);
+                LayoutEditorData.SendObjectRequest(TextWTMsComponent.GUID, null, false, Semantics.TEXT_WATERMARK);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ButtonTextWTM_ManageButtonClick: end", null);
             }
             catch (Exception ex)
             {
-                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "ButtonTextWTM_ManageButtonClick: exception " + ex.Message, (string)null);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "ButtonTextWTM_ManageButtonClick: exception " + ex.Message, null);
             }
         }
 
         private void ButtonImageWTM_NewButtonClick(object sender, RoutedEventArgs e)
         {
-            LayoutEditorData.SendObjectRequest(((Component)ImageWTMsComponent).GUID, (Preset)null, true, Semantics.IMAGE_WATERMARK);
+            LayoutEditorData.SendObjectRequest(ImageWTMsComponent.GUID, null, true, Semantics.IMAGE_WATERMARK);
         }
 
         private void ButtonImageWTM_ManageButtonClick(object sender, RoutedEventArgs e)
         {
-            LayoutEditorData.SendObjectRequest(((Component)ImageWTMsComponent).GUID, (Preset)null, false, Semantics.IMAGE_WATERMARK);
+            LayoutEditorData.SendObjectRequest(ImageWTMsComponent.GUID, null, false, Semantics.IMAGE_WATERMARK);
         }
 
         private void ButtonOverlays_NewButtonClick(object sender, RoutedEventArgs e)
         {
             try
             {
-                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ButtonOverlays_NewButtonClick: start", (string)null);
-                LayoutEditorData.SendObjectRequest(((Component)OverlaysComponent).GUID, (Preset)null, true, Semantics.OVERLAY);
-                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ButtonOverlays_NewButtonClick: end", (string)null);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ButtonOverlays_NewButtonClick: start", null);
+                LayoutEditorData.SendObjectRequest(OverlaysComponent.GUID, null, true, Semantics.OVERLAY);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ButtonOverlays_NewButtonClick: end", null);
             }
             catch (Exception ex)
             {
-                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "ButtonOverlays_NewButtonClick: exception " + ex.Message, (string)null);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "ButtonOverlays_NewButtonClick: exception " + ex.Message, null);
             }
         }
 
@@ -177,24 +177,24 @@ namespace LayoutEditor
         {
             try
             {
-                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ButtonOverlays_ManageButtonClick: start", (string)null);
-                LayoutEditorData.SendObjectRequest(((Component)OverlaysComponent).GUID, (Preset)null, false, Semantics.OVERLAY);
-                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ButtonOverlays_ManageButtonClick: end", (string)null);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ButtonOverlays_ManageButtonClick: start", null);
+                LayoutEditorData.SendObjectRequest(OverlaysComponent.GUID, null, false, Semantics.OVERLAY);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "TRACE", "ButtonOverlays_ManageButtonClick: end", null);
             }
             catch (Exception ex)
             {
-                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "ButtonOverlays_ManageButtonClick: exception " + ex.Message, (string)null);
+                ServiceClient.Utils.WriteLog(LogMonitor.LogModules, LogMonitor.ModuleID, LogMonitor.IsEnabled, ServiceClient.Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "ButtonOverlays_ManageButtonClick: exception " + ex.Message, null);
             }
         }
 
         private void ButtonSignatures_NewButtonClick(object sender, RoutedEventArgs e)
         {
-            LayoutEditorData.SendObjectRequest(((Component)SignaturesComponent).GUID, (Preset)null, true, Semantics.SIGNATURE);
+            LayoutEditorData.SendObjectRequest(SignaturesComponent.GUID, null, true, Semantics.SIGNATURE);
         }
 
         private void ButtonSignatures_ManageButtonClick(object sender, RoutedEventArgs e)
         {
-            LayoutEditorData.SendObjectRequest(((Component)SignaturesComponent).GUID, (Preset)null, false, Semantics.SIGNATURE);
+            LayoutEditorData.SendObjectRequest(SignaturesComponent.GUID, null, false, Semantics.SIGNATURE);
         }
 
         private void LockButton_Click(object sender, RoutedEventArgs e)
@@ -202,22 +202,22 @@ namespace LayoutEditor
             if (selectedLayoutObjects.SelectedIndex <= -1)
                 return;
             int selectedIndex = selectedLayoutObjects.SelectedIndex;
-            Preset actualPreset1 = LayoutEditorComponents[selectedIndex].ActualPreset;
-            Preset preset = LayoutEditorData.LoadPresetById(actualPreset1.Id);
+            Preset originalPreset = LayoutEditorComponents[selectedIndex].ActualPreset;
+            Preset preset = LayoutEditorData.LoadPresetById(originalPreset.Id);
             preset.IsTemporary = true;
             preset.Id = Guid.NewGuid();
             LayoutEditorComponents[selectedIndex].ActualPreset = preset;
-            if (actualPreset1 is ImageWatermarksPreset)
+            if (originalPreset is ImageWatermarksPreset)
             {
                 for (int index = 0; index < CurrentProfile.References[Semantics.IMAGE_WATERMARK].Count; ++index)
                 {
-                    if (CurrentProfile.References[Semantics.IMAGE_WATERMARK][index].Id == actualPreset1.Id)
+                    if (CurrentProfile.References[Semantics.IMAGE_WATERMARK][index].Id == originalPreset.Id)
                     {
-                        foreach (LayoutsPreset actualPreset2 in CurrentProfile.References[Semantics.IMAGE_WATERMARK][index].References[Semantics.LAYOUT])
+                        foreach (LayoutsPreset layoutPreset in CurrentProfile.References[Semantics.IMAGE_WATERMARK][index].References[Semantics.LAYOUT])
                         {
-                            if (actualPreset2.Id == LayoutEditorComponents[selectedIndex].LayoutComponent.CurrentPreset.Id)
+                            if (layoutPreset.Id == LayoutEditorComponents[selectedIndex].LayoutComponent.CurrentPreset.Id)
                             {
-                                CurrentProfile.References[Semantics.IMAGE_WATERMARK][index].RemoveReference(Semantics.LAYOUT, actualPreset2);
+                                CurrentProfile.References[Semantics.IMAGE_WATERMARK][index].RemoveReference(Semantics.LAYOUT, layoutPreset);
                                 if (CurrentProfile.References[Semantics.IMAGE_WATERMARK][index].References[Semantics.LAYOUT].Count == 0)
                                     CurrentProfile.RemoveReference(Semantics.IMAGE_WATERMARK, CurrentProfile.References[Semantics.IMAGE_WATERMARK][index]);
                                 break;
@@ -225,19 +225,19 @@ namespace LayoutEditor
                         }
                     }
                 }
-                CurrentProfile.References[Semantics.IMAGE_WATERMARK].Add((Preset)preset);
+                CurrentProfile.References[Semantics.IMAGE_WATERMARK].Add(preset);
             }
-            else if (actualPreset1 is TextWatermarksPreset)
+            else if (originalPreset is TextWatermarksPreset)
             {
                 for (int index = 0; index < CurrentProfile.References[Semantics.TEXT_WATERMARK].Count; ++index)
                 {
-                    if (CurrentProfile.References[Semantics.TEXT_WATERMARK][index].Id == actualPreset1.Id)
+                    if (CurrentProfile.References[Semantics.TEXT_WATERMARK][index].Id == originalPreset.Id)
                     {
-                        foreach (LayoutsPreset actualPreset2 in CurrentProfile.References[Semantics.TEXT_WATERMARK][index].References[Semantics.LAYOUT])
+                        foreach (LayoutsPreset layoutPreset in CurrentProfile.References[Semantics.TEXT_WATERMARK][index].References[Semantics.LAYOUT])
                         {
-                            if (actualPreset2.Id == LayoutEditorComponents[selectedIndex].LayoutComponent.CurrentPreset.Id)
+                            if (layoutPreset.Id == LayoutEditorComponents[selectedIndex].LayoutComponent.CurrentPreset.Id)
                             {
-                                CurrentProfile.References[Semantics.TEXT_WATERMARK][index].RemoveReference(Semantics.LAYOUT, actualPreset2);
+                                CurrentProfile.References[Semantics.TEXT_WATERMARK][index].RemoveReference(Semantics.LAYOUT, layoutPreset);
                                 if (CurrentProfile.References[Semantics.TEXT_WATERMARK][index].References[Semantics.LAYOUT].Count == 0)
                                     CurrentProfile.RemoveReference(Semantics.TEXT_WATERMARK, CurrentProfile.References[Semantics.TEXT_WATERMARK][index]);
                                 break;
@@ -245,19 +245,19 @@ namespace LayoutEditor
                         }
                     }
                 }
-                CurrentProfile.References[Semantics.TEXT_WATERMARK].Add((Preset)preset);
+                CurrentProfile.References[Semantics.TEXT_WATERMARK].Add(preset);
             }
-            else if (actualPreset1 is OverlaysPreset)
+            else if (originalPreset is OverlaysPreset)
             {
                 for (int index = 0; index < CurrentProfile.References[Semantics.OVERLAY].Count; ++index)
                 {
-                    if (CurrentProfile.References[Semantics.OVERLAY][index].Id == actualPreset1.Id)
+                    if (CurrentProfile.References[Semantics.OVERLAY][index].Id == originalPreset.Id)
                     {
-                        foreach (LayoutsPreset actualPreset2 in CurrentProfile.References[Semantics.OVERLAY][index].References[Semantics.LAYOUT])
+                        foreach (LayoutsPreset layoutPreset in CurrentProfile.References[Semantics.OVERLAY][index].References[Semantics.LAYOUT])
                         {
-                            if (actualPreset2.Id == LayoutEditorComponents[selectedIndex].LayoutComponent.CurrentPreset.Id)
+                            if (layoutPreset.Id == LayoutEditorComponents[selectedIndex].LayoutComponent.CurrentPreset.Id)
                             {
-                                CurrentProfile.References[Semantics.OVERLAY][index].RemoveReference(Semantics.LAYOUT, actualPreset2);
+                                CurrentProfile.References[Semantics.OVERLAY][index].RemoveReference(Semantics.LAYOUT, layoutPreset);
                                 if (CurrentProfile.References[Semantics.OVERLAY][index].References[Semantics.LAYOUT].Count == 0)
                                     CurrentProfile.RemoveReference(Semantics.OVERLAY, CurrentProfile.References[Semantics.OVERLAY][index]);
                                 break;
@@ -265,19 +265,19 @@ namespace LayoutEditor
                         }
                     }
                 }
-                CurrentProfile.References[Semantics.OVERLAY].Add((Preset)preset);
+                CurrentProfile.References[Semantics.OVERLAY].Add(preset);
             }
-            else if (actualPreset1 is SignaturesPreset)
+            else if (originalPreset is SignaturesPreset)
             {
                 for (int index = 0; index < CurrentProfile.References[Semantics.SIGNATURE].Count; ++index)
                 {
-                    if (CurrentProfile.References[Semantics.SIGNATURE][index].Id == actualPreset1.Id)
+                    if (CurrentProfile.References[Semantics.SIGNATURE][index].Id == originalPreset.Id)
                     {
-                        foreach (LayoutsPreset actualPreset2 in CurrentProfile.References[Semantics.SIGNATURE][index].References[Semantics.LAYOUT])
+                        foreach (LayoutsPreset layoutPreset in CurrentProfile.References[Semantics.SIGNATURE][index].References[Semantics.LAYOUT])
                         {
-                            if (actualPreset2.Id == LayoutEditorComponents[selectedIndex].LayoutComponent.CurrentPreset.Id)
+                            if (layoutPreset.Id == LayoutEditorComponents[selectedIndex].LayoutComponent.CurrentPreset.Id)
                             {
-                                CurrentProfile.References[Semantics.SIGNATURE][index].RemoveReference(Semantics.LAYOUT, actualPreset2);
+                                CurrentProfile.References[Semantics.SIGNATURE][index].RemoveReference(Semantics.LAYOUT, layoutPreset);
                                 if (CurrentProfile.References[Semantics.SIGNATURE][index].References[Semantics.LAYOUT].Count == 0)
                                     CurrentProfile.RemoveReference(Semantics.SIGNATURE, CurrentProfile.References[Semantics.SIGNATURE][index]);
                                 break;
@@ -285,7 +285,7 @@ namespace LayoutEditor
                         }
                     }
                 }
-                CurrentProfile.References[Semantics.SIGNATURE].Add((Preset)preset);
+                CurrentProfile.References[Semantics.SIGNATURE].Add(preset);
             }
             preset.AddReference(Semantics.LAYOUT, LayoutEditorComponents[selectedIndex].LayoutComponent.CurrentPreset);
             LayoutEditorComponents[selectedIndex].LayoutComponent.OnPreModify();
