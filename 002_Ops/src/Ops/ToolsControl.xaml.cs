@@ -286,7 +286,7 @@ namespace Ops
         {
             if (Assembly.GetEntryAssembly().GetName().Name == "Startup")
             {
-                MessageHelper.SendNotifyMessage(0xFFFF, WM_STARTUP_CHANGE_TAB, 1, 0);
+                MessageHelper.SendNotifyMessage(MessageHelper.HWND_BROADCAST, WM_STARTUP_CHANGE_TAB, 1, 0);
             }
             else
             {
@@ -305,7 +305,7 @@ namespace Ops
         {
             if (Assembly.GetEntryAssembly().GetName().Name == "Startup")
             {
-                MessageHelper.SendNotifyMessage(0xFFFF, WM_STARTUP_CHANGE_TAB, 2, 0);
+                MessageHelper.SendNotifyMessage(MessageHelper.HWND_BROADCAST, WM_STARTUP_CHANGE_TAB, 2, 0);
             }
             else
             {
@@ -324,7 +324,7 @@ namespace Ops
         {
             if (Assembly.GetEntryAssembly().GetName().Name == "PrinterManager")
             {
-                MessageHelper.SendNotifyMessage(0xFFFF, WM_PRINTERMANAGER_CHANGE_TAB, 1, 0);
+                MessageHelper.SendNotifyMessage(MessageHelper.HWND_BROADCAST, WM_PRINTERMANAGER_CHANGE_TAB, 1, 0);
             }
             else
             {
@@ -336,7 +336,7 @@ namespace Ops
         {
             if (Assembly.GetEntryAssembly().GetName().Name == "PrinterManager")
             {
-                MessageHelper.SendNotifyMessage(0xFFFF, WM_PRINTERMANAGER_CHANGE_TAB, 3, 0);
+                MessageHelper.SendNotifyMessage(MessageHelper.HWND_BROADCAST, WM_PRINTERMANAGER_CHANGE_TAB, 3, 0);
             }
             else
             {
@@ -348,7 +348,7 @@ namespace Ops
         {
             if (Assembly.GetEntryAssembly().GetName().Name == "PrinterManager")
             {
-                MessageHelper.SendNotifyMessage(0xFFFF, WM_PRINTERMANAGER_CHANGE_TAB, 2, 0);
+                MessageHelper.SendNotifyMessage(MessageHelper.HWND_BROADCAST, WM_PRINTERMANAGER_CHANGE_TAB, 2, 0);
             }
             else
             {
@@ -360,7 +360,7 @@ namespace Ops
         {
             if (Assembly.GetEntryAssembly().GetName().Name == "Monitor")
             {                
-                MessageHelper.SendNotifyMessage(0xFFFF, WM_MONITOR_CHANGE_TAB, 1, 0);
+                MessageHelper.SendNotifyMessage(MessageHelper.HWND_BROADCAST, WM_MONITOR_CHANGE_TAB, 1, 0);
             }
             else
             {
@@ -372,7 +372,7 @@ namespace Ops
         {
             if (Assembly.GetEntryAssembly().GetName().Name == "Monitor")
             {
-                MessageHelper.SendNotifyMessage(0xFFFF, WM_MONITOR_CHANGE_TAB, 2, 0);
+                MessageHelper.SendNotifyMessage(MessageHelper.HWND_BROADCAST, WM_MONITOR_CHANGE_TAB, 2, 0);
             }
             else
             {
@@ -455,7 +455,7 @@ namespace Ops
 
                 hklmLocalKey.Close();
 
-                MessageHelper.SendNotifyMessage(0xFFFF, WM_SEND_TELEMETRY, this.SendTelemetry ? 1 : 0, 0);
+                MessageHelper.SendNotifyMessage(MessageHelper.HWND_BROADCAST, WM_SEND_TELEMETRY, this.SendTelemetry ? 1 : 0, 0);
             }
             catch
             {
