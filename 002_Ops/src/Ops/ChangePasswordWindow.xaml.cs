@@ -31,7 +31,7 @@ namespace Ops
             resources = new System.Windows.ResourceDictionary();
             resources.Source = new Uri("pack://application:,,,/Ops;component/Resources.xaml");
 
-            this.Title  = (string)resources["ChangePasswordTitle"].ToString();
+            this.Title  = resources["ChangePasswordTitle"].ToString();
 
             this.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner;
             this.Icon = icon;
