@@ -59,11 +59,11 @@ namespace Ops
 
             try
             {
-                byte[] a = CpuID.Invoke(1);
-                if (a != null)
+                byte[] registers = CpuID.Invoke(1);
+                if (registers != null)
                 {
                     //ecx of leaf 1 is held in bytes 8 to 11 of the array; its last byte carries the hypervisor flag in its high bit
-                    var ecx = a.Skip(8).Take(4).ToArray()[3];
+                    var ecx = registers.Skip(8).Take(4).ToArray()[3];
                     bool isSetHypervisorFlag = ((ecx >> 7) & 1) == 1;
 
                     if (isSetHypervisorFlag)
@@ -73,10 +73,10 @@ namespace Ops
                     }
 
                     //the hypervisor vendor id string (leaf 0x40000000) is made of the registers ebx, ecx and edx in that order
-                    a = CpuID.Invoke(0x40000000);
-                    string cpuid_s = new string(Encoding.ASCII.GetChars(a.Skip(4).Take(12).ToArray())).TrimEnd('\0');
+                    registers = CpuID.Invoke(0x40000000);
+                    string vendorId = new string(Encoding.ASCII.GetChars(registers.Skip(4).Take(12).ToArray())).TrimEnd('\0');
 
-                    switch (cpuid_s.ToLower())
+                    switch (vendorId.ToLower())
                     {
                         case "xenvmmxenvmm":
                             result = MachineType.XenHMV;
