@@ -172,16 +172,16 @@ namespace Ops
             string keyValue = null;
             string subkey = @"SOFTWARE\Prilaria\novaPDF " + Assembly.GetEntryAssembly().GetName().Version.Major.ToString() + @"\" + this.OemID;
 
-            RegistryKey hklmLocalKey;
+            RegistryKey oemKey;
             try
             {
-                hklmLocalKey = key.OpenSubKey(subkey);
-                if (hklmLocalKey != null && hklmLocalKey.GetValueNames().Contains("SendTelemetry") == true)
+                oemKey = key.OpenSubKey(subkey);
+                if (oemKey != null && oemKey.GetValueNames().Contains("SendTelemetry") == true)
                 {
-                    keyValue = hklmLocalKey.GetValue("SendTelemetry").ToString();
+                    keyValue = oemKey.GetValue("SendTelemetry").ToString();
                 }
 
-                hklmLocalKey.Close();
+                oemKey.Close();
             }
             catch
             {
@@ -447,13 +447,13 @@ namespace Ops
         {
             string subkey = @"SOFTWARE\Prilaria\novaPDF " + Assembly.GetEntryAssembly().GetName().Version.Major.ToString() + @"\" + this.OemID;
 
-            RegistryKey hklmLocalKey;
+            RegistryKey oemKey;
             try
             {
-                hklmLocalKey = Registry.CurrentUser.CreateSubKey(subkey);
-                hklmLocalKey.SetValue("SendTelemetry", this.SendTelemetry ? "True" : "False");
+                oemKey = Registry.CurrentUser.CreateSubKey(subkey);
+                oemKey.SetValue("SendTelemetry", this.SendTelemetry ? "True" : "False");
 
-                hklmLocalKey.Close();
+                oemKey.Close();
 
                 MessageHelper.SendNotifyMessage(MessageHelper.HWND_BROADCAST, WM_SEND_TELEMETRY, this.SendTelemetry ? 1 : 0, 0);
             }
