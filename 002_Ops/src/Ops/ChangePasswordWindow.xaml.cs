@@ -127,12 +127,12 @@ namespace Ops
         /// </summary>
         private void OpenHelp()
         {
-            string temp = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) +
+            string helpFile = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) +
                     "\\Prilaria\\novaPDF " + System.Reflection.Assembly.GetEntryAssembly().GetName().Version.Major.ToString() + "\\" +
                     oemID + "\\" + oemID + ".chm";
 
             int htmlHelp = 1610;
-            Help.ShowHelp(null, temp, HelpNavigator.TopicId, htmlHelp.ToString());
+            Help.ShowHelp(null, helpFile, HelpNavigator.TopicId, htmlHelp.ToString());
         
         }
     }
