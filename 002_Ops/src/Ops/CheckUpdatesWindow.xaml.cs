@@ -69,23 +69,23 @@ namespace Ops
                     if (!product.Name.ToLower().Trim().Equals("majorversion"))
                         continue;
 
-                    foreach (XmlNode pp in product)
+                    foreach (XmlNode entry in product)
                     {
-                        string name = pp.Name.ToLower().Trim();
-                        if (string.IsNullOrEmpty(pp.InnerText))
+                        string name = entry.Name.ToLower().Trim();
+                        if (string.IsNullOrEmpty(entry.InnerText))
                             continue;
 
                         if (name.Equals("majorver"))
                         {
-                            major = Convert.ToInt32(pp.InnerText);
+                            major = Convert.ToInt32(entry.InnerText);
                             hasVersion = true;
                         }
                         else if (name.Equals("minorver"))
-                            minor = Convert.ToInt32(pp.InnerText);
+                            minor = Convert.ToInt32(entry.InnerText);
                         else if (name.Equals("build"))
-                            build = Convert.ToInt32(pp.InnerText);
+                            build = Convert.ToInt32(entry.InnerText);
                         else if (name.Equals("setuplink"))
-                            setupLink = pp.InnerText;
+                            setupLink = entry.InnerText;
                     }
                 }
                 return hasVersion;

@@ -154,15 +154,15 @@ namespace Ops
                     {
                         if (product.Name.ToLower().Trim().Equals("majorversion"))
                         {
-                            foreach (XmlNode pp in product)
+                            foreach (XmlNode entry in product)
                             {
-                                if (pp.Name.ToLower().Trim().Equals("majorver") && pp.InnerText != null && pp.InnerText != string.Empty)
+                                if (entry.Name.ToLower().Trim().Equals("majorver") && entry.InnerText != null && entry.InnerText != string.Empty)
                                 {
                                     FileVersionInfo myFileVersionInfo = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location);
-                                    if (Convert.ToInt32(pp.InnerText) > myFileVersionInfo.ProductMajorPart)
+                                    if (Convert.ToInt32(entry.InnerText) > myFileVersionInfo.ProductMajorPart)
                                     {
                                         HasMajorVersionInfo = true;
-                                        major = Convert.ToInt32(pp.InnerText);
+                                        major = Convert.ToInt32(entry.InnerText);
                                     }
                                     else
                                     {
@@ -170,22 +170,22 @@ namespace Ops
                                         return HasMajorVersionInfo;
                                     }
                                 }
-                                if (pp.Name.ToLower().Trim().Equals("minorver") && pp.InnerText != null && pp.InnerText != string.Empty)
-                                    minor = Convert.ToInt32(pp.InnerText);
-                                if (pp.Name.ToLower().Trim().Equals("build") && pp.InnerText != null && pp.InnerText != string.Empty)
-                                    build = Convert.ToInt32(pp.InnerText);
+                                if (entry.Name.ToLower().Trim().Equals("minorver") && entry.InnerText != null && entry.InnerText != string.Empty)
+                                    minor = Convert.ToInt32(entry.InnerText);
+                                if (entry.Name.ToLower().Trim().Equals("build") && entry.InnerText != null && entry.InnerText != string.Empty)
+                                    build = Convert.ToInt32(entry.InnerText);
 
-                                if (pp.Name.ToLower().Trim().Equals("setuplink") && pp.InnerText != null && pp.InnerText != string.Empty)
-                                    UpgradeLink = pp.InnerText;
+                                if (entry.Name.ToLower().Trim().Equals("setuplink") && entry.InnerText != null && entry.InnerText != string.Empty)
+                                    UpgradeLink = entry.InnerText;
 
-                                if (pp.Name.ToLower().Trim().Equals("upgradelink") && pp.InnerText != null && pp.InnerText != string.Empty)
-                                    UpgradePrices = pp.InnerText;
+                                if (entry.Name.ToLower().Trim().Equals("upgradelink") && entry.InnerText != null && entry.InnerText != string.Empty)
+                                    UpgradePrices = entry.InnerText;
 
-                                if (pp.Name.ToLower().Trim().Equals("adevertisefeatures") && pp.InnerText != null && pp.InnerText != string.Empty)
+                                if (entry.Name.ToLower().Trim().Equals("adevertisefeatures") && entry.InnerText != null && entry.InnerText != string.Empty)
                                 {
-                                    MainTitle = pp.Attributes["title"].Value;
+                                    MainTitle = entry.Attributes["title"].Value;
 
-                                    foreach (XmlNode node in pp.ChildNodes)
+                                    foreach (XmlNode node in entry.ChildNodes)
                                     {
                                         if (node.Name.ToLower().Equals("icons"))
                                         {
@@ -238,9 +238,9 @@ namespace Ops
                                                     features.Add(f);
                                                 }
                                             }
-                                            var v = string.Empty;
-                                            try { v = node.Attributes["title"].Value; } catch { }
-                                            advertiseGroups.Add(new Group() { features = features, title = v });
+                                            var groupTitle = string.Empty;
+                                            try { groupTitle = node.Attributes["title"].Value; } catch { }
+                                            advertiseGroups.Add(new Group() { features = features, title = groupTitle });
                                         }
                                     }
 
@@ -280,10 +280,10 @@ namespace Ops
                     {
                         if (product.Name.ToLower().Trim().Equals("majorversion"))
                         {
-                            foreach (XmlNode pp in product)
+                            foreach (XmlNode entry in product)
                             {
-                                if (pp.Name.ToLower().Trim().Equals("upgradelink") && pp.InnerText != null && pp.InnerText != string.Empty)
-                                    return pp.InnerText;
+                                if (entry.Name.ToLower().Trim().Equals("upgradelink") && entry.InnerText != null && entry.InnerText != string.Empty)
+                                    return entry.InnerText;
                             }
                         }
                     }
