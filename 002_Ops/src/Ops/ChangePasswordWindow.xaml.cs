@@ -31,7 +31,7 @@ namespace Ops
             resources = new System.Windows.ResourceDictionary();
             resources.Source = new Uri("pack://application:,,,/Ops;component/Resources.xaml");
 
-            this.Title  = (string)resources["ChangePasswordTitle"].ToString();
+            this.Title  = resources["ChangePasswordTitle"].ToString();
 
             this.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner;
             this.Icon = icon;
@@ -127,12 +127,12 @@ namespace Ops
         /// </summary>
         private void OpenHelp()
         {
-            string temp = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) +
+            string helpFile = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) +
                     "\\Prilaria\\novaPDF " + System.Reflection.Assembly.GetEntryAssembly().GetName().Version.Major.ToString() + "\\" +
                     oemID + "\\" + oemID + ".chm";
 
             int htmlHelp = 1610;
-            Help.ShowHelp(null, temp, HelpNavigator.TopicId, htmlHelp.ToString());
+            Help.ShowHelp(null, helpFile, HelpNavigator.TopicId, htmlHelp.ToString());
         
         }
     }

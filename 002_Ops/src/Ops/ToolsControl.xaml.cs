@@ -172,16 +172,16 @@ namespace Ops
             string keyValue = null;
             string subkey = @"SOFTWARE\Prilaria\novaPDF " + Assembly.GetEntryAssembly().GetName().Version.Major.ToString() + @"\" + this.OemID;
 
-            RegistryKey hklmLocalKey;
+            RegistryKey oemKey;
             try
             {
-                hklmLocalKey = key.OpenSubKey(subkey);
-                if (hklmLocalKey != null && hklmLocalKey.GetValueNames().Contains("SendTelemetry") == true)
+                oemKey = key.OpenSubKey(subkey);
+                if (oemKey != null && oemKey.GetValueNames().Contains("SendTelemetry") == true)
                 {
-                    keyValue = hklmLocalKey.GetValue("SendTelemetry").ToString();
+                    keyValue = oemKey.GetValue("SendTelemetry").ToString();
                 }
 
-                hklmLocalKey.Close();
+                oemKey.Close();
             }
             catch
             {
@@ -286,7 +286,7 @@ namespace Ops
         {
             if (Assembly.GetEntryAssembly().GetName().Name == "Startup")
             {
-                MessageHelper.SendNotifyMessage(0xFFFF, WM_STARTUP_CHANGE_TAB, 1, 0);
+                MessageHelper.SendNotifyMessage(MessageHelper.HWND_BROADCAST, WM_STARTUP_CHANGE_TAB, 1, 0);
             }
             else
             {
@@ -305,7 +305,7 @@ namespace Ops
         {
             if (Assembly.GetEntryAssembly().GetName().Name == "Startup")
             {
-                MessageHelper.SendNotifyMessage(0xFFFF, WM_STARTUP_CHANGE_TAB, 2, 0);
+                MessageHelper.SendNotifyMessage(MessageHelper.HWND_BROADCAST, WM_STARTUP_CHANGE_TAB, 2, 0);
             }
             else
             {
@@ -324,7 +324,7 @@ namespace Ops
         {
             if (Assembly.GetEntryAssembly().GetName().Name == "PrinterManager")
             {
-                MessageHelper.SendNotifyMessage(0xFFFF, WM_PRINTERMANAGER_CHANGE_TAB, 1, 0);
+                MessageHelper.SendNotifyMessage(MessageHelper.HWND_BROADCAST, WM_PRINTERMANAGER_CHANGE_TAB, 1, 0);
             }
             else
             {
@@ -336,7 +336,7 @@ namespace Ops
         {
             if (Assembly.GetEntryAssembly().GetName().Name == "PrinterManager")
             {
-                MessageHelper.SendNotifyMessage(0xFFFF, WM_PRINTERMANAGER_CHANGE_TAB, 3, 0);
+                MessageHelper.SendNotifyMessage(MessageHelper.HWND_BROADCAST, WM_PRINTERMANAGER_CHANGE_TAB, 3, 0);
             }
             else
             {
@@ -348,7 +348,7 @@ namespace Ops
         {
             if (Assembly.GetEntryAssembly().GetName().Name == "PrinterManager")
             {
-                MessageHelper.SendNotifyMessage(0xFFFF, WM_PRINTERMANAGER_CHANGE_TAB, 2, 0);
+                MessageHelper.SendNotifyMessage(MessageHelper.HWND_BROADCAST, WM_PRINTERMANAGER_CHANGE_TAB, 2, 0);
             }
             else
             {
@@ -360,7 +360,7 @@ namespace Ops
         {
             if (Assembly.GetEntryAssembly().GetName().Name == "Monitor")
             {                
-                MessageHelper.SendNotifyMessage(0xFFFF, WM_MONITOR_CHANGE_TAB, 1, 0);
+                MessageHelper.SendNotifyMessage(MessageHelper.HWND_BROADCAST, WM_MONITOR_CHANGE_TAB, 1, 0);
             }
             else
             {
@@ -372,7 +372,7 @@ namespace Ops
         {
             if (Assembly.GetEntryAssembly().GetName().Name == "Monitor")
             {
-                MessageHelper.SendNotifyMessage(0xFFFF, WM_MONITOR_CHANGE_TAB, 2, 0);
+                MessageHelper.SendNotifyMessage(MessageHelper.HWND_BROADCAST, WM_MONITOR_CHANGE_TAB, 2, 0);
             }
             else
             {
@@ -447,15 +447,15 @@ namespace Ops
         {
             string subkey = @"SOFTWARE\Prilaria\novaPDF " + Assembly.GetEntryAssembly().GetName().Version.Major.ToString() + @"\" + this.OemID;
 
-            RegistryKey hklmLocalKey;
+            RegistryKey oemKey;
             try
             {
-                hklmLocalKey = Registry.CurrentUser.CreateSubKey(subkey);
-                hklmLocalKey.SetValue("SendTelemetry", this.SendTelemetry ? "True" : "False");
+                oemKey = Registry.CurrentUser.CreateSubKey(subkey);
+                oemKey.SetValue("SendTelemetry", this.SendTelemetry ? "True" : "False");
 
-                hklmLocalKey.Close();
+                oemKey.Close();
 
-                MessageHelper.SendNotifyMessage(0xFFFF, WM_SEND_TELEMETRY, this.SendTelemetry ? 1 : 0, 0);
+                MessageHelper.SendNotifyMessage(MessageHelper.HWND_BROADCAST, WM_SEND_TELEMETRY, this.SendTelemetry ? 1 : 0, 0);
             }
             catch
             {
