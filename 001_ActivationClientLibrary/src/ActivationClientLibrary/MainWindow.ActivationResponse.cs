@@ -554,7 +554,7 @@ namespace ActivationClientLibrary
                     this.CloseButton.Visibility = System.Windows.Visibility.Visible;
                     if (operation != OperationType.Deactivation)
                     {
-                        MessageHelper.SendNotifyMessage(65535U, this.WM_LICENSE_REFRESH, 0, 0);
+                        MessageHelper.SendNotifyMessage(MessageHelper.HWND_BROADCAST, this.WM_LICENSE_REFRESH, 0, 0);
                     }
                 }
                 this.MoreInformationLinkTextBlock.Visibility = System.Windows.Visibility.Collapsed;
@@ -564,7 +564,7 @@ namespace ActivationClientLibrary
             this.OperationResultTextBlock.Text = MainWindow._resources["ActivationFailedMessage"].ToString();
             this.ErrorMessageTextBlock.Visibility = System.Windows.Visibility.Visible;
             this.ErrorMessageTextBlock.Text = errorMessage;
-            if (!string.IsNullOrEmpty(actionLink) || errorCode == 40 || errorCode == 4)
+            if (!string.IsNullOrEmpty(actionLink) || errorCode == (int)API_ERROR_CODES.API_HD_BLOCKED || errorCode == (int)API_ERROR_CODES.API_BLOCKED_KEY)
             {
                 this.ActionButton.Visibility = System.Windows.Visibility.Visible;
                 if (!string.IsNullOrEmpty(actionLink))
@@ -578,7 +578,7 @@ namespace ActivationClientLibrary
                     {
                     }
                 }
-                if (errorCode == 40 || errorCode == 4)
+                if (errorCode == (int)API_ERROR_CODES.API_HD_BLOCKED || errorCode == (int)API_ERROR_CODES.API_BLOCKED_KEY)
                 {
                     this.ActionButton.Tag = "uninstall";
                     this.ActionButton.Content = MainWindow._resources["UninstallButton"].ToString();
@@ -589,7 +589,7 @@ namespace ActivationClientLibrary
                 this.ActionButton.Visibility = System.Windows.Visibility.Collapsed;
             }
             string path = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Prilaria\\novaPDF " + Assembly.GetEntryAssembly().GetName().Version.Major.ToString() + "\\" + (this.DataContext as ActivationViewModel).Oem + "\\" + (this.DataContext as ActivationViewModel).Oem + ".lic";
-            if (errorCode != 40 && errorCode != 4 && File.Exists(path) && UtilOps.GetKey((this.DataContext as ActivationViewModel).Oem, "KTR", FileType.License, null, false) != "1")
+            if (errorCode != (int)API_ERROR_CODES.API_HD_BLOCKED && errorCode != (int)API_ERROR_CODES.API_BLOCKED_KEY && File.Exists(path) && UtilOps.GetKey((this.DataContext as ActivationViewModel).Oem, "KTR", FileType.License, null, false) != "1")
             {
                 this.ActionDeactivateButton.Visibility = System.Windows.Visibility.Visible;
             }
@@ -600,7 +600,7 @@ namespace ActivationClientLibrary
             this.RestartTextBlock.Visibility = System.Windows.Visibility.Collapsed;
             this.RestartApplicationsButton.Visibility = System.Windows.Visibility.Collapsed;
             this.MoreInformationLink.NavigateUri = new System.Uri(faqLink);
-            if (errorCode != 40)
+            if (errorCode != (int)API_ERROR_CODES.API_HD_BLOCKED)
             {
                 this.BackButton3.IsEnabled = true;
                 this.ActionOnlineActivationButton.Visibility = System.Windows.Visibility.Visible;

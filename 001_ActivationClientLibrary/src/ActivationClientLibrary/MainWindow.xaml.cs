@@ -258,7 +258,7 @@ namespace ActivationClientLibrary
             else
             {
                 if (!MainWindow.SilentRun)
-                    MessageHelper.SendNotifyMessage(0xffff, WM_ACTIVATE_WINDOW, 0, 0);
+                    MessageHelper.SendNotifyMessage(MessageHelper.HWND_BROADCAST, WM_ACTIVATE_WINDOW, 0, 0);
                 SingleInstance = false;
                 Utils.WriteLog(Utils.LogClient, Path.GetFileName(new StackFrame(true).GetFileName()), new StackFrame(true).GetFileLineNumber(), "ERROR", "MainWindow: There is already an existing instance of this application");
             }
@@ -329,9 +329,9 @@ namespace ActivationClientLibrary
             }
             else if (msg == WM_SEND_TELEMETRY)
             {
-                controlsManagement.SetSendingFlag((int)(IntPtr)wParam == 1);
+                controlsManagement.SetSendingFlag((int)wParam == 1);
 
-                if ((int)(IntPtr)wParam == 1)
+                if ((int)wParam == 1)
                     controlsManagement.AddWindowEventHandlers(this, true);
 
             }
