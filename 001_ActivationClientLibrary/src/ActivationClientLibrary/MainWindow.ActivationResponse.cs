@@ -52,11 +52,11 @@ namespace ActivationClientLibrary
             openFileDialog.Multiselect = false;
             if (!string.IsNullOrEmpty(activationViewModel.ActivationFilePath) && System.IO.File.Exists(activationViewModel.ActivationFilePath))
             {
-                int num = activationViewModel.ActivationFilePath.LastIndexOf("\\");
-                if (num > 0)
+                int indexOfSeparator = activationViewModel.ActivationFilePath.LastIndexOf("\\");
+                if (indexOfSeparator > 0)
                 {
-                    openFileDialog.InitialDirectory = activationViewModel.ActivationFilePath.Substring(0, num);
-                    openFileDialog.FileName = activationViewModel.ActivationFilePath.Substring(num + 1, activationViewModel.ActivationFilePath.Length - num - 1);
+                    openFileDialog.InitialDirectory = activationViewModel.ActivationFilePath.Substring(0, indexOfSeparator);
+                    openFileDialog.FileName = activationViewModel.ActivationFilePath.Substring(indexOfSeparator + 1, activationViewModel.ActivationFilePath.Length - indexOfSeparator - 1);
                 }
                 else
                 {
@@ -96,49 +96,49 @@ namespace ActivationClientLibrary
                 messageBoxWindow.ShowDialog();
                 return;
             }
-            string text = null;
+            string response = null;
             try
             {
-                text = File.ReadAllText(activationViewModel.ActivationFilePath, Encoding.UTF8);
+                response = File.ReadAllText(activationViewModel.ActivationFilePath, Encoding.UTF8);
             }
             catch
             {
-                MessageBoxWindow messageBoxWindow2 = new MessageBoxWindow(MessageBoxWindow.MessageType.Error, MessageBoxWindow.BoxType.Ok);
-                messageBoxWindow2.MessageCaption = string.Format(MainWindow._resources["ApplicationTitle"].ToString(), Assembly.GetEntryAssembly().GetName().Version.Major.ToString());
-                messageBoxWindow2.MessageText = MainWindow._resources["InvalidActivationFileMessage"].ToString();
+                MessageBoxWindow messageBoxWindow = new MessageBoxWindow(MessageBoxWindow.MessageType.Error, MessageBoxWindow.BoxType.Ok);
+                messageBoxWindow.MessageCaption = string.Format(MainWindow._resources["ApplicationTitle"].ToString(), Assembly.GetEntryAssembly().GetName().Version.Major.ToString());
+                messageBoxWindow.MessageText = MainWindow._resources["InvalidActivationFileMessage"].ToString();
                 try
                 {
-                    messageBoxWindow2.Icon = base.Icon;
-                    messageBoxWindow2.Owner = this;
-                    messageBoxWindow2.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+                    messageBoxWindow.Icon = base.Icon;
+                    messageBoxWindow.Owner = this;
+                    messageBoxWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                 }
                 catch
                 {
                 }
-                messageBoxWindow2.ShowDialog();
+                messageBoxWindow.ShowDialog();
                 return;
             }
-            if (text == null || text == string.Empty)
+            if (response == null || response == string.Empty)
             {
-                MessageBoxWindow messageBoxWindow3 = new MessageBoxWindow(MessageBoxWindow.MessageType.Error, MessageBoxWindow.BoxType.Ok);
-                messageBoxWindow3.MessageCaption = string.Format(MainWindow._resources["ApplicationTitle"].ToString(), Assembly.GetEntryAssembly().GetName().Version.Major.ToString());
-                messageBoxWindow3.MessageText = MainWindow._resources["InvalidActivationFileMessage"].ToString();
+                MessageBoxWindow messageBoxWindow = new MessageBoxWindow(MessageBoxWindow.MessageType.Error, MessageBoxWindow.BoxType.Ok);
+                messageBoxWindow.MessageCaption = string.Format(MainWindow._resources["ApplicationTitle"].ToString(), Assembly.GetEntryAssembly().GetName().Version.Major.ToString());
+                messageBoxWindow.MessageText = MainWindow._resources["InvalidActivationFileMessage"].ToString();
                 try
                 {
-                    messageBoxWindow3.Icon = base.Icon;
-                    messageBoxWindow3.Owner = this;
-                    messageBoxWindow3.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+                    messageBoxWindow.Icon = base.Icon;
+                    messageBoxWindow.Owner = this;
+                    messageBoxWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                 }
                 catch
                 {
                 }
-                messageBoxWindow3.ShowDialog();
+                messageBoxWindow.ShowDialog();
                 return;
             }
-            if (this.ValidManualTime(activationViewModel.Oem, text, "ActivateBefore"))
+            if (this.ValidManualTime(activationViewModel.Oem, response, "ActivateBefore"))
             {
                 this.newKey = true;
-                this.ActivateApp(text, true);
+                this.ActivateApp(response, true);
                 this.ManualActivationGrid3.Visibility = System.Windows.Visibility.Hidden;
             }
         }
