@@ -222,20 +222,20 @@ namespace ActivationClientLibrary
         {
             ActivationViewModel viewModel = (this.DataContext as ActivationViewModel);
             viewModel.ProxyData = Client.GetProxySettings(viewModel.Oem);
-            ProxySettingsViewModel viewmodel;
+            ProxySettingsViewModel proxyViewModel;
             if (viewModel.ProxyData == null)
             {
-                viewmodel = new ProxySettingsViewModel();
+                proxyViewModel = new ProxySettingsViewModel();
                 viewModel.ProxyData = new ProxyData();
             }
             else
             {
-                viewmodel = new ProxySettingsViewModel { UseProxy = viewModel.ProxyData.UseProxy, Server = viewModel.ProxyData.Server, Port = viewModel.ProxyData.Port, RequireAuthentication = viewModel.ProxyData.RequireAuthentication, Username = viewModel.ProxyData.Username, Pass = viewModel.ProxyData.Password };
+                proxyViewModel = new ProxySettingsViewModel { UseProxy = viewModel.ProxyData.UseProxy, Server = viewModel.ProxyData.Server, Port = viewModel.ProxyData.Port, RequireAuthentication = viewModel.ProxyData.RequireAuthentication, Username = viewModel.ProxyData.Username, Pass = viewModel.ProxyData.Password };
             }
 
             ProxySettings proxysettings = new ProxySettings()
             {
-                DataContext = viewmodel,
+                DataContext = proxyViewModel,
                 Owner = this,
                 WindowStartupLocation = WindowStartupLocation.CenterOwner,
                 Icon = this.Icon
@@ -243,13 +243,13 @@ namespace ActivationClientLibrary
 
             if (proxysettings.ShowDialog() == true)
             {
-                Client.SetProxySettings(viewModel.Oem, new ProxyData { UseProxy = viewmodel.UseProxy, Server = viewmodel.Server, Port = viewmodel.Port, RequireAuthentication = viewmodel.RequireAuthentication, Username = viewmodel.Username, Password = viewmodel.Pass });
-                viewModel.ProxyData.UseProxy = viewmodel.UseProxy;
-                viewModel.ProxyData.Server = viewmodel.Server;
-                viewModel.ProxyData.Port = viewmodel.Port;
-                viewModel.ProxyData.RequireAuthentication = viewmodel.RequireAuthentication;
-                viewModel.ProxyData.Username = viewmodel.Username;
-                viewModel.ProxyData.Password = viewmodel.Pass;
+                Client.SetProxySettings(viewModel.Oem, new ProxyData { UseProxy = proxyViewModel.UseProxy, Server = proxyViewModel.Server, Port = proxyViewModel.Port, RequireAuthentication = proxyViewModel.RequireAuthentication, Username = proxyViewModel.Username, Password = proxyViewModel.Pass });
+                viewModel.ProxyData.UseProxy = proxyViewModel.UseProxy;
+                viewModel.ProxyData.Server = proxyViewModel.Server;
+                viewModel.ProxyData.Port = proxyViewModel.Port;
+                viewModel.ProxyData.RequireAuthentication = proxyViewModel.RequireAuthentication;
+                viewModel.ProxyData.Username = proxyViewModel.Username;
+                viewModel.ProxyData.Password = proxyViewModel.Pass;
             }
 
         }
