@@ -81,7 +81,6 @@ namespace ActivationClientLibrary
 
         private void OnlineButton_Click(object sender, RoutedEventArgs e)
         {
-            var dataModel = DataContext as ActivationViewModel;
             ReadActivationFile();
 
             OnlineActivationGrid.Visibility = Visibility.Visible;
@@ -108,8 +107,8 @@ namespace ActivationClientLibrary
                 if (StartGUI == true)
                 {
                     var data = DataContext as ActivationViewModel;
-                    string productKey = "SOFTWARE\\Prilaria\\novaPDF " + System.Reflection.Assembly.GetEntryAssembly().GetName().Version.Major;
-                    Microsoft.Win32.RegistryKey rkey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(productKey);
+                    string keyPath = "SOFTWARE\\Prilaria\\novaPDF " + System.Reflection.Assembly.GetEntryAssembly().GetName().Version.Major;
+                    Microsoft.Win32.RegistryKey rkey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(keyPath);
                     if (rkey != null)
                     {
                         string directory = null;

@@ -313,8 +313,8 @@ namespace ActivationClientLibrary
                 int hWnd = FindWindow(null, Title);
                 if (hWnd > 0)
                 {
-                    bool icon = (0 != IsIconic(hwnd));
-                    if (icon)
+                    bool minimized = (0 != IsIconic(hwnd));
+                    if (minimized)
                     {
                         OpenIcon(hwnd);
                     }
