@@ -296,20 +296,20 @@ namespace ActivationClientLibrary
                 string encReq = Convert.ToBase64String(Encoding.UTF8.GetBytes(xReq.ToString()));
                 if (encReq.Length > (3 * MAX_REQUEST_LENGTH / 4))
                 {
-                    MessageBoxWindow cm = new MessageBoxWindow(MessageBoxWindow.MessageType.Info, MessageBoxWindow.BoxType.Ok)
+                    MessageBoxWindow messageBox = new MessageBoxWindow(MessageBoxWindow.MessageType.Info, MessageBoxWindow.BoxType.Ok)
                     {
                         MessageCaption = string.Format(_resources["ApplicationTitle"].ToString(), Assembly.GetEntryAssembly().GetName().Version.Major.ToString()),
                         MessageText = _resources["CannotSendEmailError"].ToString()
                     };
                     try
                     {
-                        cm.Icon = Icon;
-                        cm.Owner = this;
-                        cm.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+                        messageBox.Icon = Icon;
+                        messageBox.Owner = this;
+                        messageBox.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                     }
                     catch
                     { }
-                    cm.ShowDialog();
+                    messageBox.ShowDialog();
                     return;
                 }
                 else
@@ -319,12 +319,12 @@ namespace ActivationClientLibrary
                         .Append("?subject=").Append(Uri.EscapeDataString("Manual activation request"))
                         .Append("&Body=")
                         .Append(Uri.EscapeDataString("-----BEGIN ACTIVATION REQUEST-----\r\n" + encReq + "\r\n-----END ACTIVATION REQUEST-----"));
-                    using (Process P = new Process())
+                    using (Process process = new Process())
                     {
-                        P.StartInfo.FileName = sb.ToString();
-                        P.StartInfo.UseShellExecute = true;
-                        P.StartInfo.RedirectStandardOutput = false;
-                        P.Start();
+                        process.StartInfo.FileName = sb.ToString();
+                        process.StartInfo.UseShellExecute = true;
+                        process.StartInfo.RedirectStandardOutput = false;
+                        process.Start();
                     }
 
                 }
