@@ -113,7 +113,7 @@ namespace ActivationClientLibrary
                 if (viewModel.State == States.LicenseIncomplete)
                 {
                     DateTime startDate = Client.GetManualActivationStartDate(viewModel.Oem);
-                    info += _resources["ActivationLabel"].ToString() + ": " + _resources["IncompleteLabel"].ToString() + ". " + string.Format(_resources["ExpiresOnLabel"].ToString(), Convert.ToDateTime(startDate).AddDays(MANUAL_ACTIVATION_GRACE_PERIOD).ToString("yyyy MMMM dd"), MANUAL_ACTIVATION_GRACE_PERIOD - DateTime.Now.Subtract(startDate).Days);
+                    info += _resources["ActivationLabel"].ToString() + ": " + _resources["IncompleteLabel"].ToString() + ". " + string.Format(_resources["ExpiresOnLabel"].ToString(), startDate.AddDays(MANUAL_ACTIVATION_GRACE_PERIOD).ToString("yyyy MMMM dd"), MANUAL_ACTIVATION_GRACE_PERIOD - DateTime.Now.Subtract(startDate).Days);
                 }
                 else if (viewModel.State == States.GraceExpiredLicenseIncomplete)
                 {
