@@ -52,11 +52,11 @@ namespace ActivationClientLibrary
             openFileDialog.Multiselect = false;
             if (!string.IsNullOrEmpty(activationViewModel.ActivationFilePath) && System.IO.File.Exists(activationViewModel.ActivationFilePath))
             {
-                int num = activationViewModel.ActivationFilePath.LastIndexOf("\\");
-                if (num > 0)
+                int indexOfSeparator = activationViewModel.ActivationFilePath.LastIndexOf("\\");
+                if (indexOfSeparator > 0)
                 {
-                    openFileDialog.InitialDirectory = activationViewModel.ActivationFilePath.Substring(0, num);
-                    openFileDialog.FileName = activationViewModel.ActivationFilePath.Substring(num + 1, activationViewModel.ActivationFilePath.Length - num - 1);
+                    openFileDialog.InitialDirectory = activationViewModel.ActivationFilePath.Substring(0, indexOfSeparator);
+                    openFileDialog.FileName = activationViewModel.ActivationFilePath.Substring(indexOfSeparator + 1, activationViewModel.ActivationFilePath.Length - indexOfSeparator - 1);
                 }
                 else
                 {
@@ -96,49 +96,49 @@ namespace ActivationClientLibrary
                 messageBoxWindow.ShowDialog();
                 return;
             }
-            string text = null;
+            string response = null;
             try
             {
-                text = File.ReadAllText(activationViewModel.ActivationFilePath, Encoding.UTF8);
+                response = File.ReadAllText(activationViewModel.ActivationFilePath, Encoding.UTF8);
             }
             catch
             {
-                MessageBoxWindow messageBoxWindow2 = new MessageBoxWindow(MessageBoxWindow.MessageType.Error, MessageBoxWindow.BoxType.Ok);
-                messageBoxWindow2.MessageCaption = string.Format(MainWindow._resources["ApplicationTitle"].ToString(), Assembly.GetEntryAssembly().GetName().Version.Major.ToString());
-                messageBoxWindow2.MessageText = MainWindow._resources["InvalidActivationFileMessage"].ToString();
+                MessageBoxWindow messageBoxWindow = new MessageBoxWindow(MessageBoxWindow.MessageType.Error, MessageBoxWindow.BoxType.Ok);
+                messageBoxWindow.MessageCaption = string.Format(MainWindow._resources["ApplicationTitle"].ToString(), Assembly.GetEntryAssembly().GetName().Version.Major.ToString());
+                messageBoxWindow.MessageText = MainWindow._resources["InvalidActivationFileMessage"].ToString();
                 try
                 {
-                    messageBoxWindow2.Icon = base.Icon;
-                    messageBoxWindow2.Owner = this;
-                    messageBoxWindow2.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+                    messageBoxWindow.Icon = base.Icon;
+                    messageBoxWindow.Owner = this;
+                    messageBoxWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                 }
                 catch
                 {
                 }
-                messageBoxWindow2.ShowDialog();
+                messageBoxWindow.ShowDialog();
                 return;
             }
-            if (text == null || text == string.Empty)
+            if (response == null || response == string.Empty)
             {
-                MessageBoxWindow messageBoxWindow3 = new MessageBoxWindow(MessageBoxWindow.MessageType.Error, MessageBoxWindow.BoxType.Ok);
-                messageBoxWindow3.MessageCaption = string.Format(MainWindow._resources["ApplicationTitle"].ToString(), Assembly.GetEntryAssembly().GetName().Version.Major.ToString());
-                messageBoxWindow3.MessageText = MainWindow._resources["InvalidActivationFileMessage"].ToString();
+                MessageBoxWindow messageBoxWindow = new MessageBoxWindow(MessageBoxWindow.MessageType.Error, MessageBoxWindow.BoxType.Ok);
+                messageBoxWindow.MessageCaption = string.Format(MainWindow._resources["ApplicationTitle"].ToString(), Assembly.GetEntryAssembly().GetName().Version.Major.ToString());
+                messageBoxWindow.MessageText = MainWindow._resources["InvalidActivationFileMessage"].ToString();
                 try
                 {
-                    messageBoxWindow3.Icon = base.Icon;
-                    messageBoxWindow3.Owner = this;
-                    messageBoxWindow3.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+                    messageBoxWindow.Icon = base.Icon;
+                    messageBoxWindow.Owner = this;
+                    messageBoxWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                 }
                 catch
                 {
                 }
-                messageBoxWindow3.ShowDialog();
+                messageBoxWindow.ShowDialog();
                 return;
             }
-            if (this.ValidManualTime(activationViewModel.Oem, text, "ActivateBefore"))
+            if (this.ValidManualTime(activationViewModel.Oem, response, "ActivateBefore"))
             {
                 this.newKey = true;
-                this.ActivateApp(text, true);
+                this.ActivateApp(response, true);
                 this.ManualActivationGrid3.Visibility = System.Windows.Visibility.Hidden;
             }
         }
@@ -554,7 +554,7 @@ namespace ActivationClientLibrary
                     this.CloseButton.Visibility = System.Windows.Visibility.Visible;
                     if (operation != OperationType.Deactivation)
                     {
-                        MessageHelper.SendNotifyMessage(65535U, this.WM_LICENSE_REFRESH, 0, 0);
+                        MessageHelper.SendNotifyMessage(MessageHelper.HWND_BROADCAST, this.WM_LICENSE_REFRESH, 0, 0);
                     }
                 }
                 this.MoreInformationLinkTextBlock.Visibility = System.Windows.Visibility.Collapsed;
@@ -564,7 +564,7 @@ namespace ActivationClientLibrary
             this.OperationResultTextBlock.Text = MainWindow._resources["ActivationFailedMessage"].ToString();
             this.ErrorMessageTextBlock.Visibility = System.Windows.Visibility.Visible;
             this.ErrorMessageTextBlock.Text = errorMessage;
-            if (!string.IsNullOrEmpty(actionLink) || errorCode == 40 || errorCode == 4)
+            if (!string.IsNullOrEmpty(actionLink) || errorCode == (int)API_ERROR_CODES.API_HD_BLOCKED || errorCode == (int)API_ERROR_CODES.API_BLOCKED_KEY)
             {
                 this.ActionButton.Visibility = System.Windows.Visibility.Visible;
                 if (!string.IsNullOrEmpty(actionLink))
@@ -578,7 +578,7 @@ namespace ActivationClientLibrary
                     {
                     }
                 }
-                if (errorCode == 40 || errorCode == 4)
+                if (errorCode == (int)API_ERROR_CODES.API_HD_BLOCKED || errorCode == (int)API_ERROR_CODES.API_BLOCKED_KEY)
                 {
                     this.ActionButton.Tag = "uninstall";
                     this.ActionButton.Content = MainWindow._resources["UninstallButton"].ToString();
@@ -589,7 +589,7 @@ namespace ActivationClientLibrary
                 this.ActionButton.Visibility = System.Windows.Visibility.Collapsed;
             }
             string path = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Prilaria\\novaPDF " + Assembly.GetEntryAssembly().GetName().Version.Major.ToString() + "\\" + (this.DataContext as ActivationViewModel).Oem + "\\" + (this.DataContext as ActivationViewModel).Oem + ".lic";
-            if (errorCode != 40 && errorCode != 4 && File.Exists(path) && UtilOps.GetKey((this.DataContext as ActivationViewModel).Oem, "KTR", FileType.License, null, false) != "1")
+            if (errorCode != (int)API_ERROR_CODES.API_HD_BLOCKED && errorCode != (int)API_ERROR_CODES.API_BLOCKED_KEY && File.Exists(path) && UtilOps.GetKey((this.DataContext as ActivationViewModel).Oem, "KTR", FileType.License, null, false) != "1")
             {
                 this.ActionDeactivateButton.Visibility = System.Windows.Visibility.Visible;
             }
@@ -600,7 +600,7 @@ namespace ActivationClientLibrary
             this.RestartTextBlock.Visibility = System.Windows.Visibility.Collapsed;
             this.RestartApplicationsButton.Visibility = System.Windows.Visibility.Collapsed;
             this.MoreInformationLink.NavigateUri = new System.Uri(faqLink);
-            if (errorCode != 40)
+            if (errorCode != (int)API_ERROR_CODES.API_HD_BLOCKED)
             {
                 this.BackButton3.IsEnabled = true;
                 this.ActionOnlineActivationButton.Visibility = System.Windows.Visibility.Visible;
